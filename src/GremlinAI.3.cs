@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Ship_Game;
 using Ship_Game.Gameplay;
-using SynapseGaming.LightingSystem.Effects;
 
 namespace Stardrive_RalreVex.Mods
 {

@@ -2,7 +2,6 @@
 
 using System;
 using Microsoft.Xna.Framework;
-using SynapseGaming.LightingSystem.Core;
 using System.Linq;
 using Ship_Game;
 using Ship_Game.Gameplay;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Ship_Game;
 using Ship_Game.Gameplay;
-using SynapseGaming.LightingSystem.Rendering;
 using Stardrive_RalreVex.Properties;
 using Fasterflect;
 using Microsoft.Xna.Framework;

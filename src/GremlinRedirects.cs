@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using Ship_Game;
+
+namespace Stardrive_RalreVex.Mods
+{
+    /// <summary>
+    /// Puts the mod's methods in place of the host's at run time: the start of each host method's
+    /// compiled code is overwritten with an absolute jump to the mod method, so every caller of the
+    /// host method runs the mod's body, with the host's object as this.
+    /// </summary>
+    public static class GremlinRedirects
+    {
+        private const BindingFlags AnyMethod = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        private const int ReadWriteExecute = 7;
+
+        private static bool applied;
+
+        /// <summary>
+        /// The pairs, host method first. Applied once; the start calls it before the game runs.
+        /// </summary>
+        public static void Apply()
+        {
+            if (applied)
+                return;
+            applied = true;
+
+            Redirect(typeof(MainMenuScreen), "OnPlayGame", typeof(GremlinMainMenuScreen), "OnPlayGame2");
+
+            Redirect(typeof(Empire), "Update", typeof(GremlinEmpire), "Update");
+            Redirect(typeof(Empire), "Initialize", typeof(GremlinEmpire), "Initialize");
+            Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
+            Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
+            Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+        }
+
+        /// <summary>
+        /// Makes the host method jump to the mod method of the same parameters. Where the host
+        /// holds several methods of that name, the parameter types pick one.
+        /// </summary>
+        private static void Redirect(Type hostType, string hostName, Type modType, string modName, params Type[] parameters)
+        {
+            MethodInfo host = parameters.Length == 0
+                ? hostType.GetMethod(hostName, AnyMethod)
+                : hostType.GetMethod(hostName, AnyMethod, null, parameters, null);
+            if (host == null)
+                throw new MissingMethodException(hostType.FullName, hostName);
+            Type[] hostParameters = host.GetParameters().Select(p => p.ParameterType).ToArray();
+            MethodInfo mod = modType.GetMethod(modName, AnyMethod, null, hostParameters, null);
+            if (mod == null)
+                throw new MissingMethodException(modType.FullName, modName);
+            Jump(host, mod);
+        }
+
+        private static void Jump(MethodBase from, MethodBase to)
+        {
+            RuntimeHelpers.PrepareMethod(from.MethodHandle);
+            RuntimeHelpers.PrepareMethod(to.MethodHandle);
+            IntPtr source = from.MethodHandle.GetFunctionPointer();
+            IntPtr target = to.MethodHandle.GetFunctionPointer();
+            byte[] address = BitConverter.GetBytes(target.ToInt64());
+            bool arm64 = RuntimeInformation.ProcessArchitecture == Architecture.Arm64;
+            // ARM64: ldr x16, #8; br x16; then the address. x86-64: mov r11, address; jmp r11.
+            byte[] code = arm64
+                ? new byte[] { 0x50, 0x00, 0x00, 0x58, 0x00, 0x02, 0x1F, 0xD6 }.Concat(address).ToArray()
+                : new byte[] { 0x49, 0xBB }.Concat(address).Concat(new byte[] { 0x41, 0xFF, 0xE3 }).ToArray();
+
+            long pageSize = Environment.SystemPageSize;
+            long start = source.ToInt64() & ~(pageSize - 1);
+            long end = source.ToInt64() + code.Length;
+            if (mprotect(new IntPtr(start), new UIntPtr((ulong)(end - start)), ReadWriteExecute) != 0)
+                throw new InvalidOperationException("mprotect failed for " + from.DeclaringType.Name + "." + from.Name + ": " + Marshal.GetLastWin32Error());
+            Marshal.Copy(code, 0, source, code.Length);
+            if (arm64)
+                __clear_cache(source, new IntPtr(end));
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int mprotect(IntPtr addr, UIntPtr len, int prot);
+
+        [DllImport("libgcc_s.so.1")]
+        private static extern void __clear_cache(IntPtr begin, IntPtr end);
+    }
+}
