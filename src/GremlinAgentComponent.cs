@@ -121,9 +121,9 @@ namespace Stardrive_RalreVex.Mods
             // spyLimitCount can go negative when there are more agents than the cap allows.
             // HandleInput2 refuses recruitment when it is 0 or less.
             spyLimitCount = empirePlanetSpys - EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty).data.AgentList.Count;
-            // This clamp runs after spyLimitCount has been computed, so it does not change the
-            // number shown.
-            if (empirePlanetSpys < 0) empirePlanetSpys = 0;
+            // This clamp runs after spyLimitCount has been computed, so the number shown is never
+            // below 0.
+            if (spyLimitCount < 0) spyLimitCount = 0;
             ScreenManager.SpriteBatch.DrawString(Fonts.Arial12Bold, "For Hire : " + spyLimitCount.ToString(), lockpos, Color.White);
             // Only the rows in the visible window from indexAtTop are drawn. A failing row is
             // skipped so the rest still render.

@@ -35,6 +35,12 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Espionage panel and its missions
+            Redirect(typeof(AgentComponent), "Draw", typeof(GremlinAgentComponent), "Draw2");
+            Redirect(typeof(AgentComponent), "HandleInput", typeof(GremlinAgentComponent), "HandleInput2");
+            Redirect(typeof(MissionEntry), "Initialize", typeof(GremlinMissionEntry), "Initialize2");
+            Redirect(typeof(MissionEntry), "HandleInput", typeof(GremlinMissionEntry), "HandleInput2");
         }
 
         /// <summary>

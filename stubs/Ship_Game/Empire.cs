@@ -300,7 +300,14 @@ namespace Ship_Game
     {
         Defending,
         Training,
-        Undercover
+        Undercover,
+        Stealing,
+        Recon,
+        InciteInsurrection,
+        Sabatoge,
+        RaiseSecurity,
+        Assassinate,
+        Arrested
     }
 
     public class Agent
@@ -311,6 +318,17 @@ namespace Ship_Game
 
         public void DoMission(Empire Owner)
         {
+        }
+
+        public int MissionNameIndex;
+        public int Level;
+        public string TargetEmpire = "";
+        public System.Guid TargetGUID;
+
+        public void AssignMission(AgentMission mission, Empire Owner, string targetEmpire)
+        {
+            Mission = mission;
+            TargetEmpire = targetEmpire;
         }
     }
 

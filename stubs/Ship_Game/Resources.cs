@@ -31,6 +31,8 @@ namespace Ship_Game
         {
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
+
+        public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
     }
 
     public class Technology

@@ -52,6 +52,8 @@ namespace Ship_Game
             foreach (GameScreen screen in screens.ToArray())
                 screen.Update(gameTime, false, false);
         }
+
+        public SpriteBatch SpriteBatch = new SpriteBatch(new GraphicsDevice());
     }
 
     public abstract class GameScreen
@@ -108,6 +110,9 @@ namespace Ship_Game
         {
             Loaded = true;
         }
+
+        public static SpriteFont Arial12Bold;
+        public static SpriteFont Arial12;
     }
 }
 

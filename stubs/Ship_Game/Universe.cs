@@ -21,6 +21,8 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
     }
 
     public class UniverseData
@@ -83,6 +85,10 @@ namespace Ship_Game
         {
             TroopsHere.Add(troop);
         }
+
+        public bool AllowInfantry;
+
+        public bool CanBuildInfantry() => AllowInfantry;
     }
 
     public class Building
