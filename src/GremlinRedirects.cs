@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
+using Ship_Game.SavedGame;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -35,6 +36,10 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Save and load, with the notification record beside the save
+            Redirect(typeof(SavedGame), "DoSave", typeof(GremlinSavedGame), "DoSave", typeof(object));
+            Redirect(typeof(LoadUniverseScreen), "DecompressFile", typeof(GremlinLoadUniverseScreen), "DecompressFile");
         }
 
         /// <summary>

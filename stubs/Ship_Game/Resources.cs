@@ -110,10 +110,43 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+        public static ModEntry ActiveMod;
     }
 
-    public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
+    public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
     {
+        public System.Xml.Schema.XmlSchema GetSchema() => null;
+
+        public void WriteXml(System.Xml.XmlWriter writer)
+        {
+            var keys = new XmlSerializer(typeof(TKey));
+            var values = new XmlSerializer(typeof(TValue));
+            foreach (KeyValuePair<TKey, TValue> pair in this)
+            {
+                writer.WriteStartElement("item");
+                keys.Serialize(writer, pair.Key);
+                values.Serialize(writer, pair.Value);
+                writer.WriteEndElement();
+            }
+        }
+
+        public void ReadXml(System.Xml.XmlReader reader)
+        {
+            var keys = new XmlSerializer(typeof(TKey));
+            var values = new XmlSerializer(typeof(TValue));
+            bool empty = reader.IsEmptyElement;
+            reader.ReadStartElement();
+            if (empty)
+                return;
+            while (reader.MoveToContent() == System.Xml.XmlNodeType.Element)
+            {
+                reader.ReadStartElement("item");
+                var key = (TKey)keys.Deserialize(reader);
+                this[key] = (TValue)values.Deserialize(reader);
+                reader.ReadEndElement();
+            }
+            reader.ReadEndElement();
+        }
     }
 
     public static class StatTracker

@@ -21,6 +21,9 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public Vector3 camPos;
+        public float camHeight;
     }
 
     public class UniverseData
