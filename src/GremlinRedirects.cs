@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
+using Ship_Game.SavedGame;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -41,6 +42,9 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(AgentComponent), "HandleInput", typeof(GremlinAgentComponent), "HandleInput2");
             Redirect(typeof(MissionEntry), "Initialize", typeof(GremlinMissionEntry), "Initialize2");
             Redirect(typeof(MissionEntry), "HandleInput", typeof(GremlinMissionEntry), "HandleInput2");
+            // Save and load, with the notification record beside the save
+            Redirect(typeof(SavedGame), "DoSave", typeof(GremlinSavedGame), "DoSave", typeof(object));
+            Redirect(typeof(LoadUniverseScreen), "DecompressFile", typeof(GremlinLoadUniverseScreen), "DecompressFile");
         }
 
         /// <summary>

@@ -23,6 +23,8 @@ namespace Ship_Game
         }
 
         public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
+        public Vector3 camPos;
+        public float camHeight;
     }
 
     public class UniverseData
