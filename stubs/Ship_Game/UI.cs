@@ -142,7 +142,7 @@ namespace Ship_Game
         }
     }
 
-    public static class HelperFunctions
+    public static partial class HelperFunctions
     {
         public static bool CheckIntersection(Rectangle rect, Vector2 pos) => rect.Contains(pos);
     }
