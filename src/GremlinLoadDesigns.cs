@@ -1,4 +1,5 @@
 using Ship_Game;
+using Ship_Game.Gameplay;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -35,6 +35,11 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Rule options, the design list and the toolbar hotkeys.
+            Redirect(typeof(RuleOptionsScreen), "Draw", typeof(GremlinRuleOptionsScreen), "Draw");
+            Redirect(typeof(LoadDesigns), "ResetSL", typeof(GremlinLoadDesigns), "ResetSL");
+            Redirect(typeof(EmpireUIOverlay), "HandleInput", typeof(GEmpireUIOverlay), "HandleInput");
         }
 
         /// <summary>

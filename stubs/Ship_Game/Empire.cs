@@ -145,6 +145,11 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        public HashSet<string> ShipsWeCanBuild = new HashSet<string>();
+
+        public bool WeCanBuildThis(string ship) => ShipsWeCanBuild.Contains(ship);
+        public Dictionary<string, bool> GetHDict() => UnlockedHullsDict;
     }
 
     public static class EmpireManager

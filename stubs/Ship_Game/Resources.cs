@@ -31,6 +31,9 @@ namespace Ship_Game
         {
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
+
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+        public static XmlSerializer serializer_shipdata = new XmlSerializer(typeof(ShipData));
     }
 
     public class Technology
@@ -81,6 +84,8 @@ namespace Ship_Game
             public string Name;
             public string ShipType;
         }
+
+        public int NameIndex;
     }
 
     public class TechEntry
@@ -110,6 +115,7 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+        public static bool TakingInput;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
@@ -151,6 +157,7 @@ namespace Ship_Game
     public static class Localizer
     {
         public static string Token(int index) => "Token " + index;
+        public static string GetRole(string role) => role;
     }
 
     public static class RandomMath

@@ -52,6 +52,12 @@ namespace Ship_Game
             foreach (GameScreen screen in screens.ToArray())
                 screen.Update(gameTime, false, false);
         }
+
+        public SpriteBatch SpriteBatch = new SpriteBatch(new GraphicsDevice());
+
+        public void FadeBackBufferToBlack(int alpha)
+        {
+        }
     }
 
     public abstract class GameScreen
@@ -69,6 +75,12 @@ namespace Ship_Game
         public void ExitScreen()
         {
             ScreenManager.RemoveScreen(this);
+        }
+
+        public byte TransitionAlpha { get; set; } = 255;
+
+        public virtual void Draw(GameTime gameTime)
+        {
         }
     }
 
@@ -107,7 +119,12 @@ namespace Ship_Game
         public static void LoadContent(ContentManager content)
         {
             Loaded = true;
+            Arial20Bold = new SpriteFont();
+            Arial12 = new SpriteFont();
         }
+
+        public static SpriteFont Arial12;
+        public static SpriteFont Arial20Bold;
     }
 }
 

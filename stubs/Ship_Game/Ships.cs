@@ -57,6 +57,11 @@ namespace Ship_Game.Gameplay
         {
             AI.State = AIState.ExploreSector;
         }
+
+        public bool IsPlayerDesign;
+        public bool Deleted;
+        public bool reserved;
+        public bool FromSave;
     }
 
     public class ArtificialIntelligence

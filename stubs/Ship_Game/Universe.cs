@@ -21,6 +21,8 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public Empire player;
     }
 
     public class UniverseData

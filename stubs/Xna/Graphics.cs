@@ -5,3 +5,42 @@ namespace Microsoft.Xna.Framework.Graphics
     {
     }
 }
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public class Texture2D
+    {
+    }
+
+    public class SpriteFont
+    {
+        public int LineSpacing;
+    }
+
+    public class SpriteBatch
+    {
+        public System.Collections.Generic.List<string> DrawnStrings = new System.Collections.Generic.List<string>();
+
+        public SpriteBatch(GraphicsDevice graphicsDevice)
+        {
+        }
+
+        public void Begin()
+        {
+            DrawnStrings.Clear();
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
+        {
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
+        {
+            DrawnStrings.Add(text);
+        }
+
+        public void End()
+        {
+        }
+    }
+}

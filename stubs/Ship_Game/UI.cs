@@ -1,0 +1,173 @@
+// Stand-in for the host game's interface widgets and helpers: plain state; text goes to the SpriteBatch, nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Ship_Game
+{
+    public class ScrollList
+    {
+        public class Entry
+        {
+            public object item;
+            public List<Entry> SubEntries = new List<Entry>();
+            public bool Cancel;
+
+            public void AddItem(object o)
+            {
+                SubEntries.Add(new Entry { item = o });
+            }
+
+            public void AddItemWithCancel(object o)
+            {
+                SubEntries.Add(new Entry { item = o, Cancel = true });
+            }
+        }
+
+        public List<Entry> Entries = new List<Entry>();
+        public List<Entry> Copied = new List<Entry>();
+
+        public void AddItem(object o)
+        {
+            Entries.Add(new Entry { item = o });
+        }
+    }
+
+    public class ModuleHeader
+    {
+        public string Text;
+
+        public ModuleHeader(string text)
+        {
+            Text = text;
+        }
+    }
+
+    public class Ref<T>
+    {
+        private Func<T> getter;
+        private Action<T> setter;
+
+        public Ref(Func<T> getter, Action<T> setter)
+        {
+            this.getter = getter;
+            this.setter = setter;
+        }
+
+        public T Value
+        {
+            get { return getter(); }
+            set { setter(value); }
+        }
+    }
+
+    public class Checkbox
+    {
+        private Vector2 Position;
+        private string Text;
+        private Ref<bool> connectedTo;
+        private SpriteFont Font;
+
+        public Checkbox(Vector2 position, string text, Ref<bool> connectedTo, SpriteFont font)
+        {
+            Position = position;
+            Text = text;
+            this.connectedTo = connectedTo;
+            Font = font;
+        }
+
+        public void Draw(ScreenManager screenManager)
+        {
+            screenManager.SpriteBatch.DrawString(Font, Text, Position, Color.White);
+        }
+    }
+
+    public class FloatSlider
+    {
+        public Rectangle rect;
+        public string Text;
+
+        public FloatSlider(Rectangle r, string text)
+        {
+            rect = r;
+            Text = text;
+        }
+
+        public void DrawDecimal(ScreenManager screenManager)
+        {
+            screenManager.SpriteBatch.DrawString(Fonts.Arial12, Text, new Vector2(rect.X, rect.Y), Color.White);
+        }
+    }
+
+    public class CloseButton
+    {
+        public Rectangle Rect;
+
+        public CloseButton(Rectangle r)
+        {
+            Rect = r;
+        }
+
+        public void Draw(ScreenManager screenManager)
+        {
+        }
+    }
+
+    public class Menu2
+    {
+        public Rectangle Menu;
+
+        public Menu2(Rectangle theMenu)
+        {
+            Menu = theMenu;
+        }
+
+        public void Draw(Color bgcolor)
+        {
+        }
+    }
+
+    public enum PressState
+    {
+        Normal,
+        Hover,
+        Down
+    }
+
+    public class Button
+    {
+        public Rectangle Rect;
+        public PressState State;
+        public string launches;
+    }
+
+    public static class ToolTip
+    {
+        public static string Text;
+        public static string Hotkey;
+
+        public static void CreateTooltip(string text, ScreenManager screenManager, string hotkey)
+        {
+            Text = text;
+            Hotkey = hotkey;
+        }
+
+        public static void Draw(ScreenManager screenManager)
+        {
+            if (Text != null)
+                screenManager.SpriteBatch.DrawString(Fonts.Arial12, Text, Vector2.Zero, Color.White);
+        }
+    }
+
+    public static partial class HelperFunctions
+    {
+        public static bool CheckIntersection(Rectangle rect, Vector2 pos) => rect.Contains(pos);
+
+        public static string parseText(SpriteFont font, string text, float width) => text;
+
+        public static FileInfo[] GetFilesFromDirectory(string dirPath) =>
+            Directory.Exists(dirPath) ? new DirectoryInfo(dirPath).GetFiles() : new FileInfo[0];
+    }
+}
