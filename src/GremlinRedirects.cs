@@ -45,6 +45,10 @@ namespace Stardrive_RalreVex.Mods
             // Save and load, with the notification record beside the save
             Redirect(typeof(SavedGame), "DoSave", typeof(GremlinSavedGame), "DoSave", typeof(object));
             Redirect(typeof(LoadUniverseScreen), "DecompressFile", typeof(GremlinLoadUniverseScreen), "DecompressFile");
+            // Rule options, the design list and the toolbar hotkeys.
+            Redirect(typeof(RuleOptionsScreen), "Draw", typeof(GremlinRuleOptionsScreen), "Draw");
+            Redirect(typeof(LoadDesigns), "ResetSL", typeof(GremlinLoadDesigns), "ResetSL");
+            Redirect(typeof(EmpireUIOverlay), "HandleInput", typeof(GEmpireUIOverlay), "HandleInput");
         }
 
         /// <summary>

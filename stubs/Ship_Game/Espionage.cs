@@ -7,6 +7,14 @@ namespace Ship_Game
     public class MainDiplomacyScreen : GameScreen
     {
         public Empire SelectedEmpire;
+
+        public MainDiplomacyScreen()
+        {
+        }
+
+        public MainDiplomacyScreen(UniverseScreen screen)
+        {
+        }
     }
 
     public class AgentComponent

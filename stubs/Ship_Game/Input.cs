@@ -9,5 +9,6 @@ namespace Ship_Game
         public Vector2 CursorPosition;
         public bool InGameSelect;
         public MouseState CurrentMouseState;
+        public KeyboardState CurrentKeyboardState;
     }
 }

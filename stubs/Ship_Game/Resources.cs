@@ -33,6 +33,8 @@ namespace Ship_Game
         }
 
         public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+        public static XmlSerializer serializer_shipdata = new XmlSerializer(typeof(ShipData));
     }
 
     public class Technology
@@ -83,6 +85,8 @@ namespace Ship_Game
             public string Name;
             public string ShipType;
         }
+
+        public int NameIndex;
     }
 
     public class TechEntry
@@ -113,6 +117,7 @@ namespace Ship_Game
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
         public static ModEntry ActiveMod;
+        public static bool TakingInput;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
@@ -186,6 +191,7 @@ namespace Ship_Game
     public static class Localizer
     {
         public static string Token(int index) => "Token " + index;
+        public static string GetRole(string role) => role;
     }
 
     public static class RandomMath

@@ -25,6 +25,7 @@ namespace Ship_Game
         public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
         public Vector3 camPos;
         public float camHeight;
+        public Empire player;
     }
 
     public class UniverseData
