@@ -1465,10 +1465,10 @@ namespace Stardrive_RalreVex.Mods
                                     data.WeaponTags[tag].Range += unlockedBonus.Bonus;
                                     continue;
                                 case "Weapon_ShieldDamage":
-                                    data.WeaponTags[tag].Range += unlockedBonus.Bonus;
+                                    data.WeaponTags[tag].ShieldDamage += unlockedBonus.Bonus;
                                     continue;
                                 case "Weapon_ArmorDamage":
-                                    data.WeaponTags[tag].Range += unlockedBonus.Bonus;
+                                    data.WeaponTags[tag].ArmorDamage += unlockedBonus.Bonus;
                                     continue;
                                 case "Weapon_HP":
                                     data.WeaponTags[tag].HitPoints += unlockedBonus.Bonus;

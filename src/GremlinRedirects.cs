@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
+using Ship_Game.Gameplay;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -35,6 +36,11 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Fleets
+            Redirect(typeof(Fleet), "SetSpeed", typeof(GremlinFleet), "SetSpeed");
+            Redirect(typeof(Fleet), "findAveragePosition", typeof(GremlinFleet), "findAveragePosition");
+            Redirect(typeof(Fleet), "AddShip", typeof(GremlinFleet), "AddShip");
         }
 
         /// <summary>

@@ -57,6 +57,17 @@ namespace Ship_Game.Gameplay
         {
             AI.State = AIState.ExploreSector;
         }
+
+        public Fleet fleet;
+        public float speed;
+        public Vector2 Position;
+        public Vector2 RelativeFleetOffset;
+        public Vector2 FleetOffset;
+        public bool EnginesKnockedOut;
+        public bool IsWarpCapable;
+        public bool InCombat;
+        public bool Inhibited;
+        public bool Active;
     }
 
     public class ArtificialIntelligence
@@ -83,12 +94,49 @@ namespace Ship_Game.Gameplay
         {
             State = AIState.Rebase;
         }
+
+        public Vector2 MovePosition;
     }
 
     public class Fleet
     {
         public Empire Owner;
         public string Name = "";
+
+        public List<Ship> Ships = new List<Ship>();
+        public float speed;
+        public float facing;
+        public Vector2 Position;
+
+        public Fleet()
+        {
+        }
+
+        public Fleet(bool temp, List<Ship> shiplist)
+        {
+            Ships.AddRange(shiplist);
+        }
+
+        public void AssignPositions(float facing)
+        {
+            this.facing = facing;
+            foreach (Ship ship in Ships)
+                ship.FleetOffset = ship.RelativeFleetOffset;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void AddShip(Ship shiptoadd)
+        {
+            Ships.Add(shiptoadd);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void SetSpeed()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Vector2 findAveragePosition() => Position;
     }
 }
 
