@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
 using Ship_Game.SavedGame;
+using Ship_Game.Gameplay;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -49,6 +50,10 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(RuleOptionsScreen), "Draw", typeof(GremlinRuleOptionsScreen), "Draw");
             Redirect(typeof(LoadDesigns), "ResetSL", typeof(GremlinLoadDesigns), "ResetSL");
             Redirect(typeof(EmpireUIOverlay), "HandleInput", typeof(GEmpireUIOverlay), "HandleInput");
+            // Fleets
+            Redirect(typeof(Fleet), "SetSpeed", typeof(GremlinFleet), "SetSpeed");
+            Redirect(typeof(Fleet), "findAveragePosition", typeof(GremlinFleet), "findAveragePosition");
+            Redirect(typeof(Fleet), "AddShip", typeof(GremlinFleet), "AddShip");
         }
 
         /// <summary>
