@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Ship_Game;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -494,10 +495,10 @@ namespace Stardrive_RalreVex.Mods
                 }
                 Ship_Game.Empire money = Triggerer;
                 money.Money = money.Money + triggeredOutcome.MoneyGranted;
-                Ship_Game.RacialTrait researchMod = Triggerer.data.Traits;
-                researchMod.ResearchMod = researchMod.ResearchMod + triggeredOutcome.ScienceBonus;
-                Ship_Game.RacialTrait productionMod = Triggerer.data.Traits;
-                productionMod.ProductionMod = productionMod.ProductionMod + triggeredOutcome.IndustryBonus;
+                Ship_Game.RacialTrait researchMod1 = Triggerer.data.Traits;
+                researchMod1.ResearchMod = researchMod1.ResearchMod + triggeredOutcome.ScienceBonus;
+                Ship_Game.RacialTrait productionMod1 = Triggerer.data.Traits;
+                productionMod1.ProductionMod = productionMod1.ProductionMod + triggeredOutcome.IndustryBonus;
                 if (triggeredOutcome.TroopsGranted != null)
                 {
                     foreach (var item in triggeredOutcome.TroopsGranted)
@@ -724,10 +725,10 @@ namespace Stardrive_RalreVex.Mods
             // is paid here.
             Ship_Game.Empire money = recipient;
             money.Money = money.Money + triggeredOutcome.MoneyGranted;
-            Ship_Game.RacialTrait researchMod = recipient.data.Traits;
-            researchMod.ResearchMod = researchMod.ResearchMod + triggeredOutcome.ScienceBonus;
-            Ship_Game.RacialTrait productionMod = recipient.data.Traits;
-            productionMod.ProductionMod = productionMod.ProductionMod + triggeredOutcome.IndustryBonus;
+            Ship_Game.RacialTrait researchMod1 = recipient.data.Traits;
+            researchMod1.ResearchMod = researchMod1.ResearchMod + triggeredOutcome.ScienceBonus;
+            Ship_Game.RacialTrait productionMod1 = recipient.data.Traits;
+            productionMod1.ProductionMod = productionMod1.ProductionMod + triggeredOutcome.IndustryBonus;
             // Secret and unlocked tech also go to spawnEmpire, not to the recipient.
             if (triggeredOutcome.SecretTechDiscovered != null)
             {
@@ -770,9 +771,8 @@ namespace Stardrive_RalreVex.Mods
                     {
                         if (habitableOnly && !p.habitable) { continue; }
                         if (unownedOnly && p.Owner != null) { continue; }
-                        // ownedOnly drops only the recipient's own planets; unowned planets still
-                        // pass unless unownedOnly is also set.
-                        if (ownedOnly && p.Owner == recipient) { continue; }
+                        // ownedOnly keeps only the recipient's own planets.
+                        if (ownedOnly && p.Owner != recipient) { continue; }
                         potentialplanets.Add(p);
                     }
                 }

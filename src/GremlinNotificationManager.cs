@@ -62,7 +62,13 @@ namespace Stardrive_RalreVex.Mods {
            set { Set_zoom.Invoke(screen, value); }
         }
 
-        public bool gamestart;
+        // Kept per manager: at run time this is the host's NotificationManager, which has no such field.
+        private static readonly Dictionary<NotificationManager, bool> GameStarted = new Dictionary<NotificationManager, bool>();
+
+        public bool gamestart {
+            get { bool value; return GameStarted.TryGetValue(this, out value) && value; }
+            set { GameStarted[this] = value; }
+        }
 
         public void GremlinUpdate()
         {

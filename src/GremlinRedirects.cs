@@ -35,6 +35,12 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Notifications and exploration events
+            Redirect(typeof(NotificationManager), "Update", typeof(GremlinNotificationManager), "Update2");
+            Redirect(typeof(NotificationManager), "HandleInput", typeof(GremlinNotificationManager), "HandleInput");
+            Redirect(typeof(ExplorationEvent), "TriggerOutcome", typeof(GremlinExplorationEvent), "TriggerOutcome2");
+            Redirect(typeof(ExplorationEvent), "TriggerPlanetEvent", typeof(GremlinExplorationEvent), "TriggerPlanetEvent2");
         }
 
         /// <summary>

@@ -26,6 +26,10 @@ namespace Ship_Game.Gameplay
         public void TriggerRefit()
         {
         }
+
+        public void DeclareWarFromEvent(Empire them, WarType wt)
+        {
+        }
     }
 
     public class ThreatMatrix

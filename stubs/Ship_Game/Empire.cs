@@ -145,6 +145,13 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        private List<SolarSystem> OwnedSolarSystems = new List<SolarSystem>();
+
+        public BatchRemovalCollection<Ship> GetShips() => OwnedShips;
+        public GSAI GetGSAI() => GSAI;
+        public List<SolarSystem> GetOwnedSystems() => OwnedSolarSystems;
+        public float GetForcePoolStrength() => 0f;
     }
 
     public static class EmpireManager
@@ -197,6 +204,7 @@ namespace Ship_Game
         public float ShipCostMod;
         public float ConsumptionModifier;
         public bool Assimilators;
+        public float Spiritual;
     }
 
     public class EmpireData
@@ -248,6 +256,10 @@ namespace Ship_Game
         public bool Privatization;
         public int ArmorPiercingBonus;
         public bool Inhibitors;
+        public List<Artifact> OwnedArtifacts = new List<Artifact>();
+        public float EmpireFertilityBonus;
+        public float ShieldPenBonusChance;
+        public BatchRemovalCollection<Mole> MoleList = new BatchRemovalCollection<Mole>();
     }
 
     public class DTrait
@@ -294,6 +306,15 @@ namespace Ship_Game
         public void UpdatePlayerRelations(Empire us, Empire them)
         {
         }
+
+        public bool Treaty_Alliance;
+        public Posture Posture;
+        public float Trust;
+        public float TotalAnger;
+        public float Anger_DiplomaticConflict;
+        public float Anger_FromShipsInOurBorders;
+        public float Anger_MilitaryConflict;
+        public float Anger_TerritorialConflict;
     }
 
     public enum AgentMission

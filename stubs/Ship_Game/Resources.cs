@@ -31,6 +31,20 @@ namespace Ship_Game
         {
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
+
+        public static Dictionary<string, ExplorationEvent> EventsDict = new Dictionary<string, ExplorationEvent>();
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+
+        public static Building GetBuilding(string whichBuilding) => new Building { Name = BuildingsDict[whichBuilding].Name };
+
+        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit) => CreateShipAtPoint(key, Owner, p.Position);
+
+        public static Ship CreateShipAtPoint(string key, Empire Owner, Vector2 p)
+        {
+            var ship = new Ship { Name = key, loyalty = Owner, Position = p, Center = p };
+            Owner.AddShip(ship);
+            return ship;
+        }
     }
 
     public class Technology
@@ -97,6 +111,16 @@ namespace Ship_Game
     {
         public string Name = "";
         public bool Discovered;
+        public float DiplomacyMod;
+        public float FertilityMod;
+        public float GroundCombatMod;
+        public float ModuleHPMod;
+        public float PlusFlatMoney;
+        public float ProductionMod;
+        public float ReproductionMod;
+        public float ResearchMod;
+        public float SensorMod;
+        public float ShieldPenBonus;
     }
 
     public static class GlobalStats

@@ -14,7 +14,9 @@ namespace Ship_Game.Gameplay
         Scrap,
         ExploreSector,
         SystemTrader,
-        Rebase
+        Rebase,
+        Exterminate,
+        SystemDefender
     }
 
     public class Ship
@@ -57,6 +59,17 @@ namespace Ship_Game.Gameplay
         {
             AI.State = AIState.ExploreSector;
         }
+
+        public ShipData shipData = new ShipData();
+        public Vector2 Position;
+        private Planet TetheredTo;
+
+        public Planet GetTether() => TetheredTo;
+
+        public void TetherToPlanet(Planet p)
+        {
+            TetheredTo = p;
+        }
     }
 
     public class ArtificialIntelligence
@@ -83,6 +96,8 @@ namespace Ship_Game.Gameplay
         {
             State = AIState.Rebase;
         }
+
+        public AIState DefaultAIState = AIState.AwaitingOrders;
     }
 
     public class Fleet
@@ -98,6 +113,7 @@ namespace Ship_Game
     {
         public string Name = "";
         public string Hull = "";
+        public string ShipStyle;
     }
 
     public class ShipModule

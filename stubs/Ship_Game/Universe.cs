@@ -21,6 +21,18 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public enum UnivScreenState
+        {
+            ShipView,
+            SystemView,
+            SectorView,
+            GalaxyView
+        }
+
+        private float MaxCamHeight;
+        public bool Paused;
+        public UnivScreenState viewState;
     }
 
     public class UniverseData
@@ -49,6 +61,9 @@ namespace Ship_Game
         public List<Empire> OwnerList = new List<Empire>();
         public float combatTimer;
         public float DangerTimer;
+        public List<Asteroid> AsteroidsList = new List<Asteroid>();
+
+        public float GetActualStrengthPresent(Empire e) => 0f;
     }
 
     public class Planet
@@ -83,6 +98,22 @@ namespace Ship_Game
         {
             TroopsHere.Add(troop);
         }
+
+        public bool habitable;
+        public System.Guid guid;
+        public List<PlanetGridSquare> TilesList = new List<PlanetGridSquare>();
+
+        public void AssignBuildingToSpecificTile(Building b, PlanetGridSquare pgs)
+        {
+            pgs.building = b;
+            BuildingList.Add(b);
+        }
+
+        public bool AssignTroopToNearestAvailableTile(Troop t, PlanetGridSquare tile)
+        {
+            TroopsHere.Add(t);
+            return true;
+        }
     }
 
     public class Building
@@ -97,6 +128,11 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+
+        public void SetOwner(Empire e)
+        {
+            Owner = e;
+        }
     }
 
     public class Notification
@@ -108,12 +144,15 @@ namespace Ship_Game
         public string Action;
         public Rectangle ClickRect;
         public Rectangle DestinationRect;
+        public bool ShowMessage;
+        public float transitionElapsedTime;
+        public float transDuration = 1f;
     }
 
     public class NotificationManager
     {
         public Rectangle NotificationArea = new Rectangle(0, 0, 80, 600);
-        public List<Notification> NotificationList = new List<Notification>();
+        public BatchRemovalCollection<Notification> NotificationList = new BatchRemovalCollection<Notification>();
         private UniverseScreen screen;
 
         public NotificationManager(UniverseScreen screen)
@@ -133,6 +172,37 @@ namespace Ship_Game
         public void AddMoneyWarning() => Add("Money", null, null, null);
         public void AddRebellionNotification(Planet beingInvaded, Empire Invader) => Add(beingInvaded.Name, Invader, beingInvaded, "SnapToPlanet");
         public void AddResearchComplete(string unlocked, Empire emp) => Add(unlocked, emp, unlocked, "ResearchScreen");
+
+        private ScreenManager ScreenManager;
+
+        public NotificationManager(ScreenManager ScreenManager, UniverseScreen screen)
+        {
+            this.ScreenManager = ScreenManager;
+            this.screen = screen;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Update(float elapsedTime)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool HandleInput(InputState input)
+        {
+            return false;
+        }
+
+        public void SnapToPlanet(Planet p)
+        {
+        }
+
+        public void SnapToSystem(SolarSystem system)
+        {
+        }
+
+        public void SnapToCombat(Planet p)
+        {
+        }
     }
 
     public class YouLoseScreen : GameScreen
