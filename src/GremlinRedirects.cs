@@ -54,6 +54,11 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Fleet), "SetSpeed", typeof(GremlinFleet), "SetSpeed");
             Redirect(typeof(Fleet), "findAveragePosition", typeof(GremlinFleet), "findAveragePosition");
             Redirect(typeof(Fleet), "AddShip", typeof(GremlinFleet), "AddShip");
+            // Notifications and exploration events
+            Redirect(typeof(NotificationManager), "Update", typeof(GremlinNotificationManager), "Update2");
+            Redirect(typeof(NotificationManager), "HandleInput", typeof(GremlinNotificationManager), "HandleInput");
+            Redirect(typeof(ExplorationEvent), "TriggerOutcome", typeof(GremlinExplorationEvent), "TriggerOutcome2");
+            Redirect(typeof(ExplorationEvent), "TriggerPlanetEvent", typeof(GremlinExplorationEvent), "TriggerPlanetEvent2");
         }
 
         /// <summary>

@@ -10,5 +10,6 @@ namespace Ship_Game
         public bool InGameSelect;
         public MouseState CurrentMouseState;
         public KeyboardState CurrentKeyboardState;
+        public MouseState LastMouseState;
     }
 }

@@ -35,6 +35,18 @@ namespace Ship_Game
         public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
         public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
         public static XmlSerializer serializer_shipdata = new XmlSerializer(typeof(ShipData));
+        public static Dictionary<string, ExplorationEvent> EventsDict = new Dictionary<string, ExplorationEvent>();
+
+        public static Building GetBuilding(string whichBuilding) => new Building { Name = BuildingsDict[whichBuilding].Name };
+
+        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit) => CreateShipAtPoint(key, Owner, p.Position);
+
+        public static Ship CreateShipAtPoint(string key, Empire Owner, Vector2 p)
+        {
+            var ship = new Ship { Name = key, loyalty = Owner, Position = p, Center = p };
+            Owner.AddShip(ship);
+            return ship;
+        }
     }
 
     public class Technology
@@ -103,6 +115,16 @@ namespace Ship_Game
     {
         public string Name = "";
         public bool Discovered;
+        public float DiplomacyMod;
+        public float FertilityMod;
+        public float GroundCombatMod;
+        public float ModuleHPMod;
+        public float PlusFlatMoney;
+        public float ProductionMod;
+        public float ReproductionMod;
+        public float ResearchMod;
+        public float SensorMod;
+        public float ShieldPenBonus;
     }
 
     public static class GlobalStats

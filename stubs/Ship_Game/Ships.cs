@@ -14,7 +14,9 @@ namespace Ship_Game.Gameplay
         Scrap,
         ExploreSector,
         SystemTrader,
-        Rebase
+        Rebase,
+        Exterminate,
+        SystemDefender
     }
 
     public class Ship
@@ -72,6 +74,15 @@ namespace Ship_Game.Gameplay
         public bool InCombat;
         public bool Inhibited;
         public bool Active;
+        public ShipData shipData = new ShipData();
+        private Planet TetheredTo;
+
+        public Planet GetTether() => TetheredTo;
+
+        public void TetherToPlanet(Planet p)
+        {
+            TetheredTo = p;
+        }
     }
 
     public class ArtificialIntelligence
@@ -100,6 +111,7 @@ namespace Ship_Game.Gameplay
         }
 
         public Vector2 MovePosition;
+        public AIState DefaultAIState = AIState.AwaitingOrders;
     }
 
     public class Fleet
@@ -150,6 +162,7 @@ namespace Ship_Game
     {
         public string Name = "";
         public string Hull = "";
+        public string ShipStyle;
     }
 
     public class ShipModule

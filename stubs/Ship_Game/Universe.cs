@@ -26,6 +26,17 @@ namespace Ship_Game
         public Vector3 camPos;
         public float camHeight;
         public Empire player;
+        public enum UnivScreenState
+        {
+            ShipView,
+            SystemView,
+            SectorView,
+            GalaxyView
+        }
+
+        private float MaxCamHeight;
+        public bool Paused;
+        public UnivScreenState viewState;
     }
 
     public class UniverseData
@@ -54,6 +65,9 @@ namespace Ship_Game
         public List<Empire> OwnerList = new List<Empire>();
         public float combatTimer;
         public float DangerTimer;
+        public List<Asteroid> AsteroidsList = new List<Asteroid>();
+
+        public float GetActualStrengthPresent(Empire e) => 0f;
     }
 
     public class Planet
@@ -92,6 +106,21 @@ namespace Ship_Game
         public bool AllowInfantry;
 
         public bool CanBuildInfantry() => AllowInfantry;
+        public bool habitable;
+        public System.Guid guid;
+        public List<PlanetGridSquare> TilesList = new List<PlanetGridSquare>();
+
+        public void AssignBuildingToSpecificTile(Building b, PlanetGridSquare pgs)
+        {
+            pgs.building = b;
+            BuildingList.Add(b);
+        }
+
+        public bool AssignTroopToNearestAvailableTile(Troop t, PlanetGridSquare tile)
+        {
+            TroopsHere.Add(t);
+            return true;
+        }
     }
 
     public class Building
@@ -106,6 +135,11 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+
+        public void SetOwner(Empire e)
+        {
+            Owner = e;
+        }
     }
 
     public class Notification
@@ -117,12 +151,15 @@ namespace Ship_Game
         public string Action;
         public Rectangle ClickRect;
         public Rectangle DestinationRect;
+        public bool ShowMessage;
+        public float transitionElapsedTime;
+        public float transDuration = 1f;
     }
 
     public class NotificationManager
     {
         public Rectangle NotificationArea = new Rectangle(0, 0, 80, 600);
-        public List<Notification> NotificationList = new List<Notification>();
+        public BatchRemovalCollection<Notification> NotificationList = new BatchRemovalCollection<Notification>();
         private UniverseScreen screen;
 
         public NotificationManager(UniverseScreen screen)
@@ -142,6 +179,37 @@ namespace Ship_Game
         public void AddMoneyWarning() => Add("Money", null, null, null);
         public void AddRebellionNotification(Planet beingInvaded, Empire Invader) => Add(beingInvaded.Name, Invader, beingInvaded, "SnapToPlanet");
         public void AddResearchComplete(string unlocked, Empire emp) => Add(unlocked, emp, unlocked, "ResearchScreen");
+
+        private ScreenManager ScreenManager;
+
+        public NotificationManager(ScreenManager ScreenManager, UniverseScreen screen)
+        {
+            this.ScreenManager = ScreenManager;
+            this.screen = screen;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Update(float elapsedTime)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool HandleInput(InputState input)
+        {
+            return false;
+        }
+
+        public void SnapToPlanet(Planet p)
+        {
+        }
+
+        public void SnapToSystem(SolarSystem system)
+        {
+        }
+
+        public void SnapToCombat(Planet p)
+        {
+        }
     }
 
     public class YouLoseScreen : GameScreen
