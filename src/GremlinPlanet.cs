@@ -2065,13 +2065,13 @@ namespace Stardrive_RalreVex.Mods
                         ReferencedItem1 = this,
                         IconPath = "Planets/" + this.planetType,
                         Action = "SnapToPlanet",
-                        ClickRect = new Rectangle(this.universeScreen.NotificationManager.NotificationArea.X, this.universeScreen.NotificationManager.NotificationArea.Y, 64, 64),
-                        DestinationRect = new Rectangle(this.universeScreen.NotificationManager.NotificationArea.X, this.universeScreen.NotificationManager.NotificationArea.Y + this.universeScreen.NotificationManager.NotificationArea.Height - (this.universeScreen.NotificationManager.NotificationList.Count + 1) * 70, 64, 64)
+                        ClickRect = new Rectangle(universeScreen.NotificationManager.NotificationArea.X, universeScreen.NotificationManager.NotificationArea.Y, 64, 64),
+                        DestinationRect = new Rectangle(universeScreen.NotificationManager.NotificationArea.X, universeScreen.NotificationManager.NotificationArea.Y + universeScreen.NotificationManager.NotificationArea.Height - (universeScreen.NotificationManager.NotificationList.Count + 1) * 70, 64, 64)
                     };
 
                     AudioManager.PlayCue("sd_ui_notification_warning");
                     lock (GlobalStats.NotificationLocker)
-                        this.universeScreen.NotificationManager.NotificationList.Add(notification);
+                        universeScreen.NotificationManager.NotificationList.Add(notification);
 
                 }
             }
@@ -2260,16 +2260,16 @@ namespace Stardrive_RalreVex.Mods
                     {
                         this.Station.planet = this;
                         this.Station.ParentSystem = this.system;
-                        this.Station.LoadContent(this.universeScreen.ScreenManager);
+                        this.Station.LoadContent(universeScreen.ScreenManager);
                         this.HasShipyard = true;
                     }
                     if (reWork.Building.AllowShipBuilding)
                         this.HasShipyard = true;
                     if (building.EventOnBuild != null
                         && this.Owner != null
-                        && this.Owner == EmpireManager.GetEmpireByName(this.universeScreen.PlayerLoyalty))
-                        this.universeScreen.ScreenManager.AddScreen((GameScreen)new EventPopup(this.universeScreen,
-                                                                                               EmpireManager.GetEmpireByName(this.universeScreen.PlayerLoyalty),
+                        && this.Owner == EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
+                        universeScreen.ScreenManager.AddScreen((GameScreen)new EventPopup(universeScreen,
+                                                                                               EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty),
                                                                                                ResourceManager.EventsDict[building.EventOnBuild],
                                                                                                ResourceManager.EventsDict[building.EventOnBuild].PotentialOutcomes[0],
                                                                                                true));
@@ -2335,7 +2335,7 @@ namespace Stardrive_RalreVex.Mods
                         }
                         if (reWork.Goal == null)
                         {
-                            if ((reWork.sData.Role != "station" || reWork.sData.Role == "platform") && this.Owner != EmpireManager.GetEmpireByName(this.universeScreen.PlayerLoyalty))
+                            if ((reWork.sData.Role != "station" || reWork.sData.Role == "platform") && this.Owner != EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
                                 this.Owner.ForcePoolAdd(ship);
                         }
                         else if (reWork.Goal.GoalName == "BuildConstructionShip")
@@ -2346,7 +2346,7 @@ namespace Stardrive_RalreVex.Mods
                         }
                         else if (reWork.Goal.GoalName == "BuildDefensiveShips" || reWork.Goal.GoalName == "BuildOffensiveShips" || reWork.Goal.GoalName == "FleetRequisition")
                         {
-                            if (this.Owner != EmpireManager.GetEmpireByName(this.universeScreen.PlayerLoyalty))
+                            if (this.Owner != EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
                                 this.Owner.ForcePoolAdd(ship);
                             reWork.Goal.ReportShipComplete(ship);
                         }

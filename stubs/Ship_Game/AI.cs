@@ -26,6 +26,11 @@ namespace Ship_Game.Gameplay
         public void TriggerRefit()
         {
         }
+
+        public void DeclareWarOn(Empire them, WarType wt)
+        {
+            empire.GetRelations()[them].AtWar = true;
+        }
     }
 
     public class ThreatMatrix
@@ -70,6 +75,11 @@ namespace Ship_Game
         public Goal(Empire e)
         {
             empire = e;
+        }
+        public int Step;
+
+        public void ReportShipComplete(Gameplay.Ship ship)
+        {
         }
     }
 

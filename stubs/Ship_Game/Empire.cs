@@ -145,6 +145,9 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        public GSAI GetGSAI() => GSAI;
+        public float EstimateIncomeAtTaxRate(float Rate) => GrossTaxes;
     }
 
     public static class EmpireManager
@@ -197,6 +200,8 @@ namespace Ship_Game
         public float ShipCostMod;
         public float ConsumptionModifier;
         public bool Assimilators;
+        public float MaintMod;
+        public int Cybernetic;
     }
 
     public class EmpireData
@@ -248,6 +253,7 @@ namespace Ship_Game
         public bool Privatization;
         public int ArmorPiercingBonus;
         public bool Inhibitors;
+        public float BaseReproductiveRate;
     }
 
     public class DTrait

@@ -31,6 +31,16 @@ namespace Ship_Game
         {
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+        public static Dictionary<string, Weapon> WeaponsDict = new Dictionary<string, Weapon>();
+        public static Dictionary<string, ExplorationEvent> EventsDict = new Dictionary<string, ExplorationEvent>();
+
+        public static Building GetBuilding(string whichBuilding) => BuildingsDict[whichBuilding];
+
+        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit)
+        {
+            return new Ship { Name = key, loyalty = Owner };
+        }
     }
 
     public class Technology
@@ -110,6 +120,9 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+        public static bool HardcoreRuleset;
+        public static object ExplosionLocker = new object();
+        public static object ObjectManagerLocker = new object();
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
@@ -165,6 +178,8 @@ namespace Ship_Game
         public static void PlayCue(string CueName)
         {
         }
+
+        public static Microsoft.Xna.Framework.Audio.Cue GetCue(string CueName) => new Microsoft.Xna.Framework.Audio.Cue();
     }
 
     public class RandomEvent

@@ -52,6 +52,7 @@ namespace Ship_Game
             foreach (GameScreen screen in screens.ToArray())
                 screen.Update(gameTime, false, false);
         }
+        public SceneInterface inter = new SceneInterface();
     }
 
     public abstract class GameScreen

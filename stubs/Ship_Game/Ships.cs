@@ -57,6 +57,36 @@ namespace Ship_Game.Gameplay
         {
             AI.State = AIState.ExploreSector;
         }
+        public Vector2 Position;
+        public Guid guid = Guid.NewGuid();
+        public string VanityName = "";
+        public float PowerCurrent;
+        public float PowerStoreMax;
+        public float Ordinance;
+        public float OrdinanceMax;
+        public float Health;
+        public float HealthMax;
+        public float LastHitTimer;
+        public float InCombatTimer;
+        public int TroopCapacity;
+        public List<Troop> TroopList = new List<Troop>();
+        public List<ModuleSlot> ModuleSlotList = new List<ModuleSlot>();
+        private Dictionary<string, float> CargoDict = new Dictionary<string, float>();
+        private Dictionary<string, float> MaxGoodStorageDict = new Dictionary<string, float>();
+
+        public Dictionary<string, float> GetCargo() => CargoDict;
+        public Dictionary<string, float> GetMaxGoods() => MaxGoodStorageDict;
+        public ShipData GetShipData() => new ShipData { Name = Name, Role = Role };
+        public float GetCost(Empire e) => 0f;
+
+        public void AddGood(string UID, int Amount)
+        {
+            CargoDict[UID] = CargoDict[UID] + Amount;
+        }
+
+        public void TetherToPlanet(Planet p)
+        {
+        }
     }
 
     public class ArtificialIntelligence
@@ -83,12 +113,21 @@ namespace Ship_Game.Gameplay
         {
             State = AIState.Rebase;
         }
+
+        public void OrderDeepSpaceBuild(Goal goal)
+        {
+        }
     }
 
     public class Fleet
     {
         public Empire Owner;
         public string Name = "";
+    }
+
+    public class ModuleSlot
+    {
+        public ShipModule module;
     }
 }
 
@@ -98,10 +137,16 @@ namespace Ship_Game
     {
         public string Name = "";
         public string Hull = "";
+        public string Role = "";
+        public bool IsShipyard;
     }
 
     public class ShipModule
     {
         public string UID = "";
+        public float Health;
+        public float HealthMax;
+        public float BonusRepairRate;
+        public float PowerRadius;
     }
 }

@@ -21,6 +21,21 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public enum UnivScreenState
+        {
+            ShipView,
+            SystemView,
+            GalaxyView
+        }
+
+        public UnivScreenState viewState;
+        public Microsoft.Xna.Framework.Audio.AudioListener listener = new Microsoft.Xna.Framework.Audio.AudioListener();
+        public ParticleSystem flash = new ParticleSystem();
+        public ParticleSystem explosionParticles = new ParticleSystem();
+        public ParticleSystem sparks = new ParticleSystem();
+        public GameScreen workersPanel;
+        public bool LookingAtPlanet;
     }
 
     public class UniverseData
@@ -49,6 +64,7 @@ namespace Ship_Game
         public List<Empire> OwnerList = new List<Empire>();
         public float combatTimer;
         public float DangerTimer;
+        public bool isVisible;
     }
 
     public class Planet
@@ -75,13 +91,129 @@ namespace Ship_Game
         {
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UpdateOwnedPlanet()
         {
         }
 
-        public void AssignTroopToTile(Troop troop)
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool AssignTroopToTile(Troop troop)
         {
             TroopsHere.Add(troop);
+            return true;
+        }
+
+        public enum GoodState
+        {
+            STORE,
+            IMPORT,
+            EXPORT
+        }
+
+        public enum ColonyType
+        {
+            Core,
+            Colony,
+            Industrial,
+            Research,
+            Agricultural,
+            Military
+        }
+
+        public ColonyType colonyType;
+        public GoodState fs;
+        public GoodState ps;
+        public bool GovernorOn;
+        public string Description = "";
+        public string DevelopmentStatus = "";
+        public int developmentLevel;
+        public int planetType;
+        public int Crippled_Turns;
+        public float CombatTimer;
+        public bool RecentCombat;
+        public SolarSystem ParentSystem;
+        public SceneObject SO = new SceneObject();
+        public SpaceStation Station = new SpaceStation();
+        public List<PlanetGridSquare> TilesList = new List<PlanetGridSquare>();
+        public BatchRemovalCollection<QueueItem> ConstructionQueue = new BatchRemovalCollection<QueueItem>();
+        public Dictionary<System.Guid, Ship> Shipyards = new Dictionary<System.Guid, Ship>();
+        public List<string> CommoditiesPresent = new List<string>();
+        public float MaxPopulation;
+        public float MaxPopBonus;
+        public float Density;
+        public float FoodHere;
+        public float ProductionHere;
+        public float MAX_STORAGE;
+        public float NetFoodPerTurn;
+        public float NetProductionPerTurn;
+        public float consumption;
+        public float FlatFoodAdded;
+        public float FoodPercentAdded;
+        public float PlusProductionPerColonist;
+        public float PlusFlatProductionPerTurn;
+        public float ProductionPercentAdded;
+        public float PlusFlatPopulationPerTurn;
+        public float ShipBuildingModifier;
+        public float FarmerPercentage;
+        public float WorkerPercentage;
+        public float ResearcherPercentage;
+        public float ShieldStrengthCurrent;
+        public float ShieldStrengthMax;
+        public float TerraformPoints;
+        public float TerraformToAdd;
+        public float TotalOreExtracted;
+        public bool HasShipyard;
+        public bool AllowInfantry;
+        private float PlusFoodPerColonist;
+        private Shield shield = new Shield();
+        private List<Building> BuildingsCanBuild = new List<Building>();
+        private Dictionary<string, float> ResourcesDict = new Dictionary<string, float>();
+        private int TurnsSinceTurnover;
+        private float UpdateTimer;
+        private float unfed;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void DoGoverning()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void ApplyProductiontoQueue(float howMuch, int whichItem)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void DropBomb(Bomb bomb)
+        {
+        }
+
+        public float GetNetProductionPerTurn() => NetProductionPerTurn;
+        public List<Building> GetBuildingsWeCanBuildHere() => BuildingsCanBuild;
+        public bool BuildingInQueue(string UID) => ConstructionQueue.Exists(q => q.isBuilding && q.Building.Name == UID);
+        public float EstimateNetWithWorkerPct(float tax, float workers, float researchers) => 0f;
+
+        public void AddBuildingToCQ(Building b)
+        {
+            ConstructionQueue.Add(new QueueItem { isBuilding = true, Building = b, Cost = b.Cost });
+        }
+
+        public bool TryBiosphereBuild(Building b, QueueItem qi) => false;
+
+        public void ScrapBuilding(Building b)
+        {
+            BuildingList.Remove(b);
+        }
+
+        public void ApplyStoredProduction()
+        {
+        }
+
+        public void EstimateTaxes(float rate)
+        {
+        }
+
+        public void Terraform()
+        {
         }
     }
 
@@ -90,6 +222,31 @@ namespace Ship_Game
         public string Name = "";
         public float Cost;
         public bool IsCommodity;
+        public int Strength;
+        public int CombatStrength;
+        public float Maintenance;
+        public bool BuildOnlyOnce;
+        public bool AllowShipBuilding;
+        public string EventOnBuild;
+        public string EventTriggerUID = "";
+        public string ResourceCreated;
+        public string ResourceConsumed;
+        public string CommodityRequired;
+        public float ConsumptionPerTurn;
+        public float OutputPerTurn;
+        public float PlusFlatPopulation;
+        public float MinusFertilityOnBuild;
+        public float PlusFlatProductionAmount;
+        public float PlusProdPerColonist;
+        public float PlusProdPerRichness;
+        public float PlusFlatResearchAmount;
+        public float PlusResearchPerColonist;
+        public float PlusFlatFoodAmount;
+        public float PlusFoodPerColonist;
+        public float PlusTaxPercentage;
+        public float CreditsPerColonist;
+        public float StorageAdded;
+        public float PlusTerraformPoints;
     }
 
     public class Troop
@@ -97,6 +254,22 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+        public float Strength;
+        public string TargetType = "";
+        private Planet p;
+
+        public Empire GetOwner() => Owner;
+        public Planet GetPlanet() => p;
+
+        public void SetOwner(Empire e)
+        {
+            Owner = e;
+        }
+
+        public void SetPlanet(Planet p)
+        {
+            this.p = p;
+        }
     }
 
     public class Notification
@@ -133,6 +306,8 @@ namespace Ship_Game
         public void AddMoneyWarning() => Add("Money", null, null, null);
         public void AddRebellionNotification(Planet beingInvaded, Empire Invader) => Add(beingInvaded.Name, Invader, beingInvaded, "SnapToPlanet");
         public void AddResearchComplete(string unlocked, Empire emp) => Add(unlocked, emp, unlocked, "ResearchScreen");
+
+        public void AddPlanetDiedNotification(Planet died, Empire owner) => Add(died.Name, owner, died, "SnapToPlanet");
     }
 
     public class YouLoseScreen : GameScreen

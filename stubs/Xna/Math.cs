@@ -613,4 +613,11 @@ namespace Microsoft.Xna.Framework
         public static Color HotPink { get { return C(255, 105, 180); } }
         public static Color DeepPink { get { return C(255, 20, 147); } }
     }
+
+    public struct BoundingSphere
+    {
+        public Vector3 Center;
+        public float Radius;
+        public BoundingSphere(Vector3 center, float radius) { Center = center; Radius = radius; }
+    }
 }
