@@ -2365,6 +2365,13 @@ namespace Stardrive_RalreVex.Mods
         /// This starts as true, so a planet that is empty on its first turn raises no warning until
         /// its queue has held an item.
         /// </summary>
-        public bool queueEmptySent = true;
+        public bool queueEmptySent
+        {
+            get { lock (QueueEmptySentByPlanet) return QueueEmptySentByPlanet.TryGetValue(this, out bool sent) ? sent : true; }
+            set { lock (QueueEmptySentByPlanet) QueueEmptySentByPlanet[this] = value; }
+        }
+
+        // this is the host's Planet at run time, so the flag is kept here, one per planet.
+        private static readonly Dictionary<Planet, bool> QueueEmptySentByPlanet = new Dictionary<Planet, bool>();
     }
 }

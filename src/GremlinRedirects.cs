@@ -35,6 +35,13 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Planets: the owned planet's turn, its governor, its build queue, troop landing and bombing.
+            Redirect(typeof(Planet), "UpdateOwnedPlanet", typeof(GremlinPlanet), "UpdateOwnedPlanet");
+            Redirect(typeof(Planet), "DoGoverning", typeof(GremlinPlanet), "DoGoverning");
+            Redirect(typeof(Planet), "AssignTroopToTile", typeof(GremlinPlanet), "AssignTroopToTile");
+            Redirect(typeof(Planet), "ApplyProductiontoQueue", typeof(GremlinPlanet), "ApplyProductiontoQueue");
+            Redirect(typeof(Planet), "DropBomb", typeof(GremlinPlanet), "DropBomb2");
         }
 
         /// <summary>
