@@ -259,7 +259,6 @@ namespace Ship_Game
         private Planet p;
 
         public Empire GetOwner() => Owner;
-        public Planet GetPlanet() => p;
 
         public void SetOwner(Empire e)
         {

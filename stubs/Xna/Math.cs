@@ -618,6 +618,5 @@ namespace Microsoft.Xna.Framework
     {
         public Vector3 Center;
         public float Radius;
-        public BoundingSphere(Vector3 center, float radius) { Center = center; Radius = radius; }
     }
 }
