@@ -59,6 +59,13 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(NotificationManager), "HandleInput", typeof(GremlinNotificationManager), "HandleInput");
             Redirect(typeof(ExplorationEvent), "TriggerOutcome", typeof(GremlinExplorationEvent), "TriggerOutcome2");
             Redirect(typeof(ExplorationEvent), "TriggerPlanetEvent", typeof(GremlinExplorationEvent), "TriggerPlanetEvent2");
+
+            // Planets: the owned planet's turn, its governor, its build queue, troop landing and bombing.
+            Redirect(typeof(Planet), "UpdateOwnedPlanet", typeof(GremlinPlanet), "UpdateOwnedPlanet");
+            Redirect(typeof(Planet), "DoGoverning", typeof(GremlinPlanet), "DoGoverning");
+            Redirect(typeof(Planet), "AssignTroopToTile", typeof(GremlinPlanet), "AssignTroopToTile");
+            Redirect(typeof(Planet), "ApplyProductiontoQueue", typeof(GremlinPlanet), "ApplyProductiontoQueue");
+            Redirect(typeof(Planet), "DropBomb", typeof(GremlinPlanet), "DropBomb2");
         }
 
         /// <summary>

@@ -30,6 +30,11 @@ namespace Ship_Game.Gameplay
         public void DeclareWarFromEvent(Empire them, WarType wt)
         {
         }
+
+        public void DeclareWarOn(Empire them, WarType wt)
+        {
+            empire.GetRelations()[them].AtWar = true;
+        }
     }
 
     public class ThreatMatrix
@@ -74,6 +79,11 @@ namespace Ship_Game
         public Goal(Empire e)
         {
             empire = e;
+        }
+        public int Step;
+
+        public void ReportShipComplete(Gameplay.Ship ship)
+        {
         }
     }
 

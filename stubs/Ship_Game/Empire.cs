@@ -156,6 +156,7 @@ namespace Ship_Game
         public GSAI GetGSAI() => GSAI;
         public List<SolarSystem> GetOwnedSystems() => OwnedSolarSystems;
         public float GetForcePoolStrength() => 0f;
+        public float EstimateIncomeAtTaxRate(float Rate) => GrossTaxes;
     }
 
     public static class EmpireManager
@@ -209,6 +210,9 @@ namespace Ship_Game
         public float ConsumptionModifier;
         public bool Assimilators;
         public float Spiritual;
+
+        public float MaintMod;
+        public int Cybernetic;
     }
 
     public class EmpireData
@@ -264,6 +268,8 @@ namespace Ship_Game
         public float EmpireFertilityBonus;
         public float ShieldPenBonusChance;
         public BatchRemovalCollection<Mole> MoleList = new BatchRemovalCollection<Mole>();
+
+        public float BaseReproductiveRate;
     }
 
     public class DTrait

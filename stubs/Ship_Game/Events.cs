@@ -54,7 +54,17 @@ namespace Ship_Game
 
     public class EventPopup : GameScreen
     {
+        public ExplorationEvent Event;
+        public Outcome Outcome;
+
         public EventPopup(UniverseScreen s, Empire playerEmpire, ExplorationEvent e, Outcome outcome)
+        {
+            Event = e;
+            Outcome = outcome;
+        }
+
+        public EventPopup(UniverseScreen s, Empire playerEmpire, ExplorationEvent e, Outcome outcome, bool TriggerNow)
+            : this(s, playerEmpire, e, outcome)
         {
         }
     }

@@ -3,10 +3,6 @@ using Microsoft.Xna.Framework;
 
 namespace Ship_Game
 {
-    public class PlanetGridSquare
-    {
-        public Building building;
-    }
 }
 
 namespace Ship_Game.Gameplay

@@ -37,15 +37,20 @@ namespace Ship_Game
         public static XmlSerializer serializer_shipdata = new XmlSerializer(typeof(ShipData));
         public static Dictionary<string, ExplorationEvent> EventsDict = new Dictionary<string, ExplorationEvent>();
 
-        public static Building GetBuilding(string whichBuilding) => new Building { Name = BuildingsDict[whichBuilding].Name };
-
-        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit) => CreateShipAtPoint(key, Owner, p.Position);
-
         public static Ship CreateShipAtPoint(string key, Empire Owner, Vector2 p)
         {
             var ship = new Ship { Name = key, loyalty = Owner, Position = p, Center = p };
             Owner.AddShip(ship);
             return ship;
+        }
+
+        public static Dictionary<string, Weapon> WeaponsDict = new Dictionary<string, Weapon>();
+
+        public static Building GetBuilding(string whichBuilding) => BuildingsDict[whichBuilding];
+
+        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit)
+        {
+            return new Ship { Name = key, loyalty = Owner };
         }
     }
 
@@ -140,6 +145,10 @@ namespace Ship_Game
         public static bool PlanetaryGravityWells = true;
         public static ModEntry ActiveMod;
         public static bool TakingInput;
+
+        public static bool HardcoreRuleset;
+        public static object ExplosionLocker = new object();
+        public static object ObjectManagerLocker = new object();
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
@@ -228,6 +237,8 @@ namespace Ship_Game
         public static void PlayCue(string CueName)
         {
         }
+
+        public static Microsoft.Xna.Framework.Audio.Cue GetCue(string CueName) => new Microsoft.Xna.Framework.Audio.Cue();
     }
 
     public class RandomEvent

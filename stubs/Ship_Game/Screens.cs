@@ -58,6 +58,8 @@ namespace Ship_Game
         public void FadeBackBufferToBlack(int alpha)
         {
         }
+
+        public SceneInterface inter = new SceneInterface();
     }
 
     public abstract class GameScreen

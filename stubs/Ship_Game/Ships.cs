@@ -83,6 +83,32 @@ namespace Ship_Game.Gameplay
         {
             TetheredTo = p;
         }
+
+        public Guid guid = Guid.NewGuid();
+        public string VanityName = "";
+        public float PowerCurrent;
+        public float PowerStoreMax;
+        public float Ordinance;
+        public float OrdinanceMax;
+        public float Health;
+        public float HealthMax;
+        public float LastHitTimer;
+        public float InCombatTimer;
+        public int TroopCapacity;
+        public List<Troop> TroopList = new List<Troop>();
+        public List<ModuleSlot> ModuleSlotList = new List<ModuleSlot>();
+        private Dictionary<string, float> CargoDict = new Dictionary<string, float>();
+        private Dictionary<string, float> MaxGoodStorageDict = new Dictionary<string, float>();
+
+        public Dictionary<string, float> GetCargo() => CargoDict;
+        public Dictionary<string, float> GetMaxGoods() => MaxGoodStorageDict;
+        public ShipData GetShipData() => new ShipData { Name = Name, Role = Role };
+        public float GetCost(Empire e) => 0f;
+
+        public void AddGood(string UID, int Amount)
+        {
+            CargoDict[UID] = CargoDict[UID] + Amount;
+        }
     }
 
     public class ArtificialIntelligence
@@ -112,6 +138,10 @@ namespace Ship_Game.Gameplay
 
         public Vector2 MovePosition;
         public AIState DefaultAIState = AIState.AwaitingOrders;
+
+        public void OrderDeepSpaceBuild(Goal goal)
+        {
+        }
     }
 
     public class Fleet
@@ -154,6 +184,11 @@ namespace Ship_Game.Gameplay
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Vector2 findAveragePosition() => Position;
     }
+
+    public class ModuleSlot
+    {
+        public ShipModule module;
+    }
 }
 
 namespace Ship_Game
@@ -163,10 +198,17 @@ namespace Ship_Game
         public string Name = "";
         public string Hull = "";
         public string ShipStyle;
+
+        public string Role = "";
+        public bool IsShipyard;
     }
 
     public class ShipModule
     {
         public string UID = "";
+        public float Health;
+        public float HealthMax;
+        public float BonusRepairRate;
+        public float PowerRadius;
     }
 }
