@@ -145,6 +145,45 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        public class InfluenceNode
+        {
+            public Vector2 Position;
+            public float Radius;
+            public object KeyedObject;
+        }
+
+        public HashSet<string> ShipsWeCanBuild = new HashSet<string>();
+        public List<SpaceRoad> SpaceRoadsList = new List<SpaceRoad>();
+        public bool AutoColonize;
+        public bool AutoBuild;
+        private List<SolarSystem> OwnedSolarSystems = new List<SolarSystem>();
+        private float averageNetIncome;
+
+        public BatchRemovalCollection<Ship> GetShips() => OwnedShips;
+        public List<SolarSystem> GetOwnedSystems() => OwnedSolarSystems;
+        public GSAI GetGSAI() => GSAI;
+        public UniverseScreen GetUS() => universeScreen;
+        public EconomicResearchStrategy getResStrat() => economicResearchStrategy;
+        public Dictionary<string, bool> GetHDict() => UnlockedHullsDict;
+        public Dictionary<string, bool> GetMDict() => UnlockedModulesDict;
+        public float GetAverageNetIncome() => averageNetIncome;
+
+        public float EstimateIncomeAtTaxRate(float rate)
+        {
+            float gross = 0f;
+            foreach (Planet planet in OwnedPlanets)
+                gross += planet.GrossMoneyPT;
+            return gross * rate;
+        }
+
+        public bool HavePreReq(string techID)
+        {
+            foreach (TechEntry entry in TechnologyDict.Values)
+                if (entry.Unlocked && entry.GetTech().LeadsTo.Exists(leads => leads.UID == techID))
+                    return true;
+            return false;
+        }
     }
 
     public static class EmpireManager
@@ -152,13 +191,6 @@ namespace Ship_Game
         public static List<Empire> EmpireList = new List<Empire>();
 
         public static Empire GetEmpireByName(string name) => EmpireList.Find(e => e.data.Traits.Name == name);
-    }
-
-    public class InfluenceNode
-    {
-        public Vector2 Position;
-        public float Radius;
-        public object KeyedObject;
     }
 
     public class WeaponTagModifier
@@ -197,6 +229,7 @@ namespace Ship_Game
         public float ShipCostMod;
         public float ConsumptionModifier;
         public bool Assimilators;
+        public int Cybernetic;
     }
 
     public class EmpireData
@@ -258,6 +291,7 @@ namespace Ship_Game
     public class ETrait
     {
         public string Name = "";
+        public int ColonyGoalsPlus;
     }
 
     public class Relationship
@@ -294,13 +328,27 @@ namespace Ship_Game
         public void UpdatePlayerRelations(Empire us, Empire them)
         {
         }
+
+        public Posture Posture = Posture.Neutral;
+        public int SpiesDetected;
+        public float TotalAnger;
+        public float Trust;
+        public float Threat;
+        public bool Treaty_Alliance;
+        public War ActiveWar;
     }
 
     public enum AgentMission
     {
         Defending,
         Training,
-        Undercover
+        Undercover,
+        Undefined,
+        InciteRebellion,
+        Assassinate,
+        StealTech,
+        Robbery,
+        Sabotage
     }
 
     public class Agent
@@ -311,6 +359,15 @@ namespace Ship_Game
 
         public void DoMission(Empire Owner)
         {
+        }
+
+        public int Level;
+        public string TargetEmpire = "";
+
+        public void AssignMission(AgentMission mission, Empire Owner, string EmpireName)
+        {
+            Mission = mission;
+            TargetEmpire = EmpireName;
         }
     }
 

@@ -31,6 +31,8 @@ namespace Ship_Game
         {
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
+
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
     }
 
     public class Technology
@@ -110,6 +112,7 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+        public static object TaskLocker = new object();
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>

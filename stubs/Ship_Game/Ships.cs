@@ -57,6 +57,30 @@ namespace Ship_Game.Gameplay
         {
             AI.State = AIState.ExploreSector;
         }
+
+        public Guid guid = Guid.NewGuid();
+        public bool Active = true;
+        public bool Deleted;
+        public bool InCombat;
+        public bool BaseCanWarp;
+        public bool IsWarpCapable;
+        public float BaseStrength;
+        public float PowerDraw;
+        public float PowerFlowMax;
+        public float PowerStoreMax;
+        public float velocityMaximum;
+        public int Size;
+        public int TechScore;
+        public Ship Mothership;
+        public Fleet fleet;
+        public ShipData shipData;
+        public List<ShipModule> BombBays = new List<ShipModule>();
+        public List<ShipModule> Hangars = new List<ShipModule>();
+        public List<Troop> TroopList = new List<Troop>();
+
+        public List<ShipModule> GetHangars() => Hangars;
+        public int GetTechScore() => TechScore;
+        public ShipData GetShipData() => shipData;
     }
 
     public class ArtificialIntelligence
@@ -83,12 +107,20 @@ namespace Ship_Game.Gameplay
         {
             State = AIState.Rebase;
         }
+
+        public LinkedList<ShipGoal> OrderQueue = new LinkedList<ShipGoal>();
+
+        public void OrderScrapShip()
+        {
+            State = AIState.Scrap;
+        }
     }
 
     public class Fleet
     {
         public Empire Owner;
         public string Name = "";
+        public MilitaryTask Task;
     }
 }
 
@@ -98,10 +130,14 @@ namespace Ship_Game
     {
         public string Name = "";
         public string Hull = "";
+        public bool IsOrbitalDefense;
+        public List<ModuleSlotData> ModuleSlotList = new List<ModuleSlotData>();
     }
 
     public class ShipModule
     {
         public string UID = "";
+        public int MaximumHangarShipSize;
+        public bool IsTroopBay;
     }
 }

@@ -21,6 +21,11 @@ namespace Ship_Game
         {
             NotificationManager = new NotificationManager(this);
         }
+
+        public Empire player;
+        public Vector2 Size;
+        public UniverseData.GameDifficulty GameDifficulty = UniverseData.GameDifficulty.Normal;
+        public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
     }
 
     public class UniverseData
@@ -49,6 +54,7 @@ namespace Ship_Game
         public List<Empire> OwnerList = new List<Empire>();
         public float combatTimer;
         public float DangerTimer;
+        public bool CombatInSystem;
     }
 
     public class Planet
@@ -83,6 +89,33 @@ namespace Ship_Game
         {
             TroopsHere.Add(troop);
         }
+
+        public enum GoodState
+        {
+            STORE,
+            IMPORT,
+            EXPORT
+        }
+
+        public System.Guid guid = System.Guid.NewGuid();
+        public SolarSystem ParentSystem;
+        public bool habitable;
+        public bool HasShipyard;
+        public bool AllowInfantry;
+        public int developmentLevel;
+        public float MaxPopulation;
+        public float FoodHere;
+        public float ProductionHere;
+        public float MAX_STORAGE;
+        public float NetProductionPerTurn;
+        public float MaxProductionPotential;
+        public GoodState fs;
+        public GoodState ps;
+        public BatchRemovalCollection<QueueItem> ConstructionQueue = new BatchRemovalCollection<QueueItem>();
+
+        public bool CanBuildInfantry() => AllowInfantry;
+        public float GetNetProductionPerTurn() => NetProductionPerTurn;
+        public float GetMaxProductionPotential() => MaxProductionPotential;
     }
 
     public class Building
@@ -97,6 +130,9 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+        public float Strength;
+
+        public Empire GetOwner() => Owner;
     }
 
     public class Notification
