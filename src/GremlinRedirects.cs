@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
+using Ship_Game.Gameplay;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -35,6 +36,14 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Empire AI (GremlinGSAI); its forwarders to the host's own planners stay as they are.
+            Redirect(typeof(GSAI), "RunManagers", typeof(GremlinGSAI), "RunManagers");
+            Redirect(typeof(GSAI), "UpdateThreatMatrix", typeof(GremlinGSAI), "UpdateThreatMatrix");
+            Redirect(typeof(GSAI), "AssignExplorationTarget", typeof(GremlinGSAI), "AssignExplorationTarget");
+            Redirect(typeof(GSAI), "RunInfrastructurePlanner", typeof(GremlinGSAI), "RunInfrastructurePlanner2");
+            Redirect(typeof(GSAI), "RunExpansionPlanner", typeof(GremlinGSAI), "RunExpansionPlanner2");
+            Redirect(typeof(GSAI), "RunAgentManager", typeof(GremlinGSAI), "RunAgentManager2");
         }
 
         /// <summary>
