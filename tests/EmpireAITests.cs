@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Ship_Game;
+using Ship_Game.Gameplay;
+using Stardrive_RalreVex.Mods;
+using Stardrive_RalreVex.Properties;
+using Xunit;
+
+namespace Stardrive_RalreVex.Tests
+{
+    public class EmpireAITests
+    {
+        private static void NewUniverse()
+        {
+            Host.Start();
+            EmpireManager.EmpireList.Clear();
+            UniverseScreen.SolarSystemList.Clear();
+            ResourceManager.ShipsDict.Clear();
+            ResourceManager.TechTree.Clear();
+            ResourceManager.TroopsDict.Clear();
+            var universe = new UniverseScreen { PlayerLoyalty = "Player", Size = new Vector2(1000000f) };
+            Empire.universeScreen = universe;
+            Ship.universeScreen = universe;
+        }
+
+        private static Empire AiEmpire(string name, string personality, float money = 1000f)
+        {
+            var empire = new Empire(new EmpireData(), false) { Money = money };
+            empire.data.Traits.Name = name;
+            empire.data.DiplomaticPersonality = new DTrait { Name = personality };
+            empire.data.EconomicPersonality = new ETrait { Name = "Generalists" };
+            Host.Set(empire, "GSAI", new GSAI(empire));
+            foreach (string tech in new[] { "Battleships", "Cruisers", "FrigateConstruction" })
+                empire.GetTDict()[tech] = new TechEntry { UID = tech };
+            foreach (Empire other in EmpireManager.EmpireList)
+            {
+                empire.GetRelations()[other] = new Relationship(other.data.Traits.Name);
+                other.GetRelations()[empire] = new Relationship(name);
+            }
+            EmpireManager.EmpireList.Add(empire);
+            return empire;
+        }
+
+        // Explored by every empire made so far.
+        private static SolarSystem NewSystem(float x)
+        {
+            var system = new SolarSystem { Position = new Vector2(x, 0f) };
+            foreach (Empire e in EmpireManager.EmpireList)
+                system.ExploredDict[e] = true;
+            UniverseScreen.SolarSystemList.Add(system);
+            return system;
+        }
+
+        private static Planet NewPlanet(SolarSystem system, Empire owner, float fertility = 1f)
+        {
+            var planet = new Planet { Position = system.Position, system = system, ParentSystem = system, Owner = owner, habitable = true, Fertility = fertility, Population = 1000f };
+            foreach (Empire e in EmpireManager.EmpireList)
+                planet.ExploredDict[e] = true;
+            system.PlanetList.Add(planet);
+            if (owner != null)
+            {
+                owner.GetPlanets().Add(planet);
+                system.OwnerList.Add(owner);
+                owner.GetOwnedSystems().Add(system);
+            }
+            return planet;
+        }
+
+        // A warp-capable design (5 power flow, 100 stored) whose upkeep is what the mod's GetMaintCost gives its role.
+        private static Ship Design(Empire owner, string name, string role, float maintenance, float powerDraw = 0f, float velocity = 0f)
+        {
+            var ship = new Ship { Name = name, Role = role, loyalty = owner, shipData = new ShipData(), Maintenance = maintenance, BaseStrength = 10f, BaseCanWarp = true, IsWarpCapable = true,
+                PowerDraw = powerDraw, PowerFlowMax = 5f, PowerStoreMax = 100f, velocityMaximum = velocity };
+            ResourceManager.ShipsDict[name] = ship;
+            owner.ShipsWeCanBuild.Add(name);
+            return ship;
+        }
+
+        private static void Tech(string uid, params string[] leadsTo)
+        {
+            var tech = new Technology { UID = uid, Name = uid };
+            foreach (string next in leadsTo)
+                tech.LeadsTo.Add(new Technology.LeadsToTech { UID = next });
+            ResourceManager.TechTree[uid] = tech;
+        }
+
+        private static void Turn(Empire empire) => Host.Call(empire.GetGSAI(), "RunManagers");
+
+        [Fact]
+        public void TurnRunsEveryPlannerWithAreasOfOperationBeforeExpansion()
+        {
+            NewUniverse();
+            Empire ai = AiEmpire("AI", "Cunning");
+            ai.data.TaxRate = 0.6f;
+            SolarSystem a = NewSystem(0f), b = NewSystem(100000f);
+            Planet home = NewPlanet(a, ai);
+            home.HasShipyard = home.AllowInfantry = true;
+            home.MaxProductionPotential = 10f;
+            home.NetProductionPerTurn = 5f;
+            home.developmentLevel = 1;
+            home.GrossMoneyPT = NewPlanet(b, ai).GrossMoneyPT = 100f;
+            Planet near = NewPlanet(NewSystem(150000f), null);
+            NewPlanet(NewSystem(700000f), null, fertility: 10f);
+            Host.Set(ai.GetGSAI(), "desired_ColonyGoals", 1);
+            Design(ai, "Corvette", "corvette", 0.35f);
+            Tech("Start", "Next");
+            Tech("Next");
+            ai.GetTDict()["Start"] = new TechEntry { UID = "Start", Unlocked = true };
+            ai.GetTDict()["Next"] = new TechEntry { UID = "Next" };
+
+            Turn(ai);
+
+            GSAI gsai = ai.GetGSAI();
+            Assert.Same(home, Assert.Single(gsai.AreasOfOperations).GetPlanet());
+            Assert.Same(near, Assert.Single(gsai.Goals, g => g.type == GoalType.Colonize).GetMarkedPlanet());
+            SpaceRoad road = Assert.Single(ai.SpaceRoadsList);
+            Assert.Equal((b, a), (road.GetOrigin(), road.GetDestination()));
+            Assert.Equal(0f, ai.data.TaxRate);
+            Assert.Equal(3, gsai.Goals.Count(g => g.GoalName == "BuildOffensiveShips" && g.ToBuildUID == "Corvette"));
+            Assert.Equal("Next", ai.ResearchTopic);
+            Assert.Single(ai.data.AgentList);
+            Assert.Equal(750f, ai.Money);
+        }
+    }
+}
