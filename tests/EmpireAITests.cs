@@ -124,5 +124,33 @@ namespace Stardrive_RalreVex.Tests
             Assert.Single(ai.data.AgentList);
             Assert.Equal(750f, ai.Money);
         }
+
+        [Fact]
+        public void ExpansionAddsTheBestColonyGoalsUpToTheDesiredCountByPersonality()
+        {
+            NewUniverse();
+            Empire rival = AiEmpire("Rival", "Cunning");
+            Empire ruthless = AiEmpire("Ruthless One", "Ruthless");
+            Empire pacifist = AiEmpire("Pacifist One", "Pacifist");
+            ruthless.data.EconomicPersonality.ColonyGoalsPlus = 1;
+            NewPlanet(NewSystem(0f), ruthless);
+            NewPlanet(NewSystem(10000f), pacifist);
+            SolarSystem rivalSystem = NewSystem(50000f);
+            NewPlanet(rivalSystem, rival);
+            Planet best = NewPlanet(rivalSystem, null, fertility: 3f);
+            Planet second = NewPlanet(rivalSystem, null, fertility: 2f);
+            Planet free = NewPlanet(NewSystem(-50000f), null);
+
+            foreach (Empire empire in new[] { ruthless, pacifist })
+            {
+                Host.Set(empire.GetGSAI(), "desired_ColonyGoals", 1);
+                for (int turn = 0; turn < 3; turn++)
+                    Host.Call(empire.GetGSAI(), "RunExpansionPlanner");
+            }
+
+            Assert.Equal(new[] { best, second }, ruthless.GetGSAI().Goals.Select(g => g.GetMarkedPlanet()));
+            Assert.Equal(new[] { free }, pacifist.GetGSAI().Goals.Select(g => g.GetMarkedPlanet()));
+            Assert.All(ruthless.GetGSAI().Goals, g => Assert.Equal("MarkForColonization", g.GoalName));
+        }
     }
 }
