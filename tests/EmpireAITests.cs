@@ -152,5 +152,65 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(new[] { free }, pacifist.GetGSAI().Goals.Select(g => g.GetMarkedPlanet()));
             Assert.All(ruthless.GetGSAI().Goals, g => Assert.Equal("MarkForColonization", g.GoalName));
         }
+
+        [Fact]
+        public void MilitaryPicksWarshipsByTierScrapsWhenBrokeAndStopsAtTheSizeLimiter()
+        {
+            NewUniverse();
+            Empire rich = AiEmpire("Rich", "Cunning");
+            Empire broke = AiEmpire("Broke", "Cunning", money: -0.5f);
+            Empire capped = AiEmpire("Capped", "Cunning");
+            broke.GrossTaxes = 0.1f;
+            foreach (Empire empire in EmpireManager.EmpireList)
+            {
+                Planet home = NewPlanet(NewSystem(0f), empire);
+                home.HasShipyard = true;
+                home.NetProductionPerTurn = 5f;
+                home.GrossMoneyPT = empire == broke ? 0f : 200f;
+                empire.GetTDict()["CruiserHulls"] = new TechEntry { UID = "CruiserHulls", Unlocked = true };
+                Design(empire, "Corvette", "corvette", 0.35f);
+                Design(empire, "ShortCruiser", "cruiser", 2.5f, powerDraw: 10f, velocity: 100f);
+                Design(empire, "LongCruiser", "cruiser", 2.5f, powerDraw: 10f, velocity: 1000f);
+                for (int i = 0; i < 10; i++)
+                    empire.AddShip(new Ship { Role = "corvette", loyalty = empire, shipData = new ShipData() });
+            }
+            Tech("Cruisers");
+            ResourceManager.TechTree["CruiserHulls"] = new Technology { UID = "CruiserHulls", Name = "CruiserConstruction" };
+            broke.GetShips().Clear();
+            var oldest = new Ship { Role = "cruiser", Maintenance = 2.5f, TechScore = 1 };
+            var older = new Ship { Role = "cruiser", Maintenance = 2.5f, TechScore = 2 };
+            var newest = new Ship { Role = "cruiser", Maintenance = 2.5f, TechScore = 3 };
+            var freighter = new Ship { Role = "freighter", Maintenance = 0.2f, TechScore = 0 };
+            foreach (Ship ship in new[] { newest, freighter, older, oldest })
+            {
+                ship.loyalty = broke;
+                ship.shipData = new ShipData();
+                broke.AddShip(ship);
+            }
+            broke.GetGSAI().Goals.Add(new Goal("LongCruiser", "BuildOffensiveShips", broke));
+            Settings.Default.ModSupport = true;
+            Settings.Default.minimumWarpRange = 10000f;
+            try
+            {
+                Turn(rich);
+                Turn(broke);
+                GremlinGSAI.SizeLimiter = 0;
+                Turn(capped);
+            }
+            finally
+            {
+                Settings.Default.ModSupport = false;
+                Settings.Default.minimumWarpRange = 0f;
+                GremlinGSAI.SizeLimiter = 200000;
+            }
+
+            // ModSupport finds the cruiser hulls under another tech's name; only the cruiser with the warp range qualifies.
+            Assert.True(rich.GetTDict()["Cruisers"].Unlocked);
+            Assert.Equal(new[] { "LongCruiser", "LongCruiser", "LongCruiser" }, rich.GetGSAI().Goals.Select(g => g.ToBuildUID));
+            // Broke: the lowest-tech warships are scrapped until the deficit is covered; nothing new is ordered.
+            Assert.Equal(new[] { false, false, true, true }, new[] { newest, freighter, older, oldest }.Select(s => s.GetAI().State == AIState.Scrap));
+            Assert.Single(broke.GetGSAI().Goals);
+            Assert.Empty(capped.GetGSAI().Goals);
+        }
     }
 }
