@@ -212,5 +212,46 @@ namespace Stardrive_RalreVex.Tests
             Assert.Single(broke.GetGSAI().Goals);
             Assert.Empty(capped.GetGSAI().Goals);
         }
+
+        [Fact]
+        public void EconomySetsTaxesAndResearchPicksTheNextTechByStrategy()
+        {
+            NewUniverse();
+            Empire broke = AiEmpire("Broke", "Cunning", money: 10f);
+            Empire rich = AiEmpire("Rich", "Cunning");
+            Tech("Start", "Next");
+            Tech("Base", "Other");
+            Tech("Next");
+            Tech("Other");
+            foreach (Empire empire in EmpireManager.EmpireList)
+            {
+                NewPlanet(NewSystem(0f), empire).developmentLevel = 1;
+                empire.data.TaxRate = 0.6f;
+                empire.GrossTaxes = 100f;
+                foreach (string uid in ResourceManager.TechTree.Keys)
+                    empire.GetTDict()[uid] = new TechEntry { UID = uid, Unlocked = uid == "Base" || uid == "Start" && empire == broke };
+            }
+            var script = new EconomicResearchStrategy();
+            script.TechPath.Add(new EconomicResearchStrategy.Tech { id = "Start" });
+            script.TechPath.Add(new EconomicResearchStrategy.Tech { id = "Next" });
+            Host.Set(broke, "economicResearchStrategy", script);
+            FieldInfo strategy = typeof(GSAI).GetField("res_strat", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (Empire empire in EmpireManager.EmpireList)
+                strategy.SetValue(empire.GetGSAI(), Enum.Parse(strategy.FieldType, "Scripted"));
+
+            Turn(broke);
+            Turn(rich);
+            // Without a script the rich empire falls back to the random strategy, which picks on the next turn.
+            Assert.Equal(("", "Random"), (rich.ResearchTopic, strategy.GetValue(rich.GetGSAI()).ToString()));
+            Turn(rich);
+
+            // Under 50 money per development level: a tax to recover 10% of gross taxes, plus 10% from 50% up.
+            // The host's tax solver stands in as 0.
+            Assert.Equal(0.1f, broke.data.TaxRate);
+            Assert.Equal(0f, rich.data.TaxRate);
+            Assert.Equal("Next", broke.ResearchTopic);
+            Assert.Equal("Scripted", strategy.GetValue(broke.GetGSAI()).ToString());
+            Assert.Equal("Other", rich.ResearchTopic);
+        }
     }
 }

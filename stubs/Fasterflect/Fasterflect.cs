@@ -33,7 +33,8 @@ namespace Fasterflect
         public static MemberSetter DelegateForSetFieldValue(this Type type, string name)
         {
             FieldInfo field = Field(type, name);
-            return (obj, value) => field.SetValue(field.IsStatic ? null : obj, value);
+            // Like the library's emitted setter, an enum value of another enum type is stored by its number.
+            return (obj, value) => field.SetValue(field.IsStatic ? null : obj, field.FieldType.IsEnum && value != null ? Enum.ToObject(field.FieldType, value) : value);
         }
     }
 
