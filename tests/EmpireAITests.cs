@@ -253,5 +253,48 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal("Scripted", strategy.GetValue(broke.GetGSAI()).ToString());
             Assert.Equal("Other", rich.ResearchTopic);
         }
+
+        [Fact]
+        public void AgentManagerHiresWithTheRaceNamesAndSendsSpiesByPersonality()
+        {
+            NewUniverse();
+            Empire rival = AiEmpire("Rival", "Cunning");
+            Empire cunning = AiEmpire("Schemers", "Cunning");
+            Empire honorable = AiEmpire("Knights", "Honorable");
+            cunning.data.Traits.ShipType = "TestRace";
+            foreach (Empire empire in new[] { cunning, honorable })
+            {
+                empire.GetRelations()[rival].Known = true;
+                empire.GetRelations()[rival].Posture = Posture.Hostile;
+                Host.Set(empire, "averageNetIncome", 40f);
+                SolarSystem system = NewSystem(0f);
+                NewPlanet(system, empire).AllowInfantry = true;
+                Planet capital = NewPlanet(system, empire);
+                capital.AllowInfantry = true;
+                capital.BuildingList.Add(new Building { Name = "Capital City" });
+                empire.data.AgentList.Add(new Agent { Name = "First", Level = 4 });
+                empire.data.AgentList.Add(new Agent { Name = "Second", Level = 4 });
+            }
+            string raceNames = "Content/NameGenerators/spynames_TestRace.txt";
+            File.WriteAllText(raceNames, "Zed");
+            try
+            {
+                Host.Call(cunning.GetGSAI(), "RunAgentManager");
+                Host.Call(honorable.GetGSAI(), "RunAgentManager");
+            }
+            finally
+            {
+                File.Delete(raceNames);
+            }
+
+            // Both hire one agent for 250 and train it; only the cunning one sends a spy to a rival that is hostile but not at war.
+            Assert.Equal(("Zed", AgentMission.Training), (cunning.data.AgentList[2].Name, cunning.data.AgentList[2].Mission));
+            Assert.Equal((AgentMission.Sabotage, "Rival"), (cunning.data.AgentList[0].Mission, cunning.data.AgentList[0].TargetEmpire));
+            Assert.Equal(AgentMission.Defending, cunning.data.AgentList[1].Mission);
+            Assert.Contains(honorable.data.AgentList[2].Name, new[] { "Spy One", "Spy Two", "Spy Three" });
+            Assert.Equal(AgentMission.Training, honorable.data.AgentList[2].Mission);
+            Assert.All(honorable.data.AgentList.Take(2), a => Assert.Equal(AgentMission.Defending, a.Mission));
+            Assert.Equal(new[] { 750f, 750f }, new[] { cunning.Money, honorable.Money });
+        }
     }
 }
