@@ -296,5 +296,55 @@ namespace Stardrive_RalreVex.Tests
             Assert.All(honorable.data.AgentList.Take(2), a => Assert.Equal(AgentMission.Defending, a.Mission));
             Assert.Equal(new[] { 750f, 750f }, new[] { cunning.Money, honorable.Money });
         }
+
+        [Fact]
+        public void InfrastructureLaysRoadsAndProjectorsAndScoutsGetTheNearestUnclaimedSystem()
+        {
+            NewUniverse();
+            Empire ai = AiEmpire("AI", "Cunning");
+            SolarSystem a = NewSystem(0f), b = NewSystem(100000f), c = NewSystem(400000f), lost = NewSystem(500000f);
+            Planet home = NewPlanet(a, ai);
+            home.GrossMoneyPT = 100f;
+            home.ProductionHere = 80f;
+            home.MAX_STORAGE = 100f;
+            NewPlanet(b, ai);
+            NewPlanet(c, ai);
+            var open = new RoadNode { Position = new Vector2(200000f, 0f) };
+            var inBorders = new RoadNode { Position = new Vector2(300000f, 0f) };
+            var built = new RoadNode { Position = new Vector2(350000f, 0f), Platform = new Ship() };
+            var oldRoad = new SpaceRoad(c, b, ai) { RoadNodesList = { open, inBorders, built } };
+            var lostNode = new RoadNode { Position = new Vector2(450000f, 0f) };
+            var lostRoad = new SpaceRoad(c, lost, ai) { RoadNodesList = { lostNode } };
+            ai.SpaceRoadsList.Add(oldRoad);
+            ai.SpaceRoadsList.Add(lostRoad);
+            ai.BorderNodes.Add(new Empire.InfluenceNode { Position = inBorders.Position, Radius = 1000f });
+            var lostProjector = new Goal(lostNode.Position, "Subspace Projector", ai);
+            ai.GetGSAI().Goals.Add(lostProjector);
+            home.ConstructionQueue.Add(new QueueItem { Goal = lostProjector, productionTowards = 30f });
+
+            Host.Call(ai.GetGSAI(), "RunInfrastructurePlanner");
+
+            Assert.Equal(2, ai.SpaceRoadsList.Count);
+            Assert.Same(oldRoad, ai.SpaceRoadsList[0]);
+            Assert.Equal((b, a), (ai.SpaceRoadsList[1].GetOrigin(), ai.SpaceRoadsList[1].GetDestination()));
+            Goal projector = Assert.Single(ai.GetGSAI().Goals);
+            Assert.Equal((open.Position, "Subspace Projector"), (projector.BuildPosition, projector.ToBuildUID));
+            Assert.Empty(home.ConstructionQueue);
+            Assert.Equal(100f, home.ProductionHere);
+
+            UniverseScreen.SolarSystemList.Clear();
+            SolarSystem claimed = NewSystem(-20000f), nearest = NewSystem(-30000f), next = NewSystem(-40000f);
+            NewSystem(-10000f).ExploredDict[ai] = true;
+            claimed.ExploredDict[ai] = nearest.ExploredDict[ai] = next.ExploredDict[ai] = false;
+            Host.Get<System.Collections.Generic.List<SolarSystem>>(ai.GetGSAI(), "MarkedForExploration").Add(claimed);
+            var scout = new Ship { Center = new Vector2(-5000f, 0f) };
+            scout.GetAI().OrderQueue.AddLast(new ShipGoal());
+
+            Assert.Same(nearest, ai.GetGSAI().AssignExplorationTarget(scout));
+            Assert.Same(next, ai.GetGSAI().AssignExplorationTarget(new Ship()));
+            Assert.NotEmpty(scout.GetAI().OrderQueue);
+            Assert.Null(ai.GetGSAI().AssignExplorationTarget(scout));
+            Assert.Empty(scout.GetAI().OrderQueue);
+        }
     }
 }
