@@ -346,5 +346,27 @@ namespace Stardrive_RalreVex.Tests
             Assert.Null(ai.GetGSAI().AssignExplorationTarget(scout));
             Assert.Empty(scout.GetAI().OrderQueue);
         }
+
+        [Fact]
+        public void ThreatMatrixDropsPinsSeenToBeStale()
+        {
+            NewUniverse();
+            Empire ai = AiEmpire("AI", "Cunning");
+            ai.SensorNodes.Add(new Empire.InfluenceNode { Position = Vector2.Zero, Radius = 1000f });
+            var active = new Ship();
+            var destroyed = new Ship { Active = false };
+            var unseen = new Ship { Active = false };
+            ai.GetUS().MasterShipList.AddRange(new[] { active, destroyed, unseen });
+            var pins = ai.GetGSAI().ThreatMatrix.Pins;
+            pins[active.guid] = new ThreatMatrix.Pin { Position = new Vector2(100f, 0f) };
+            pins[destroyed.guid] = new ThreatMatrix.Pin { Position = new Vector2(200f, 0f) };
+            pins[unseen.guid] = new ThreatMatrix.Pin { Position = new Vector2(5000f, 0f) };
+            Guid gone = Guid.NewGuid();
+            pins[gone] = new ThreatMatrix.Pin { Position = new Vector2(300f, 0f) };
+
+            Host.Call(ai.GetGSAI(), "UpdateThreatMatrix");
+
+            Assert.Equal(new[] { active.guid, unseen.guid }, pins.Keys.OrderBy(k => k == unseen.guid));
+        }
     }
 }
