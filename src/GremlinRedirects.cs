@@ -7,6 +7,8 @@ using Ship_Game;
 using Ship_Game.SavedGame;
 using Ship_Game.Gameplay;
 
+using Ship_Game.Gameplay;
+
 namespace Stardrive_RalreVex.Mods
 {
     /// <summary>
@@ -66,6 +68,14 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Planet), "AssignTroopToTile", typeof(GremlinPlanet), "AssignTroopToTile");
             Redirect(typeof(Planet), "ApplyProductiontoQueue", typeof(GremlinPlanet), "ApplyProductiontoQueue");
             Redirect(typeof(Planet), "DropBomb", typeof(GremlinPlanet), "DropBomb2");
+
+            // Empire AI (GremlinGSAI); its forwarders to the host's own planners stay as they are.
+            Redirect(typeof(GSAI), "RunManagers", typeof(GremlinGSAI), "RunManagers");
+            Redirect(typeof(GSAI), "UpdateThreatMatrix", typeof(GremlinGSAI), "UpdateThreatMatrix");
+            Redirect(typeof(GSAI), "AssignExplorationTarget", typeof(GremlinGSAI), "AssignExplorationTarget");
+            Redirect(typeof(GSAI), "RunInfrastructurePlanner", typeof(GremlinGSAI), "RunInfrastructurePlanner2");
+            Redirect(typeof(GSAI), "RunExpansionPlanner", typeof(GremlinGSAI), "RunExpansionPlanner2");
+            Redirect(typeof(GSAI), "RunAgentManager", typeof(GremlinGSAI), "RunAgentManager2");
         }
 
         /// <summary>

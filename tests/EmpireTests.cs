@@ -250,8 +250,8 @@ namespace Stardrive_RalreVex.Tests
             player.GetRelations()[enemy].Known = true;
             player.GetRelations()[enemy].AtWar = true;
             var sol = new SolarSystem { Name = "Sol" };
-            player.BorderNodes.Add(new InfluenceNode { Radius = 1000 });
-            player.SensorNodes.Add(new InfluenceNode { Radius = 5000, KeyedObject = sol });
+            player.BorderNodes.Add(new Empire.InfluenceNode { Radius = 1000 });
+            player.SensorNodes.Add(new Empire.InfluenceNode { Radius = 5000, KeyedObject = sol });
             var own = new Ship { loyalty = player, Center = new Vector2(500, 0) };
             var seen = new Ship { loyalty = enemy, Center = new Vector2(3000, 0), system = sol };
             var far = new Ship { loyalty = enemy, Center = new Vector2(9000, 0) };
@@ -266,7 +266,7 @@ namespace Stardrive_RalreVex.Tests
             Assert.False(far.inSensorRange);
             Assert.Equal(120f, sol.DangerTimer);
             Assert.Equal(new[] { seen }, Host.Get<List<Ship>>(player, "UnownedShipsInOurBorders"));
-            Assert.Equal(new[] { seen }, Host.Get<GSAI>(player, "GSAI").ThreatMatrix.Pins.Keys);
+            Assert.Equal(new[] { seen.guid }, Host.Get<GSAI>(player, "GSAI").ThreatMatrix.Pins.Keys);
         }
     }
 }

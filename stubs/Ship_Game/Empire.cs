@@ -156,7 +156,37 @@ namespace Ship_Game
         public GSAI GetGSAI() => GSAI;
         public List<SolarSystem> GetOwnedSystems() => OwnedSolarSystems;
         public float GetForcePoolStrength() => 0f;
-        public float EstimateIncomeAtTaxRate(float Rate) => GrossTaxes;
+        public class InfluenceNode
+        {
+            public Vector2 Position;
+            public float Radius;
+            public object KeyedObject;
+        }
+
+        public List<SpaceRoad> SpaceRoadsList = new List<SpaceRoad>();
+        public bool AutoColonize;
+        public bool AutoBuild;
+        private float averageNetIncome;
+        public UniverseScreen GetUS() => universeScreen;
+        public EconomicResearchStrategy getResStrat() => economicResearchStrategy;
+        public Dictionary<string, bool> GetMDict() => UnlockedModulesDict;
+        public float GetAverageNetIncome() => averageNetIncome;
+
+        public float EstimateIncomeAtTaxRate(float rate)
+        {
+            float gross = 0f;
+            foreach (Planet planet in OwnedPlanets)
+                gross += planet.GrossMoneyPT;
+            return gross * rate;
+        }
+
+        public bool HavePreReq(string techID)
+        {
+            foreach (TechEntry entry in TechnologyDict.Values)
+                if (entry.Unlocked && entry.GetTech().LeadsTo.Exists(leads => leads.UID == techID))
+                    return true;
+            return false;
+        }
     }
 
     public static class EmpireManager
@@ -164,13 +194,6 @@ namespace Ship_Game
         public static List<Empire> EmpireList = new List<Empire>();
 
         public static Empire GetEmpireByName(string name) => EmpireList.Find(e => e.data.Traits.Name == name);
-    }
-
-    public class InfluenceNode
-    {
-        public Vector2 Position;
-        public float Radius;
-        public object KeyedObject;
     }
 
     public class WeaponTagModifier
@@ -213,6 +236,7 @@ namespace Ship_Game
 
         public float MaintMod;
         public int Cybernetic;
+
     }
 
     public class EmpireData
@@ -280,6 +304,7 @@ namespace Ship_Game
     public class ETrait
     {
         public string Name = "";
+        public int ColonyGoalsPlus;
     }
 
     public class Relationship
@@ -325,6 +350,10 @@ namespace Ship_Game
         public float Anger_FromShipsInOurBorders;
         public float Anger_MilitaryConflict;
         public float Anger_TerritorialConflict;
+
+        public int SpiesDetected;
+        public float Threat;
+        public War ActiveWar;
     }
 
     public enum AgentMission
@@ -338,7 +367,12 @@ namespace Ship_Game
         Sabatoge,
         RaiseSecurity,
         Assassinate,
-        Arrested
+        Arrested,
+        Undefined,
+        InciteRebellion,
+        StealTech,
+        Robbery,
+        Sabotage
     }
 
     public class Agent
@@ -361,6 +395,7 @@ namespace Ship_Game
             Mission = mission;
             TargetEmpire = targetEmpire;
         }
+
     }
 
     public class BatchRemovalCollection<T> : List<T>

@@ -12,3 +12,4 @@ namespace Ship_Game
         public static Vector2 GeneratePointOnCircle(float angle, Vector2 center, float distance) => center;
     }
 }
+

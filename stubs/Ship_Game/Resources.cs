@@ -52,6 +52,7 @@ namespace Ship_Game
         {
             return new Ship { Name = key, loyalty = Owner };
         }
+
     }
 
     public class Technology
@@ -149,6 +150,8 @@ namespace Ship_Game
         public static bool HardcoreRuleset;
         public static object ExplosionLocker = new object();
         public static object ObjectManagerLocker = new object();
+
+        public static object TaskLocker = new object();
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable

@@ -102,13 +102,27 @@ namespace Ship_Game.Gameplay
 
         public Dictionary<string, float> GetCargo() => CargoDict;
         public Dictionary<string, float> GetMaxGoods() => MaxGoodStorageDict;
-        public ShipData GetShipData() => new ShipData { Name = Name, Role = Role };
         public float GetCost(Empire e) => 0f;
 
         public void AddGood(string UID, int Amount)
         {
             CargoDict[UID] = CargoDict[UID] + Amount;
         }
+
+        public bool BaseCanWarp;
+        public float BaseStrength;
+        public float PowerDraw;
+        public float PowerFlowMax;
+        public float velocityMaximum;
+        public int Size;
+        public int TechScore;
+        public Ship Mothership;
+        public List<ShipModule> BombBays = new List<ShipModule>();
+        public List<ShipModule> Hangars = new List<ShipModule>();
+
+        public List<ShipModule> GetHangars() => Hangars;
+        public int GetTechScore() => TechScore;
+        public ShipData GetShipData() => shipData;
     }
 
     public class ArtificialIntelligence
@@ -141,6 +155,13 @@ namespace Ship_Game.Gameplay
 
         public void OrderDeepSpaceBuild(Goal goal)
         {
+        }
+
+        public LinkedList<ShipGoal> OrderQueue = new LinkedList<ShipGoal>();
+
+        public void OrderScrapShip()
+        {
+            State = AIState.Scrap;
         }
     }
 
@@ -183,6 +204,8 @@ namespace Ship_Game.Gameplay
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Vector2 findAveragePosition() => Position;
+
+        public MilitaryTask Task;
     }
 
     public class ModuleSlot
@@ -201,6 +224,9 @@ namespace Ship_Game
 
         public string Role = "";
         public bool IsShipyard;
+
+        public bool IsOrbitalDefense;
+        public List<ModuleSlotData> ModuleSlotList = new List<ModuleSlotData>();
     }
 
     public class ShipModule
@@ -210,5 +236,8 @@ namespace Ship_Game
         public float HealthMax;
         public float BonusRepairRate;
         public float PowerRadius;
+
+        public int MaximumHangarShipSize;
+        public bool IsTroopBay;
     }
 }

@@ -44,6 +44,9 @@ namespace Ship_Game
         public ParticleSystem sparks = new ParticleSystem();
         public GameScreen workersPanel;
         public bool LookingAtPlanet;
+
+        public Vector2 Size;
+        public UniverseData.GameDifficulty GameDifficulty = UniverseData.GameDifficulty.Normal;
     }
 
     public class UniverseData
@@ -77,6 +80,8 @@ namespace Ship_Game
         public float GetActualStrengthPresent(Empire e) => 0f;
 
         public bool isVisible;
+
+        public bool CombatInSystem;
     }
 
     public class Planet
@@ -244,6 +249,9 @@ namespace Ship_Game
             TroopsHere.Add(t);
             return true;
         }
+
+        public float MaxProductionPotential;
+        public float GetMaxProductionPotential() => MaxProductionPotential;
     }
 
     public class Building
@@ -299,6 +307,7 @@ namespace Ship_Game
         {
             this.p = p;
         }
+
     }
 
     public class Notification
