@@ -3,7 +3,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
 using Ship_Game;
+using Ship_Game.Gameplay;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -35,6 +37,21 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
             Redirect(typeof(Empire), "DoFirstContact", typeof(GremlinEmpire), "DoFirstContact");
             Redirect(typeof(Empire), "UpdateKnownShips", typeof(GremlinEmpire), "UpdateKnownShips");
+
+            // Ships, missiles and beams
+            Redirect(typeof(Ship), "EngageStarDrive", typeof(GremlinShip), "EngageStarDrive2");
+            Redirect(typeof(Ship), "InitializeStatus", typeof(GremlinShip), "InitializeStatus2");
+            Redirect(typeof(Ship), "GetStrength", typeof(GremlinShip), "GetStrength");
+            Redirect(typeof(Ship), "GetMaintCost", typeof(GremlinShip), "GetMaintCost");
+            Redirect(typeof(Ship), "ScrambleAssaultShips", typeof(GremlinShip), "ScrambleAssaultShips");
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector3));
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector2));
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector2), typeof(float));
+            Redirect(typeof(Ship), "RenderOverlay", typeof(GremlinShip), "RenderOverlay");
+            Redirect(typeof(Ship), "GetFTLSpeed", typeof(GremlinShip), "GetFTLSpeed");
+            Redirect(typeof(MissileAI), "Think", typeof(GremlinMissileAI), "Think2");
+            Redirect(typeof(MissileAI), "ChooseTarget", typeof(GremlinMissileAI), "ChooseTarget2");
+            Redirect(typeof(Beam), "Update", typeof(PrileNorBeam), "Update", typeof(Vector2), typeof(Vector2), typeof(int), typeof(Matrix), typeof(Matrix), typeof(float));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using Fasterflect;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
+using Ship_Game;
 
 namespace Stardrive_RalreVex.Mods
 {

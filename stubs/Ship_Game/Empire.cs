@@ -145,6 +145,8 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        public Dictionary<string, bool> GetTrDict() => UnlockedTroopDict;
     }
 
     public static class EmpireManager
@@ -248,6 +250,9 @@ namespace Ship_Game
         public bool Privatization;
         public int ArmorPiercingBonus;
         public bool Inhibitors;
+        public string WarpStart;
+        public string PrototypeShip;
+        public float FTLBonus;
     }
 
     public class DTrait

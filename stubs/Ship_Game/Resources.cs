@@ -18,6 +18,9 @@ namespace Ship_Game
         public static Dictionary<string, Artifact> ArtifactsDict = new Dictionary<string, Artifact>();
         public static List<Encounter> Encounters = new List<Encounter>();
         public static XmlSerializer EconSerializer = new XmlSerializer(typeof(EconomicResearchStrategy));
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+        public static Dictionary<string, Good> GoodsDict = new Dictionary<string, Good>();
+        public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
 
         public static void LoadItAll()
         {
@@ -110,6 +113,7 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+        public static int WeaponArcChecks;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
@@ -165,6 +169,8 @@ namespace Ship_Game
         public static void PlayCue(string CueName)
         {
         }
+
+        public static Microsoft.Xna.Framework.Audio.Cue GetCue(string CueName) => new Microsoft.Xna.Framework.Audio.Cue(CueName);
     }
 
     public class RandomEvent

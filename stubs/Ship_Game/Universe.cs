@@ -16,6 +16,7 @@ namespace Ship_Game
         public bool Debug;
         public NotificationManager NotificationManager;
         public List<Ship> MasterShipList = new List<Ship>();
+        public Vector3 camPos;
 
         public UniverseScreen()
         {
@@ -83,6 +84,8 @@ namespace Ship_Game
         {
             TroopsHere.Add(troop);
         }
+
+        public Dictionary<System.Guid, Ship> Shipyards = new Dictionary<System.Guid, Ship>();
     }
 
     public class Building
@@ -97,6 +100,20 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+        public int SoftAttack;
+        public int HardAttack;
+        public float Strength;
+        private Ship ship;
+
+        public void SetOwner(Empire e)
+        {
+            Owner = e;
+        }
+
+        public void SetShip(Ship s)
+        {
+            ship = s;
+        }
     }
 
     public class Notification

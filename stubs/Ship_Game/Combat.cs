@@ -1,0 +1,157 @@
+// Stand-in for the host game's game objects, weapons, projectiles, beams and missile guidance: plain state, only what the mod uses.
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Ship_Game.Gameplay;
+
+namespace Ship_Game
+{
+    public class GameplayObject
+    {
+        public Vector2 Center;
+        public Vector2 Position;
+        public Vector2 Velocity;
+        public float Rotation;
+        public bool Active = true;
+    }
+
+    public class Beam : Projectile
+    {
+        public Ship Owner;
+        public Weapon weapon;
+        public bool collidedThisFrame;
+        public float PowerCost;
+        public float Duration;
+        public bool infinite;
+        public float range;
+        public float damageAmount;
+        public float ShieldDamageBonus;
+        public float ArmorDamageBonus;
+        public float BeamOffsetAngle;
+        public Vector2 Source;
+        public Vector2 Destination;
+        public Vector2 ActualHitDestination;
+        public Vector3 UpperLeft;
+        public Vector3 UpperRight;
+        public Vector3 LowerLeft;
+        public Vector3 LowerRight;
+        public VertexPositionTexture[] Vertices = new VertexPositionTexture[4];
+        public int[] Indexes = new int[6];
+        private bool DamageToggleOn;
+        private Cue DamageToggleSound;
+        private GameplayObject Target;
+        private BasicEffect quadEffect = new BasicEffect();
+        private float BeamZ;
+
+        public void Die(GameplayObject source, bool cleanupOnly)
+        {
+            Active = false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Update(Vector2 srcCenter, Vector2 dstCenter, int Thickness, Matrix view, Matrix projection, float elapsedTime)
+        {
+        }
+    }
+
+    public static class HelperFunctions
+    {
+        public static Vector2 findPointFromAngleAndDistanceUsingRadians(Vector2 position, float angle, float distance) =>
+            position + new Vector2((float)Math.Sin(angle), -(float)Math.Cos(angle)) * distance;
+
+        public static float findAngleToTarget(Vector2 origin, Vector2 target)
+        {
+            float degrees = MathHelper.ToDegrees((float)Math.Atan2(target.X - origin.X, origin.Y - target.Y));
+            return degrees < 0f ? degrees + 360f : degrees;
+        }
+
+        public static Vector3[] BeamPoints(Vector2 src, Vector2 dst, int thickness, Vector2[] points, int angle, float beamZ)
+        {
+            Vector2 along = Vector2.Normalize(dst - src);
+            Vector2 side = new Vector2(-along.Y, along.X) * (thickness / 2f);
+            points[0] = src + side;
+            points[1] = src - side;
+            points[2] = dst + side;
+            points[3] = dst - side;
+            return Array.ConvertAll(points, p => new Vector3(p, beamZ));
+        }
+    }
+}
+
+namespace Ship_Game.Gameplay
+{
+    public enum CombatState
+    {
+        ShortRange = 1
+    }
+
+    public class Weapon
+    {
+        public ShipModule moduleAttachedTo;
+        public Vector2 Center;
+        public bool explodes;
+        public bool isBeam;
+        public bool TruePD;
+        public float DamageAmount;
+        public float fireDelay;
+        public float Range;
+        public float EMPDamage;
+        public int SalvoCount;
+        public float SalvoTimer;
+        public bool Tag_Beam;
+        public bool Tag_Energy;
+        public bool Tag_Explosive;
+        public bool Tag_Guided;
+        public bool Tag_Hybrid;
+        public bool Tag_Intercept;
+        public bool Tag_Kinetic;
+        public bool Tag_Missile;
+        public bool Tag_Railgun;
+        public bool Tag_Cannon;
+        public bool Tag_PD;
+        public bool Tag_SpaceBomb;
+        public bool Tag_BioWeapon;
+        public bool Tag_Drone;
+        public bool Tag_Subspace;
+        public bool Tag_Warp;
+        private Ship owner;
+
+        public Ship GetOwner() => owner;
+    }
+
+    public class Projectile : GameplayObject
+    {
+        public Ship owner;
+        public Empire loyalty;
+        public float speed;
+        public float velocityMaximum;
+        public float RotationRadsPerSecond;
+    }
+
+    public class MissileAI
+    {
+        public Projectile Owner;
+        private GameplayObject Target;
+        private List<Ship> TargetList = new List<Ship>();
+        private float thinkTimer;
+        private bool TargetSet;
+
+        public MissileAI(Projectile owner)
+        {
+            Owner = owner;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Think(float elapsedTime)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ChooseTarget()
+        {
+        }
+    }
+}
