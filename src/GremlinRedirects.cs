@@ -3,8 +3,11 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
 using Ship_Game;
 using Ship_Game.SavedGame;
+using Ship_Game.Gameplay;
+
 using Ship_Game.Gameplay;
 
 using Ship_Game.Gameplay;
@@ -76,6 +79,21 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(GSAI), "RunInfrastructurePlanner", typeof(GremlinGSAI), "RunInfrastructurePlanner2");
             Redirect(typeof(GSAI), "RunExpansionPlanner", typeof(GremlinGSAI), "RunExpansionPlanner2");
             Redirect(typeof(GSAI), "RunAgentManager", typeof(GremlinGSAI), "RunAgentManager2");
+
+            // Ships, missiles and beams
+            Redirect(typeof(Ship), "EngageStarDrive", typeof(GremlinShip), "EngageStarDrive2");
+            Redirect(typeof(Ship), "InitializeStatus", typeof(GremlinShip), "InitializeStatus2");
+            Redirect(typeof(Ship), "GetStrength", typeof(GremlinShip), "GetStrength");
+            Redirect(typeof(Ship), "GetMaintCost", typeof(GremlinShip), "GetMaintCost");
+            Redirect(typeof(Ship), "ScrambleAssaultShips", typeof(GremlinShip), "ScrambleAssaultShips");
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector3));
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector2));
+            Redirect(typeof(Ship), "CheckIfInsideFireArc", typeof(GremlinShip), "CheckIfInsideFireArc", typeof(Weapon), typeof(Vector2), typeof(float));
+            Redirect(typeof(Ship), "RenderOverlay", typeof(GremlinShip), "RenderOverlay");
+            Redirect(typeof(Ship), "GetFTLSpeed", typeof(GremlinShip), "GetFTLSpeed");
+            Redirect(typeof(MissileAI), "Think", typeof(GremlinMissileAI), "Think2");
+            Redirect(typeof(MissileAI), "ChooseTarget", typeof(GremlinMissileAI), "ChooseTarget2");
+            Redirect(typeof(Beam), "Update", typeof(PrileNorBeam), "Update", typeof(Vector2), typeof(Vector2), typeof(int), typeof(Matrix), typeof(Matrix), typeof(float));
         }
 
         /// <summary>

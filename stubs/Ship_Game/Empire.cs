@@ -187,6 +187,8 @@ namespace Ship_Game
                     return true;
             return false;
         }
+
+        public Dictionary<string, bool> GetTrDict() => UnlockedTroopDict;
     }
 
     public static class EmpireManager
@@ -294,6 +296,10 @@ namespace Ship_Game
         public BatchRemovalCollection<Mole> MoleList = new BatchRemovalCollection<Mole>();
 
         public float BaseReproductiveRate;
+
+        public string WarpStart;
+        public string PrototypeShip;
+        public float FTLBonus;
     }
 
     public class DTrait

@@ -7,8 +7,6 @@ namespace Ship_Game
     {
         public static int GetRandomIndex(int count) => RandomMath.Random.Next(count);
 
-        public static float findAngleToTarget(Vector2 origin, Vector2 target) => 0f;
-
         public static Vector2 GeneratePointOnCircle(float angle, Vector2 center, float distance) => center;
     }
 }

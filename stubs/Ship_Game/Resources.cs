@@ -18,6 +18,9 @@ namespace Ship_Game
         public static Dictionary<string, Artifact> ArtifactsDict = new Dictionary<string, Artifact>();
         public static List<Encounter> Encounters = new List<Encounter>();
         public static XmlSerializer EconSerializer = new XmlSerializer(typeof(EconomicResearchStrategy));
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+        public static Dictionary<string, Good> GoodsDict = new Dictionary<string, Good>();
+        public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
 
         public static void LoadItAll()
         {
@@ -32,8 +35,6 @@ namespace Ship_Game
             return new Troop { Name = t.Name, Description = t.Description, Owner = Owner };
         }
 
-        public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
-        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
         public static XmlSerializer serializer_shipdata = new XmlSerializer(typeof(ShipData));
         public static Dictionary<string, ExplorationEvent> EventsDict = new Dictionary<string, ExplorationEvent>();
 
@@ -152,6 +153,8 @@ namespace Ship_Game
         public static object ObjectManagerLocker = new object();
 
         public static object TaskLocker = new object();
+
+        public static int WeaponArcChecks;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
@@ -241,7 +244,7 @@ namespace Ship_Game
         {
         }
 
-        public static Microsoft.Xna.Framework.Audio.Cue GetCue(string CueName) => new Microsoft.Xna.Framework.Audio.Cue();
+        public static Microsoft.Xna.Framework.Audio.Cue GetCue(string CueName) => new Microsoft.Xna.Framework.Audio.Cue(CueName);
     }
 
     public class RandomEvent

@@ -2,6 +2,9 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Ship_Game.Gameplay;
 
 namespace Ship_Game.Gameplay
 {
@@ -19,14 +22,13 @@ namespace Ship_Game.Gameplay
         SystemDefender
     }
 
-    public class Ship
+    public class Ship : GameplayObject
     {
         public static UniverseScreen universeScreen;
 
         public string Name = "";
         public string Role = "";
         public Empire loyalty;
-        public Vector2 Center;
         public bool isColonyShip;
         public float CargoSpace_Max;
         public bool isCloaked;
@@ -123,6 +125,99 @@ namespace Ship_Game.Gameplay
         public List<ShipModule> GetHangars() => Hangars;
         public int GetTechScore() => TechScore;
         public ShipData GetShipData() => shipData;
+
+        public float InhibitedTimer;
+        public bool isSpooling;
+        public bool RecallFightersBeforeFTL;
+        public bool disabled;
+        public bool dying;
+        public float ScuttleTimer;
+        public float SensorRange;
+        public MoveState engineState;
+        public AudioListener audioListener;
+        public AudioEmitter emitter;
+        public float Mass;
+        public float mass;
+        public float ShipMass;
+        public float Thrust;
+        public float shield_max;
+        public float shield_power;
+        public float shield_percent;
+        public float armor_max;
+        public int CrewRequired;
+        public int CrewSupplied;
+        public float WarpMassCapacity;
+        public float WarpThrust;
+        public int number_alive_modules;
+        public float number_Internal_modules;
+        public float number_Alive_Internal_modules;
+        public float OrdAddedPerSecond;
+        public float rotationRadiansPerSecond;
+        public float MechanicalBoardingDefense;
+        public float TroopBoardingDefense;
+        public bool HasTroopBay;
+        public List<Weapon> Weapons = new List<Weapon>();
+        public bool isCloaking;
+        public float maxWeaponsRange;
+        public bool InFrustum;
+        private int FTLCount;
+        private float FTLSpeed;
+        private bool troopsOut;
+        private Cue Jump;
+        public enum MoveState
+        {
+            Sublight,
+            Warp,
+            AfterBurner
+        }
+        public bool IsTethered() => TetheredTo != null;
+        public float GetSTLSpeed() => velocityMaximum;
+        public float GetAfterBurnerSpeed() => velocityMaximum;
+        public bool DoneRecovering() => true;
+
+        public void RecoverAssaultShips()
+        {
+        }
+
+        public void RecoverFighters()
+        {
+        }
+
+        public void ResetJumpTimer()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void EngageStarDrive()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void InitializeStatus()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void ScrambleAssaultShips()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool CheckIfInsideFireArc(Weapon w, Vector3 PickedPos) => false;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public bool CheckIfInsideFireArc(Weapon w, Vector2 PickedPos) => false;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static bool CheckIfInsideFireArc(Weapon w, Vector2 PickedPos, float Rotation) => false;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void RenderOverlay(SpriteBatch spriteBatch, Rectangle where, bool ShowModules)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public float GetFTLSpeed() => FTLSpeed;
     }
 
     public class ArtificialIntelligence
@@ -163,6 +258,10 @@ namespace Ship_Game.Gameplay
         {
             State = AIState.Scrap;
         }
+
+        public bool inOrbit;
+        public CombatState CombatState;
+        public GameplayObject Target;
     }
 
     public class Fleet
@@ -207,11 +306,6 @@ namespace Ship_Game.Gameplay
 
         public MilitaryTask Task;
     }
-
-    public class ModuleSlot
-    {
-        public ShipModule module;
-    }
 }
 
 namespace Ship_Game
@@ -227,6 +321,8 @@ namespace Ship_Game
 
         public bool IsOrbitalDefense;
         public List<ModuleSlotData> ModuleSlotList = new List<ModuleSlotData>();
+
+        public string SelectionGraphic = "";
     }
 
     public class ShipModule
@@ -239,5 +335,43 @@ namespace Ship_Game
 
         public int MaximumHangarShipSize;
         public bool IsTroopBay;
+
+        public bool isDummy;
+        public bool Powered;
+        public bool Active;
+        public Weapon InstalledWeapon;
+        public string hangarShipUID;
+        public bool IsSupplyBay;
+        public ShipModuleType ModuleType;
+        public float shield_power;
+        public float shield_power_max;
+        public float shield_radius;
+        public int XSIZE;
+        public float ResourceStorageAmount;
+        public string ResourceStored;
+        public int TroopsSupplied;
+        public float SensorRange;
+        public int TroopCapacity;
+        public float MechanicalBoardingDefense;
+        public float Mass;
+        public float WarpMassCapacity;
+        public float thrust;
+        public float PowerStoreMax;
+        public float PowerFlowMax;
+        public float PowerDraw;
+        public float Cargo_Capacity;
+        public float OrdinanceCapacity;
+        public float hangarTimer;
+        public float FieldOfFire;
+        public float facing;
+        public Vector2 Center;
+        public Vector2 XMLPosition;
+        private Ship hangarShip;
+
+        public Ship GetHangarShip() => hangarShip;
+
+        public void LaunchBoardingParty(Troop troop)
+        {
+        }
     }
 }

@@ -239,13 +239,6 @@ namespace Ship_Game
         }
     }
 
-    public static class Primitives2D
-    {
-        public static void FillRectangle(SpriteBatch spriteBatch, Rectangle rect, Color color)
-        {
-        }
-    }
-
     public static partial class HelperFunctions
     {
         public static bool CheckIntersection(Rectangle rect, Vector2 pos) => rect.Contains(pos);

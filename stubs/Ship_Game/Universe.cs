@@ -16,6 +16,7 @@ namespace Ship_Game
         public bool Debug;
         public NotificationManager NotificationManager;
         public List<Ship> MasterShipList = new List<Ship>();
+        public Vector3 camPos;
 
         public UniverseScreen()
         {
@@ -23,7 +24,6 @@ namespace Ship_Game
         }
 
         public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
-        public Vector3 camPos;
         public float camHeight;
         public Empire player;
         public enum UnivScreenState
@@ -252,6 +252,7 @@ namespace Ship_Game
 
         public float MaxProductionPotential;
         public float GetMaxProductionPotential() => MaxProductionPotential;
+
     }
 
     public class Building
@@ -308,6 +309,14 @@ namespace Ship_Game
             this.p = p;
         }
 
+        public int SoftAttack;
+        public int HardAttack;
+        private Ship ship;
+
+        public void SetShip(Ship s)
+        {
+            ship = s;
+        }
     }
 
     public class Notification

@@ -4,6 +4,18 @@ namespace Microsoft.Xna.Framework.Graphics
     public class GraphicsDevice
     {
     }
+
+    public class BasicEffect
+    {
+        public Matrix View;
+        public Matrix Projection;
+    }
+
+    public struct VertexPositionTexture
+    {
+        public Vector3 Position;
+        public Vector2 TextureCoordinate;
+    }
 }
 
 namespace Microsoft.Xna.Framework.Graphics
