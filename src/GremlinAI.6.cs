@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Ship_Game;
 using Ship_Game.Gameplay;
-using Ship_Game.SpaceCombat;
 using System;
 using System.Collections.Generic;
 using System.Linq;

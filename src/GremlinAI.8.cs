@@ -9,26 +9,8 @@ using Fasterflect;
 
 namespace Stardrive_RalreVex.Mods
 {
-	internal class GremlinAI : ArtificialIntelligence
+	internal partial class GremlinAI : ArtificialIntelligence
 	{       
-        private float findNewPosTimer { get; set; }
-		private Vector2 OrbitPos { get; set; }
-		private float OrbitalAngle { get; set; }
-		private Planet awaitClosest { get; set; }
-		private float TryRepairsTimer { get; set; }
-		private FleetDataNode node { get; set; }
-        private Vector2 FinalFacingVector { get; set; }
-		private float DesiredFacing { get; set; }
-        private GameplayObject fireTarget { get; set; }
-		private float ScanForThreatTimer { get; set; }
-        private float runTimer { get; set; }
-        private bool AttackRunStarted { get; set; }
-        private Vector2 aiNewDir { get; set; }
-        private float AttackRunAngle { get; set; }
-        private Vector2 AttackVector { get; set; }
-        private float DistanceLast { get; set; }
-        private Goal ColonizeGoal { get; set; }
-        private float countdown { get; set; }
         
         /// <summary>
         /// Static switches shared by every GremlinAI instance.
@@ -41,8 +23,7 @@ namespace Stardrive_RalreVex.Mods
         /// <summary>
         /// These delegates read and write private fields of the base ArtificialIntelligence by
         /// name, so a renamed field in the game breaks this when the type is first loaded. The
-        /// local properties above with the same names are separate storage and are not synced with
-        /// the base fields.
+        /// properties with the same names in GremlinAI.cs read and write through them.
         /// </summary>
         public static readonly MemberGetter GetfindNewPosTimer =
             typeof(ArtificialIntelligence)

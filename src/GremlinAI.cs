@@ -66,7 +66,14 @@ namespace Stardrive_RalreVex.Mods
         /// Public flag owned by this class, not a wrapper around hidden state; it starts false for
         /// every new instance.
         /// </summary>
-        public bool troopsout = false;
+        public bool troopsout
+        {
+            get { lock (TroopsOutByAI) return TroopsOutByAI.TryGetValue(this, out bool value) ? value : false; }
+            set { lock (TroopsOutByAI) TroopsOutByAI[this] = value; }
+        }
+
+        // this is the host's ArtificialIntelligence at run time, so the flag is kept here, one per ship AI.
+        private static readonly Dictionary<ArtificialIntelligence, bool> TroopsOutByAI = new Dictionary<ArtificialIntelligence, bool>();
 		public void DoRepairDroneLogic(Weapon w, float elapsedTime)
         {
 			// Arguments are passed boxed in order (weapon, elapsed seconds), matching the hidden

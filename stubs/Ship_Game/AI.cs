@@ -71,6 +71,29 @@ namespace Ship_Game
         {
             empire = e;
         }
+
+        public int Step;
+        public System.Guid guid = System.Guid.NewGuid();
+        public System.Guid TetherTarget;
+        public Microsoft.Xna.Framework.Vector2 TetherOffset;
+        public Microsoft.Xna.Framework.Vector2 BuildPosition;
+        public string ToBuildUID;
+        public Gameplay.Ship beingBuilt;
+        private Planet markedPlanet;
+        private Gameplay.Fleet fleet;
+        private Planet PlanetBuildingAt;
+
+        public Planet GetMarkedPlanet() => markedPlanet;
+
+        public void SetFleet(Gameplay.Fleet f)
+        {
+            fleet = f;
+        }
+
+        public void SetPlanetWhereBuilding(Planet p)
+        {
+            PlanetBuildingAt = p;
+        }
     }
 
     public class EconomicResearchStrategy

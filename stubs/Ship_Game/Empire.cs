@@ -145,6 +145,31 @@ namespace Ship_Game
         public void UpdateFleets(float elapsedTime)
         {
         }
+
+        public static float ProjectorRadius;
+        public List<SpaceRoad> SpaceRoadsList = new List<SpaceRoad>();
+        private List<SolarSystem> OwnedSolarSystems = new List<SolarSystem>();
+
+        public GSAI GetGSAI() => GSAI;
+        public BatchRemovalCollection<Ship> GetShips() => OwnedShips;
+        public List<SolarSystem> GetOwnedSystems() => OwnedSolarSystems;
+        public Planet.ColonyType AssessColonyNeeds(Planet p) => Planet.ColonyType.Core;
+
+        public void AddPlanet(Planet p)
+        {
+            OwnedPlanets.Add(p);
+        }
+
+        public void AddTradeMoney(float HowMuch)
+        {
+            TradeMoneyAddedThisTurn += HowMuch;
+            Money += HowMuch;
+        }
+
+        public void DamageRelationship(Empire Remnants, string why, float Amount, Planet p)
+        {
+            Relationships[Remnants].Strength -= Amount;
+        }
     }
 
     public static class EmpireManager
@@ -248,6 +273,8 @@ namespace Ship_Game
         public bool Privatization;
         public int ArmorPiercingBonus;
         public bool Inhibitors;
+
+        public float EmpireFertilityBonus;
     }
 
     public class DTrait
@@ -294,6 +321,8 @@ namespace Ship_Game
         public void UpdatePlayerRelations(Empire us, Empire them)
         {
         }
+
+        public bool Treaty_Peace;
     }
 
     public enum AgentMission

@@ -33,6 +33,27 @@ namespace Ship_Game
         }
 
         public static Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D> TextureDict = new Dictionary<string, Microsoft.Xna.Framework.Graphics.Texture2D>();
+
+        public static Dictionary<string, Ship> ShipsDict = new Dictionary<string, Ship>();
+
+        public static Building GetBuilding(string whichBuilding) => BuildingsDict[whichBuilding];
+
+        public static Ship CreateShipAtPoint(string key, Empire Owner, Vector2 p)
+        {
+            if (!ShipsDict.TryGetValue(key, out Ship template))
+                return null;
+            var ship = new Ship { Name = template.Name, Role = template.Role, loyalty = Owner, Center = p, Position = p };
+            Owner.AddShip(ship);
+            return ship;
+        }
+
+        public static Ship CreateShipFromHangar(string key, Empire Owner, Vector2 p, Ship parent)
+        {
+            Ship ship = CreateShipAtPoint(key, Owner, p);
+            if (ship != null)
+                ship.Mothership = parent;
+            return ship;
+        }
     }
 
     public class Technology
@@ -112,6 +133,9 @@ namespace Ship_Game
         public static int RemnantKills;
         public static float FTLInSystemModifier = 1f;
         public static bool PlanetaryGravityWells = true;
+
+        public static object WayPointLock = new object();
+        public static bool ForceFullSim;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
@@ -141,6 +165,8 @@ namespace Ship_Game
         {
             StarDate = date;
         }
+
+        public List<string> Events = new List<string>();
     }
 
     public class NRO

@@ -145,5 +145,10 @@ namespace Ship_Game
     public static class HelperFunctions
     {
         public static bool CheckIntersection(Rectangle rect, Vector2 pos) => rect.Contains(pos);
+
+        public static Vector2 FindVectorToTarget(Vector2 Origin, Vector2 Target) => Vector2.Normalize(Target - Origin);
+
+        public static Vector2 findPointFromAngleAndDistanceUsingRadians(Vector2 position, float angle, float distance) =>
+            position + new Vector2((float)System.Math.Sin(angle), -(float)System.Math.Cos(angle)) * distance;
     }
 }

@@ -23,6 +23,10 @@ namespace Ship_Game
         }
 
         public Dictionary<System.Guid, Planet> PlanetsDict = new Dictionary<System.Guid, Planet>();
+
+        public static SpatialManager ShipSpatialManager = new SpatialManager();
+        public RandomThreadMath DeepSpaceRNG = new RandomThreadMath();
+        public Empire player;
     }
 
     public class UniverseData
@@ -51,6 +55,8 @@ namespace Ship_Game
         public List<Empire> OwnerList = new List<Empire>();
         public float combatTimer;
         public float DangerTimer;
+
+        public RandomThreadMath RNG = new RandomThreadMath();
     }
 
     public class Planet
@@ -81,14 +87,45 @@ namespace Ship_Game
         {
         }
 
-        public void AssignTroopToTile(Troop troop)
+        public bool AssignTroopToTile(Troop troop)
         {
             TroopsHere.Add(troop);
+            return true;
         }
 
         public bool AllowInfantry;
 
         public bool CanBuildInfantry() => AllowInfantry;
+
+        public enum ColonyType
+        {
+            Core,
+            Colony,
+            Industrial,
+            Research,
+            Agricultural,
+            Military
+        }
+
+        public bool habitable = true;
+        public ColonyType colonyType;
+        public float FoodHere;
+        public float ProductionHere;
+        public float MAX_STORAGE;
+        public float MaxPopulation;
+        public float MaxPopBonus;
+        public float TerraformPoints;
+        public int Crippled_Turns;
+        public List<Projectile> Projectiles = new List<Projectile>();
+        public BatchRemovalCollection<QueueItem> ConstructionQueue = new BatchRemovalCollection<QueueItem>();
+
+        public void InitializeSliders(Empire o)
+        {
+        }
+
+        public void AssignBuildingToTileOnColonize(Building b)
+        {
+        }
     }
 
     public class Building
@@ -96,6 +133,8 @@ namespace Ship_Game
         public string Name = "";
         public float Cost;
         public bool IsCommodity;
+
+        public bool Unique;
     }
 
     public class Troop
@@ -103,6 +142,10 @@ namespace Ship_Game
         public string Name = "";
         public string Description = "";
         public Empire Owner;
+
+        public float Strength;
+
+        public Empire GetOwner() => Owner;
     }
 
     public class Notification
@@ -139,6 +182,8 @@ namespace Ship_Game
         public void AddMoneyWarning() => Add("Money", null, null, null);
         public void AddRebellionNotification(Planet beingInvaded, Empire Invader) => Add(beingInvaded.Name, Invader, beingInvaded, "SnapToPlanet");
         public void AddResearchComplete(string unlocked, Empire emp) => Add(unlocked, emp, unlocked, "ResearchScreen");
+
+        public void AddColonizedNotification(Planet wasColonized, Empire emp) => Add(wasColonized.Name, emp, wasColonized, "SnapToPlanet");
     }
 
     public class YouLoseScreen : GameScreen
