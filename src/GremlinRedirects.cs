@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Ship_Game;
+using Ship_Game.Gameplay;
 
 namespace Stardrive_RalreVex.Mods
 {
@@ -41,6 +42,51 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(AgentComponent), "HandleInput", typeof(GremlinAgentComponent), "HandleInput2");
             Redirect(typeof(MissionEntry), "Initialize", typeof(GremlinMissionEntry), "Initialize2");
             Redirect(typeof(MissionEntry), "HandleInput", typeof(GremlinMissionEntry), "HandleInput2");
+
+            // Ship AI (GremlinAI; DoRepairDroneLogic and GetNearby call the host's own and stay out)
+            Redirect(typeof(ArtificialIntelligence), "SetCombatStatus", typeof(GremlinAI), "SetCombatStatus");
+            Redirect(typeof(ArtificialIntelligence), "ScanForCombatTargets", typeof(GremlinAI), "ScanForCombatTargets2");
+            Redirect(typeof(ArtificialIntelligence), "FireOnTarget", typeof(GremlinAI), "FireOnTarget");
+            Redirect(typeof(ArtificialIntelligence), "FireOnTargetNonVisible", typeof(GremlinAI), "FireOnTargetNonVisible2");
+            Redirect(typeof(ArtificialIntelligence), "DoOrbit", typeof(GremlinAI), "DoOrbit2");
+            Redirect(typeof(ArtificialIntelligence), "AwaitOrders", typeof(GremlinAI), "AwaitOrders");
+            Redirect(typeof(ArtificialIntelligence), "AwaitOrdersPlayer", typeof(GremlinAI), "AwaitOrdersPlayer");
+            Redirect(typeof(ArtificialIntelligence), "DoCombat", typeof(GremlinAI), "DoCombat");
+            Redirect(typeof(ArtificialIntelligence), "DoNonFleetArtillery", typeof(GremlinAI), "DoNonFleetArtillery");
+            Redirect(typeof(ArtificialIntelligence), "DoAttackRun", typeof(GremlinAI), "DoAttackRun");
+            Redirect(typeof(ArtificialIntelligence), "DoHoldPositionCombat", typeof(GremlinAI), "DoHoldPositionCombat");
+            Redirect(typeof(ArtificialIntelligence), "DoAssaultShipCombat", typeof(GremlinAI), "DoAssaultShipCombat");
+            Redirect(typeof(ArtificialIntelligence), "DoEvadeCombat", typeof(GremlinAI), "DoEvadeCombat");
+            Redirect(typeof(ArtificialIntelligence), "OrderAssaultPlanet", typeof(GremlinAI), "OrderAssaultPlanet");
+            Redirect(typeof(ArtificialIntelligence), "OrderMoveTowardsPosition", typeof(GremlinAI), "OrderMoveTowardsPosition");
+            Redirect(typeof(ArtificialIntelligence), "OrderTransportPassengers", typeof(GremlinAI), "OrderTransportPassengers2");
+            Redirect(typeof(ArtificialIntelligence), "RotateToFaceMovePosition", typeof(GremlinAI), "RotateToFaceMovePosition");
+            Redirect(typeof(ArtificialIntelligence), "RotateToDesiredFacing", typeof(GremlinAI), "RotateToDesiredFacing");
+            Redirect(typeof(ArtificialIntelligence), "RotateInLineWithVelocity", typeof(GremlinAI), "RotateInLineWithVelocity");
+            Redirect(typeof(ArtificialIntelligence), "DoReturnToHangar", typeof(GremlinAI), "DoReturnToHangar");
+            Redirect(typeof(ArtificialIntelligence), "ScrapShip", typeof(GremlinAI), "ScrapShip");
+            Redirect(typeof(ArtificialIntelligence), "MoveToWithin1000", typeof(GremlinAI), "MoveToWithin1000");
+            Redirect(typeof(ArtificialIntelligence), "MoveToWithin1000Fleet", typeof(GremlinAI), "MoveToWithin1000Fleet");
+            Redirect(typeof(ArtificialIntelligence), "MakeFinalApproach", typeof(GremlinAI), "MakeFinalApproach");
+            Redirect(typeof(ArtificialIntelligence), "MakeFinalApproachFleet", typeof(GremlinAI), "MakeFinalApproachFleet");
+            Redirect(typeof(ArtificialIntelligence), "StopWithBackwardsThrust", typeof(GremlinAI), "StopWithBackwardsThrust");
+            Redirect(typeof(ArtificialIntelligence), "Stop", typeof(GremlinAI), "Stop", typeof(float), typeof(ArtificialIntelligence.ShipGoal));
+            Redirect(typeof(ArtificialIntelligence), "PlotCourseToNew", typeof(GremlinAI), "PlotCourseToNew2");
+            Redirect(typeof(ArtificialIntelligence), "Colonize", typeof(GremlinAI), "Colonize");
+            Redirect(typeof(ArtificialIntelligence), "DoRebase", typeof(GremlinAI), "DoRebase");
+            Redirect(typeof(ArtificialIntelligence), "DoSystemDefense", typeof(GremlinAI), "DoSystemDefense");
+            Redirect(typeof(ArtificialIntelligence), "DoOreDrop", typeof(GremlinAI), "DoOreDrop");
+            Redirect(typeof(ArtificialIntelligence), "PickupPassengers", typeof(GremlinAI), "PickupPassengers");
+            Redirect(typeof(ArtificialIntelligence), "DropoffPassengers", typeof(GremlinAI), "DropoffPassengers");
+            Redirect(typeof(ArtificialIntelligence), "DoDeploy", typeof(GremlinAI), "DoDeploy");
+            Redirect(typeof(ArtificialIntelligence), "PickupGoods", typeof(GremlinAI), "PickupGoods");
+            Redirect(typeof(ArtificialIntelligence), "DropoffGoods", typeof(GremlinAI), "DropoffGoods");
+            Redirect(typeof(ArtificialIntelligence), "DoMineAsteroids", typeof(GremlinAI), "DoMineAsteroids");
+            Redirect(typeof(ArtificialIntelligence), "DoTroopToShip", typeof(GremlinAI), "DoTroopToShip");
+            Redirect(typeof(ArtificialIntelligence), "DoBoardShip", typeof(GremlinAI), "DoBoardShip");
+            Redirect(typeof(ArtificialIntelligence), "DoSupplyShip", typeof(GremlinAI), "DoSupplyShip");
+            Redirect(typeof(ArtificialIntelligence), "DoRefit", typeof(GremlinAI), "DoRefit");
+            Redirect(typeof(ArtificialIntelligence), "DoLandTroop", typeof(GremlinAI), "DoLandTroop");
         }
 
         /// <summary>
