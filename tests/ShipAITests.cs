@@ -1,0 +1,331 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Ship_Game;
+using Ship_Game.Gameplay;
+using Xunit;
+using Plan = Ship_Game.Gameplay.ArtificialIntelligence.Plan;
+using ShipGoal = Ship_Game.Gameplay.ArtificialIntelligence.ShipGoal;
+
+namespace Stardrive_RalreVex.Tests
+{
+    public class ShipAITests
+    {
+        private static Empire NewEmpire(string name)
+        {
+            var e = new Empire();
+            e.data.Traits.Name = name;
+            Host.Set(e, "GSAI", new GSAI(e));
+            return e;
+        }
+
+        private static Ship NewShip(Empire e, float x = 0f, float y = 0f)
+        {
+            Host.Start();
+            ArtificialIntelligence.universeScreen = new UniverseScreen { PlayerLoyalty = "Player" };
+            var ship = new Ship { loyalty = e, Center = new Vector2(x, y), Position = new Vector2(x, y), speed = 100f, velocityMaximum = 100f, rotationRadiansPerSecond = 1f, Range = 1000000f };
+            foreach (string good in new[] { "Food", "Production", "Colonists_1000" })
+                ship.GetCargo()[good] = 0f;
+            return ship;
+        }
+
+        private static object Run(Ship ship, string method, params object[] args) => Host.Call(ship.GetAI(), method, args);
+
+        private static ShipGoal Goal(Plan plan, float x = 0f, float y = 0f) => new ShipGoal(plan, new Vector2(x, y), 0f) { SpeedLimit = 100f };
+
+        private static Planet NewPlanet(float x, float y) => new Planet { Position = new Vector2(x, y), system = new SolarSystem() };
+
+        private static ShipModule Module(Ship parent) => new ShipModule { Parent = parent, installedSlot = new ModuleSlot() };
+
+        [Fact]
+        public void OreDropClearsTheOrders()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.MineAsteroidDrop));
+
+            Run(ship, "DoOreDrop", 1f);
+
+            Assert.Empty(ship.GetAI().OrderQueue);
+        }
+
+        [Fact]
+        public void SystemDefenseTakesTheShipsSystemAndPicksItsNearestPlanet()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.system = new SolarSystem();
+            Planet far = NewPlanet(0f, 9000f), near = NewPlanet(0f, 3000f);
+            ship.system.PlanetList.AddRange(new[] { far, near });
+
+            Run(ship, "DoSystemDefense", 1f);
+
+            Assert.Same(ship.system, ship.GetAI().SystemToDefend);
+            Assert.Same(near, Host.Get<Planet>(ship.GetAI(), "awaitClosest"));
+        }
+
+        [Fact]
+        public void RebaseLandsTheTroopAndRemovesTheShip()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            var troop = new Troop();
+            ship.TroopList.Add(troop);
+            Planet planet = NewPlanet(0f, 0f);
+
+            Run(ship, "DoRebase", new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { TargetPlanet = planet });
+
+            Assert.Contains(troop, planet.TroopsHere);
+            Assert.Empty(ship.TroopList);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void ScrappingNearThePlanetGivesHalfTheCostAsProduction()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.Cost = 100f;
+            Planet planet = NewPlanet(0f, 1000f);
+
+            Run(ship, "ScrapShip", 1f, new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { TargetPlanet = planet });
+
+            Assert.Equal(50f, planet.ProductionHere);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void ReturningToTheHangarHandsTheTroopBackAndFreesTheHangar()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e, 0f, 500f), mother = NewShip(e);
+            mother.TroopCapacity = 2;
+            ShipModule hangar = Module(mother);
+            hangar.hangarTimerConstant = 30f;
+            hangar.SetHangarShip(ship);
+            mother.Hangars.Add(hangar);
+            ship.Mothership = mother;
+            var troop = new Troop();
+            ship.TroopList.Add(troop);
+
+            Run(ship, "DoReturnToHangar", 1f);
+
+            Assert.Contains(troop, mother.TroopList);
+            Assert.Null(hangar.GetHangarShip());
+            Assert.Equal(30f, hangar.hangarTimer);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void TroopToShipMovesTheTroopAcross()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e, 0f, 100f), target = NewShip(e);
+            target.TroopCapacity = 1;
+            ship.TroopList.Add(new Troop());
+            ship.GetAI().EscortTarget = target;
+
+            Run(ship, "DoTroopToShip", 1f);
+
+            Assert.Single(target.TroopList);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void BoardingPutsTheTroopAboardTheEnemy()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 500f), enemy = NewShip(NewEmpire("B"));
+            ship.TroopList.Add(new Troop());
+            ship.GetAI().EscortTarget = enemy;
+
+            Run(ship, "DoBoardShip", 1f);
+
+            Assert.Single(enemy.TroopList);
+            Assert.True(ship.GetAI().hasPriorityTarget);
+            Assert.Equal(AIState.BoardShip, ship.GetAI().State);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void SupplyShipDeliversOrdnanceUpToTheMaximum()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e, 0f, 100f), target = NewShip(e), mother = NewShip(e);
+            target.Ordinance = 80f;
+            target.OrdinanceMax = 100f;
+            ShipModule hangar = Module(mother);
+            hangar.SetHangarShip(ship);
+            mother.Hangars.Add(hangar);
+            ship.Mothership = mother;
+            ship.GetAI().EscortTarget = target;
+
+            Run(ship, "DoSupplyShip", 1f, new ShipGoal(Plan.SupplyShip, Vector2.Zero, 0f) { VariableNumber = 50f });
+
+            Assert.Equal(100f, target.Ordinance);
+            Assert.Equal(1f, hangar.hangarTimer);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void TroopShipLandsItsTroopOnThePlanet()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 3000f);
+            ship.Role = "troop";
+            var troop = new Troop();
+            ship.TroopList.Add(troop);
+            Planet planet = NewPlanet(0f, 0f);
+
+            Run(ship, "DoLandTroop", 1f, new ShipGoal(Plan.InvadeOrbital, Vector2.Zero, 0f) { TargetPlanet = planet });
+
+            Assert.Contains(troop, planet.TroopsHere);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void AssaultOrderQueuesAnOrbitalInvasion()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.DoCombat));
+            Planet planet = NewPlanet(0f, 0f);
+
+            ship.GetAI().OrderAssaultPlanet(planet);
+
+            ShipGoal goal = Assert.Single(ship.GetAI().OrderQueue);
+            Assert.Equal(Plan.InvadeOrbital, goal.Plan);
+            Assert.Same(planet, goal.TargetPlanet);
+            Assert.Equal(AIState.AssaultPlanet, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void MoveOrderQueuesTurnMoveStopAndFacing()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+
+            ship.GetAI().OrderMoveTowardsPosition(new Vector2(0f, -5000f), 0f, new Vector2(0f, -1f), true);
+
+            Assert.Equal(new Vector2(0f, -5000f), Assert.Single(ship.GetAI().ActiveWayPoints));
+            Assert.Equal(new[] { Plan.RotateToDesiredFacing, Plan.MoveToWithin1000, Plan.StopAtEndOfMove, Plan.ApplyFinalMovementFacing, Plan.RotateToFaceMovePosition },
+                ship.GetAI().OrderQueue.Select(g => g.Plan).ToArray());
+            Assert.Equal(AIState.MoveTo, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void CourseOutOfRangeGoesThroughTheEmpiresProjector()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            ship.Range = 1000f;
+            Ship projector = NewShip(e, 0f, -900f);
+            projector.Name = "Subspace Projector";
+            e.AddShip(projector);
+
+            Run(ship, "PlotCourseToNew", new Vector2(0f, -10000f), Vector2.Zero);
+
+            Assert.Equal(new[] { new Vector2(0f, -900f), new Vector2(0f, -10000f) }, ship.GetAI().ActiveWayPoints);
+        }
+
+        [Fact]
+        public void StoppingEndsTheMove()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.Velocity = new Vector2(0f, 100f);
+            ship.VelocityLast = new Vector2(0f, 50f);
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.StopAtEndOfMove));
+
+            Run(ship, "Stop", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Equal(Vector2.Zero, ship.Velocity);
+            Assert.Empty(ship.GetAI().OrderQueue);
+        }
+
+        [Fact]
+        public void BackwardsThrustStopsAShipMovingAwayFromItsGoal()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.Velocity = new Vector2(0f, 100f);
+            ship.GetAI().HasPriorityOrder = true;
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.StopAtEndOfMove, 0f, -5000f));
+
+            Run(ship, "StopWithBackwardsThrust", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Equal(Vector2.Zero, ship.Velocity);
+            Assert.Empty(ship.GetAI().OrderQueue);
+            Assert.False(ship.GetAI().HasPriorityOrder);
+        }
+
+        [Fact]
+        public void RotatePlansTurnTheShipTowardTheirGoal()
+        {
+            Ship toMove = NewShip(NewEmpire("A")), toFacing = NewShip(toMove.loyalty), toVelocity = NewShip(toMove.loyalty);
+            toVelocity.Velocity = new Vector2(100f, 0f);
+
+            Run(toMove, "RotateToFaceMovePosition", 0.5f, Goal(Plan.RotateToFaceMovePosition, 1000f, 0f));
+            Run(toFacing, "RotateToDesiredFacing", 0.5f, new ShipGoal(Plan.RotateToDesiredFacing, Vector2.Zero, MathHelper.PiOver2));
+            Run(toVelocity, "RotateInLineWithVelocity", 0.5f, Goal(Plan.RotateToFaceMovePosition));
+
+            Assert.Equal(0.5f, toMove.Rotation, 4);
+            Assert.Equal(0.5f, toFacing.Rotation, 4);
+            Assert.Equal(0.5f, toVelocity.Rotation, 4);
+        }
+
+        [Fact]
+        public void MoveWithin1000EndsNearTheLastWaypoint()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 1000f);
+            ship.GetAI().ActiveWayPoints.Enqueue(Vector2.Zero);
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.MoveToWithin1000));
+
+            Run(ship, "MoveToWithin1000", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Empty(ship.GetAI().OrderQueue);
+            Assert.True(ship.isThrusting);
+        }
+
+        [Fact]
+        public void FleetMoveWithin1000EndsAtTheFleetSlot()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 500f);
+            ship.engineState = Ship.MoveState.Warp;
+            ship.GetAI().OrderQueue.AddLast(new ShipGoal(Plan.MoveToWithin1000, Vector2.Zero, 0f) { fleet = new Fleet() });
+
+            Run(ship, "MoveToWithin1000Fleet", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Empty(ship.GetAI().OrderQueue);
+            Assert.Equal(Ship.MoveState.Sublight, ship.engineState);
+        }
+
+        [Fact]
+        public void FinalApproachEndsWithinOneSecondOfTravel()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 290f);
+            ship.Velocity = new Vector2(0f, -300f);
+            ship.GetAI().OrderQueue.AddLast(new ShipGoal(Plan.MoveToWithin1000, Vector2.Zero, 0f) { SpeedLimit = 300f });
+
+            Run(ship, "MakeFinalApproach", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Empty(ship.GetAI().OrderQueue);
+            Assert.Equal(290f, Host.Get<float>(ship.GetAI(), "DistanceLast"));
+        }
+
+        [Fact]
+        public void FleetFinalApproachEndsAtTheFleetSlot()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, 50f);
+            ship.GetAI().OrderQueue.AddLast(new ShipGoal(Plan.MoveToWithin1000, Vector2.Zero, 0f) { fleet = new Fleet() });
+
+            Run(ship, "MakeFinalApproachFleet", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Empty(ship.GetAI().OrderQueue);
+            Assert.Equal(50f, Host.Get<float>(ship.GetAI(), "DistanceLast"));
+        }
+
+        [Fact]
+        public void OrbitAdvancesAroundThePlanetAndSlowsTheShip()
+        {
+            Ship ship = NewShip(NewEmpire("A"), 0f, -2500f);
+            ship.speed = 500f;
+
+            Run(ship, "DoOrbit", NewPlanet(0f, 0f), 1f);
+
+            Assert.Equal(15f, Host.Get<float>(ship.GetAI(), "OrbitalAngle"));
+            Assert.Equal(1.5f, Host.Get<float>(ship.GetAI(), "findNewPosTimer"));
+            Assert.Equal(100f, ship.speed);
+        }
+    }
+}
