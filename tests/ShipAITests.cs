@@ -327,5 +327,180 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(1.5f, Host.Get<float>(ship.GetAI(), "findNewPosTimer"));
             Assert.Equal(100f, ship.speed);
         }
+
+        [Fact]
+        public void MiningWithAFullHoldHeadsForTheNearestPlanet()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            Planet far = NewPlanet(0f, 9000f), near = NewPlanet(0f, 3000f);
+            e.GetPlanets().AddRange(new[] { far, near });
+
+            Run(ship, "DoMineAsteroids", 1f);
+
+            ShipGoal drop = ship.GetAI().OrderQueue.Last.Value;
+            Assert.Equal(Plan.MineAsteroidDrop, drop.Plan);
+            Assert.Same(near, drop.TargetPlanet);
+            Assert.True(ship.GetAI().IgnoreCombat);
+        }
+
+        [Fact]
+        public void DeployBuildsThePlatformAndEndsTheGoal()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            ResourceManager.ShipsDict["Test Platform"] = new Ship { Name = "Test Platform" };
+            try
+            {
+                var goal = new Goal { ToBuildUID = "Test Platform", BuildPosition = new Vector2(10f, 20f) };
+                e.GetGSAI().Goals.Add(goal);
+
+                Run(ship, "DoDeploy", new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { goal = goal });
+
+                Ship platform = Assert.Single(e.GetShips());
+                Assert.Equal("Test Platform", platform.Name);
+                Assert.Equal(new Vector2(10f, 20f), platform.Center);
+                Assert.Empty(e.GetGSAI().Goals);
+                Assert.False(ship.Active);
+            }
+            finally
+            {
+                ResourceManager.ShipsDict.Remove("Test Platform");
+            }
+        }
+
+        [Fact]
+        public void RefitQueuesThePriceDifferenceAtThePlanet()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.Cost = 420f;
+            ship.GetAI().OrbitTarget = NewPlanet(0f, 0f);
+            UniverseScreen.GamePaceStatic = 1f;
+            ResourceManager.ShipsDict["Test Refit"] = new Ship { Cost = 500f, shipData = new ShipData() };
+            try
+            {
+                Run(ship, "DoRefit", 1f, new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { VariableString = "Test Refit" });
+
+                QueueItem item = Assert.Single(ship.GetAI().OrbitTarget.ConstructionQueue);
+                Assert.Equal(90f, item.Cost);
+                Assert.True(item.isRefit);
+                Assert.False(ship.Active);
+            }
+            finally
+            {
+                ResourceManager.ShipsDict.Remove("Test Refit");
+            }
+        }
+
+        [Fact]
+        public void ColonizingTakesThePlanetAndUnloadsTheColonyModule()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e, 0f, 1000f);
+            Planet planet = NewPlanet(0f, 0f);
+            planet.Population = 10f;
+            ship.ModuleSlotList.Add(new ModuleSlot { module = new ShipModule { ModuleType = ShipModuleType.Colony, numberOfColonists = 5f, numberOfFood = 3f } });
+            var troop = new Troop();
+            ship.TroopList.Add(troop);
+
+            Run(ship, "Colonize", planet);
+
+            Assert.Same(e, planet.Owner);
+            Assert.Contains(planet, e.GetPlanets());
+            Assert.Contains(troop, planet.TroopsHere);
+            Assert.Equal(15f, planet.Population);
+            Assert.Equal(3f, planet.FoodHere);
+            Assert.False(ship.Active);
+        }
+
+        [Fact]
+        public void PassengersAreLoadedFromTheStartPlanet()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.CargoSpace_Max = 3f;
+            ship.GetAI().start = NewPlanet(0f, 0f);
+            ship.GetAI().start.Population = 100f;
+            ship.GetAI().end = NewPlanet(0f, -5000f);
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.PickupGoods));
+
+            Run(ship, "PickupPassengers");
+
+            Assert.Equal(3f, ship.GetCargo()["Colonists_1000"]);
+            Assert.Equal(97f, ship.GetAI().start.Population);
+            Assert.Equal(Plan.DropoffPassengers, ship.GetAI().OrderQueue.Last.Value.Plan);
+            Assert.Equal(AIState.PassengerTransport, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void PassengersUnloadUpToTheEndPlanetsMaximum()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.GetCargo()["Colonists_1000"] = 3f;
+            ship.GetAI().start = NewPlanet(0f, 0f);
+            ship.GetAI().end = NewPlanet(0f, -5000f);
+            ship.GetAI().end.Population = 9f;
+            ship.GetAI().end.MaxPopulation = 10f;
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.DropoffPassengers));
+
+            Run(ship, "DropoffPassengers");
+
+            Assert.Equal(0f, ship.GetCargo()["Colonists_1000"]);
+            Assert.Equal(10f, ship.GetAI().end.Population);
+        }
+
+        [Fact]
+        public void FoodIsLoadedAtTheStartForTheEnd()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.CargoSpace_Max = 5f;
+            ship.GetAI().FoodOrProd = "Food";
+            ship.GetAI().start = NewPlanet(0f, 0f);
+            ship.GetAI().start.FoodHere = 20f;
+            ship.GetAI().end = NewPlanet(0f, -5000f);
+
+            Run(ship, "PickupGoods");
+
+            Assert.Equal(5f, ship.GetCargo()["Food"]);
+            Assert.Equal(15f, ship.GetAI().start.FoodHere);
+            Assert.Equal(Plan.DropOffGoods, ship.GetAI().OrderQueue.Last.Value.Plan);
+            Assert.Equal(AIState.DropOffGoods, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void FoodIsUnloadedUpToTheStorageAndTheRestStaysAboard()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.GetCargo()["Food"] = 20f;
+            ship.CargoSpace_Used = 20f;
+            ship.GetAI().FoodOrProd = "Food";
+            ship.GetAI().end = NewPlanet(0f, 0f);
+            ship.GetAI().end.MAX_STORAGE = 100f;
+            ship.GetAI().end.FoodHere = 90.5f;
+
+            Run(ship, "DropoffGoods");
+
+            Assert.Equal(100.5f, ship.GetAI().end.FoodHere);
+            Assert.Equal(10f, ship.GetCargo()["Food"]);
+            Assert.Equal(AIState.DropOffGoods, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void PassengerTransportPicksTheNearerPlanetToStartAndTheOtherToEnd()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            Planet near = NewPlanet(0f, -2000f), far = NewPlanet(0f, -9000f);
+            near.Population = 100f;
+            far.Population = 200f;
+            near.MaxPopulation = far.MaxPopulation = 1000f;
+            e.GetPlanets().AddRange(new[] { far, near });
+
+            ship.GetAI().OrderTransportPassengers();
+
+            Assert.Same(near, ship.GetAI().start);
+            Assert.Same(far, ship.GetAI().end);
+            Assert.Equal(Plan.PickupGoods, ship.GetAI().OrderQueue.Last.Value.Plan);
+            Assert.Equal(AIState.Orbit, ship.GetAI().State);
+        }
     }
 }
