@@ -502,5 +502,223 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(Plan.PickupGoods, ship.GetAI().OrderQueue.Last.Value.Plan);
             Assert.Equal(AIState.Orbit, ship.GetAI().State);
         }
+
+        private static (Ship, Ship) Enemies(float distance)
+        {
+            Empire a = NewEmpire("A"), b = NewEmpire("B");
+            a.GetRelations()[b] = new Relationship { AtWar = true };
+            b.GetRelations()[a] = new Relationship { AtWar = true };
+            Ship ship = NewShip(a), enemy = NewShip(b, 0f, -distance);
+            enemy.inSensorRange = true;
+            ship.Weapons.Add(new Weapon { Owner = ship, moduleAttachedTo = Module(ship), ProjectileSpeed = 1000f });
+            ship.maxWeaponsRange = 2000f;
+            ship.GetAI().Target = enemy;
+            return (ship, enemy);
+        }
+
+        [Fact]
+        public void ArtilleryBacksOffWhenClosingInsideItsRange()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.Velocity = new Vector2(0f, -10f);
+
+            Run(ship, "DoNonFleetArtillery", 1f);
+
+            Assert.Equal(new Vector2(0f, 90f), ship.Velocity);
+        }
+
+        [Fact]
+        public void AttackRunStartsCloseToTheTarget()
+        {
+            var (ship, enemy) = Enemies(100f);
+            ship.Radius = enemy.Radius = 50f;
+
+            Run(ship, "DoAttackRun", 1f);
+
+            Assert.True(Host.Get<bool>(ship.GetAI(), "AttackRunStarted"));
+            Assert.Equal(1f, Host.Get<float>(ship.GetAI(), "runTimer"));
+        }
+
+        [Fact]
+        public void HoldPositionStopsAShipMovingAlongItsHeading()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.Velocity = new Vector2(0f, -50f);
+
+            Run(ship, "DoHoldPositionCombat", 1f);
+
+            Assert.Equal(Vector2.Zero, ship.Velocity);
+        }
+
+        [Fact]
+        public void AssaultShipSendsItsTroopShipsToBoardAStrongerTroopTarget()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            enemy.Role = "frigate";
+            enemy.Strength = 100f;
+            enemy.MechanicalBoardingDefense = 2f;
+            ship.TroopList.Add(new Troop { Strength = 10f });
+            Ship troopShip = NewShip(ship.loyalty);
+            troopShip.Role = "troop";
+            ShipModule bay = Module(ship);
+            bay.SetHangarShip(troopShip);
+            ship.Hangars.Add(bay);
+
+            Run(ship, "DoAssaultShipCombat", 1f);
+
+            Assert.Same(enemy, troopShip.GetAI().EscortTarget);
+        }
+
+        [Fact]
+        public void EvadeTurnsAwayFromTheEnemy()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            enemy.Center = new Vector2(1000f, 0f);
+            ship.GetAI().NearbyShips.Add(new ShipWeight { ship = enemy });
+
+            Run(ship, "DoEvadeCombat", 0.5f);
+
+            Assert.Equal(-0.5f, ship.Rotation, 4);
+            Assert.True(ship.isTurning);
+        }
+
+        [Fact]
+        public void CombatInTheOrbitRightStanceCirclesTheTarget()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.GetAI().CombatState = CombatState.OrbitRight;
+
+            Run(ship, "DoCombat", 1f);
+
+            Assert.Equal(AIState.Combat, ship.GetAI().State);
+            Assert.True(ship.InCombat);
+            Vector2 orbitPos = Host.Get<Vector2>(ship.GetAI(), "OrbitPos");
+            Assert.Equal(0f, orbitPos.X, 3);
+            Assert.Equal(-2500f, orbitPos.Y, 3);
+        }
+
+        [Fact]
+        public void CombatInASystemSendsTheAssaultShipsToTheEnemyPlanet()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.system = new SolarSystem();
+            Planet planet = NewPlanet(0f, 5000f);
+            planet.Owner = enemy.loyalty;
+            ship.system.PlanetList.Add(planet);
+            ship.TroopList.Add(new Troop { Owner = ship.loyalty });
+            Ship troopShip = NewShip(ship.loyalty);
+            ShipModule bay = Module(ship);
+            bay.IsTroopBay = true;
+            bay.SetHangarShip(troopShip);
+            ship.Hangars.Add(bay);
+
+            Run(ship, "DoCombat", 1f);
+
+            Assert.Same(planet, troopShip.GetAI().OrbitTarget);
+            Assert.Equal(Plan.InvadeOrbital, Assert.Single(troopShip.GetAI().OrderQueue).Plan);
+        }
+
+        [Fact]
+        public void FiringOnScreenAimsAtAnInternalModuleOfTheTarget()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.InFrustum = true;
+            ShipModule inner = Module(enemy);
+            enemy.ModuleSlotList.Add(new ModuleSlot { module = inner, Restrictions = Restrictions.I });
+
+            Run(ship, "FireOnTarget", 1f);
+
+            Assert.Same(inner, Host.Get<GameplayObject>(ship.GetAI(), "fireTarget"));
+        }
+
+        [Fact]
+        public void FiringOffScreenDamagesTheFirstPoweredShield()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.Ordinance = 100f;
+            var w = new Weapon { Owner = ship, fireDelay = 2f, DamageAmount = 7f, OrdinanceRequiredToFire = 5f, isBeam = true, SalvoCount = 2, explodes = true };
+            enemy.shield_power = 10f;
+            enemy.ExternalSlots.Add(new ModuleSlot { module = Module(enemy) });
+            ShipModule down = Module(enemy), up = Module(enemy);
+            up.shield_power = 5f;
+            enemy.Shields.AddRange(new[] { down, up });
+
+            Run(ship, "FireOnTargetNonVisible", w, enemy);
+
+            Assert.Equal(-630f, up.Health);
+            Assert.Equal(0f, down.Health);
+            Assert.Equal(95f, ship.Ordinance);
+            Assert.Equal(2f, w.timeToNextFire);
+        }
+
+        [Fact]
+        public void ScanPrefersTheWeightedTargetAmongTheEnemies()
+        {
+            var (ship, small) = Enemies(1000f);
+            ship.GetAI().Target = null;
+            Ship large = NewShip(small.loyalty, 0f, 1000f);
+            small.Size = 20;
+            large.Size = 150;
+            ship.GetAI().CombatAI.LargeAttackWeight = 3f;
+            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new[] { ship, small, large });
+            try
+            {
+                var target = ship.GetAI().ScanForCombatTargets(ship.Center, 30000f);
+
+                Assert.Same(large, target);
+                Assert.Equal(2, ship.GetAI().PotentialTargets.Count);
+                Assert.Contains(ship, ship.GetAI().FriendliesNearby);
+            }
+            finally
+            {
+                UniverseScreen.ShipSpatialManager.CollidableObjects.Clear();
+            }
+        }
+
+        [Fact]
+        public void CombatStatusTakesTheEnemyAsTargetAndQueuesCombat()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.GetAI().Target = null;
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.MoveToWithin1000));
+            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new[] { ship, enemy });
+            try
+            {
+                Run(ship, "SetCombatStatus", 1f);
+
+                Assert.Same(enemy, ship.GetAI().Target);
+                Assert.True(ship.InCombat);
+                Assert.Equal(15f, ship.InCombatTimer);
+                Assert.Equal(Plan.DoCombat, ship.GetAI().OrderQueue.First.Value.Plan);
+                Assert.Equal(AIState.Combat, ship.GetAI().State);
+            }
+            finally
+            {
+                UniverseScreen.ShipSpatialManager.CollidableObjects.Clear();
+            }
+        }
+
+        [Fact]
+        public void CombatStatusKeepsAFreighterOutOfCombat()
+        {
+            var (ship, enemy) = Enemies(1000f);
+            ship.GetAI().Target = null;
+            ship.Role = "freighter";
+            ship.CargoSpace_Max = 10f;
+            ship.InCombat = true;
+            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new[] { ship, enemy });
+            try
+            {
+                Run(ship, "SetCombatStatus", 1f);
+
+                Assert.Same(enemy, ship.GetAI().Target);
+                Assert.False(ship.InCombat);
+                Assert.Empty(ship.GetAI().OrderQueue);
+            }
+            finally
+            {
+                UniverseScreen.ShipSpatialManager.CollidableObjects.Clear();
+            }
+        }
     }
 }
