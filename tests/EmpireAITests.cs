@@ -338,7 +338,7 @@ namespace Stardrive_RalreVex.Tests
             claimed.ExploredDict[ai] = nearest.ExploredDict[ai] = next.ExploredDict[ai] = false;
             Host.Get<System.Collections.Generic.List<SolarSystem>>(ai.GetGSAI(), "MarkedForExploration").Add(claimed);
             var scout = new Ship { Center = new Vector2(-5000f, 0f) };
-            scout.GetAI().OrderQueue.AddLast(new ShipGoal());
+            scout.GetAI().OrderQueue.AddLast(new ArtificialIntelligence.ShipGoal(ArtificialIntelligence.Plan.DoCombat, Vector2.Zero, 0f));
 
             Assert.Same(nearest, ai.GetGSAI().AssignExplorationTarget(scout));
             Assert.Same(next, ai.GetGSAI().AssignExplorationTarget(new Ship()));

@@ -223,6 +223,20 @@ namespace Ship_Game
             public float PV;
             public float Distance;
         }
+        public System.Guid TetherTarget;
+        public Microsoft.Xna.Framework.Vector2 TetherOffset;
+        public Gameplay.Ship beingBuilt;
+        private Gameplay.Fleet fleet;
+
+        public void SetFleet(Gameplay.Fleet f)
+        {
+            fleet = f;
+        }
+
+        public void SetPlanetWhereBuilding(Planet p)
+        {
+            PlanetBuildingAt = p;
+        }
     }
 
     public class EconomicResearchStrategy

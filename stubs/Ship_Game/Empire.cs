@@ -189,6 +189,25 @@ namespace Ship_Game
         }
 
         public Dictionary<string, bool> GetTrDict() => UnlockedTroopDict;
+
+        public static float ProjectorRadius;
+        public Planet.ColonyType AssessColonyNeeds(Planet p) => Planet.ColonyType.Core;
+
+        public void AddPlanet(Planet p)
+        {
+            OwnedPlanets.Add(p);
+        }
+
+        public void AddTradeMoney(float HowMuch)
+        {
+            TradeMoneyAddedThisTurn += HowMuch;
+            Money += HowMuch;
+        }
+
+        public void DamageRelationship(Empire Remnants, string why, float Amount, Planet p)
+        {
+            Relationships[Remnants].Strength -= Amount;
+        }
     }
 
     public static class EmpireManager
@@ -300,6 +319,7 @@ namespace Ship_Game
         public string WarpStart;
         public string PrototypeShip;
         public float FTLBonus;
+
     }
 
     public class DTrait
@@ -360,6 +380,8 @@ namespace Ship_Game
         public int SpiesDetected;
         public float Threat;
         public War ActiveWar;
+
+        public bool Treaty_Peace;
     }
 
     public enum AgentMission

@@ -5,7 +5,10 @@ namespace Ship_Game.Gameplay
 {
     public enum Restrictions
     {
-        I = 1
+        I = 1,
+        IO,
+        O,
+        E
     }
 
     public class ModuleSlot
@@ -14,6 +17,7 @@ namespace Ship_Game.Gameplay
         public Restrictions Restrictions;
         public string SlotOptions;
         public Vector2 Position;
+        public System.Guid HangarshipGuid;
     }
 }
 

@@ -24,6 +24,7 @@ namespace Ship_Game
         public bool isBuilding;
         public bool isShip;
         public bool isTroop;
+        public bool isRefit;
         public Building Building;
         public ShipData sData;
         public Troop troop;

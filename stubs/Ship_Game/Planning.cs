@@ -79,10 +79,6 @@ namespace Ship_Game.Gameplay
         {
         }
     }
-
-    public class ShipGoal
-    {
-    }
 }
 
 namespace Ship_Game

@@ -40,8 +40,16 @@ namespace Ship_Game
 
         public static Ship CreateShipAtPoint(string key, Empire Owner, Vector2 p)
         {
-            var ship = new Ship { Name = key, loyalty = Owner, Position = p, Center = p };
+            ShipsDict.TryGetValue(key, out Ship template);
+            var ship = new Ship { Name = key, Role = template?.Role ?? "", loyalty = Owner, Position = p, Center = p };
             Owner.AddShip(ship);
+            return ship;
+        }
+
+        public static Ship CreateShipFromHangar(string key, Empire Owner, Vector2 p, Ship parent)
+        {
+            Ship ship = CreateShipAtPoint(key, Owner, p);
+            ship.Mothership = parent;
             return ship;
         }
 
@@ -155,6 +163,9 @@ namespace Ship_Game
         public static object TaskLocker = new object();
 
         public static int WeaponArcChecks;
+
+        public static object WayPointLock = new object();
+        public static bool ForceFullSim;
     }
 
     public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
@@ -216,6 +227,8 @@ namespace Ship_Game
         {
             StarDate = date;
         }
+
+        public List<string> Events = new List<string>();
     }
 
     public class NRO

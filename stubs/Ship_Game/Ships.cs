@@ -1,6 +1,7 @@
 // Stand-in for the host game's ships, their AI and fleets: plain state, only what the mod uses.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -19,7 +20,19 @@ namespace Ship_Game.Gameplay
         SystemTrader,
         Rebase,
         Exterminate,
-        SystemDefender
+        SystemDefender,
+        Combat,
+        ReturnToHangar,
+        Colonize,
+        FormationWarp,
+        Ferrying,
+        Flee,
+        Bombard,
+        AssaultPlanet,
+        MoveTo,
+        Orbit,
+        DropOffGoods,
+        BoardShip
     }
 
     public class Ship : GameplayObject
@@ -77,8 +90,6 @@ namespace Ship_Game.Gameplay
         public bool Inhibited;
         public bool Active;
         public ShipData shipData = new ShipData();
-        private Planet TetheredTo;
-
         public Planet GetTether() => TetheredTo;
 
         public void TetherToPlanet(Planet p)
@@ -104,13 +115,6 @@ namespace Ship_Game.Gameplay
 
         public Dictionary<string, float> GetCargo() => CargoDict;
         public Dictionary<string, float> GetMaxGoods() => MaxGoodStorageDict;
-        public float GetCost(Empire e) => 0f;
-
-        public void AddGood(string UID, int Amount)
-        {
-            CargoDict[UID] = CargoDict[UID] + Amount;
-        }
-
         public bool BaseCanWarp;
         public float BaseStrength;
         public float PowerDraw;
@@ -161,7 +165,6 @@ namespace Ship_Game.Gameplay
         public float maxWeaponsRange;
         public bool InFrustum;
         private int FTLCount;
-        private float FTLSpeed;
         private bool troopsOut;
         private Cue Jump;
         public enum MoveState
@@ -218,12 +221,57 @@ namespace Ship_Game.Gameplay
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public float GetFTLSpeed() => FTLSpeed;
+
+        public float yRotation;
+        public float yBankAmount;
+        public float maxBank;
+        public bool isThrusting;
+        public bool isTurning;
+        public bool HasSupplyBays;
+        public bool FightersOut;
+        public bool ManualHangarOverride;
+        public bool TroopsOut;
+        public float CargoSpace_Used;
+        public Vector2 VelocityLast;
+        public Vector2 TetherOffset;
+        public List<Projectile> Projectiles = new List<Projectile>();
+        public List<ModuleSlot> ExternalSlots = new List<ModuleSlot>();
+        public List<Rectangle> AreaOfOperation = new List<Rectangle>();
+        public List<ShipModule> Shields = new List<ShipModule>();
+        public float Cost;
+        public float Range;
+        public float FTLSpeed;
+        public Planet TetheredTo;
+        public List<ShipModule> GetShields() => Shields;
+        public float GetCost(Empire e) => Cost;
+        public float CalculateRange() => Range;
+        public void AddGood(string UID, int Amount)
+        {
+            CargoDict[UID] = CargoDict[UID] + Amount;
+            CargoSpace_Used += Amount;
+        }
+
+        public void HyperspaceReturn()
+        {
+            engineState = MoveState.Sublight;
+        }
+
+        public void QueueTotalRemoval()
+        {
+            Active = false;
+        }
+
+        public void Die(GameplayObject killer, bool CleanupOnly)
+        {
+            Active = false;
+            dying = true;
+        }
     }
 
     public class ArtificialIntelligence
     {
         public AIState State = AIState.AwaitingOrders;
-        private Ship Owner;
+        public Ship Owner;
 
         public ArtificialIntelligence(Ship owner)
         {
@@ -235,6 +283,7 @@ namespace Ship_Game.Gameplay
             State = AIState.SystemTrader;
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void OrderTransportPassengers()
         {
             State = AIState.PassengerTransport;
@@ -262,6 +311,166 @@ namespace Ship_Game.Gameplay
         public bool inOrbit;
         public CombatState CombatState;
         public GameplayObject Target;
+
+        public enum Plan
+        {
+            DoCombat,
+            DropOffGoods,
+            DropoffPassengers,
+            InvadeOrbital,
+            MineAsteroidDrop,
+            MoveToWithin1000,
+            PickupGoods,
+            RotateToDesiredFacing,
+            RotateToFaceMovePosition,
+            StopAtEndOfMove,
+            SupplyShip,
+            ApplyFinalMovementFacing
+        }
+
+        public class ShipGoal
+        {
+            public Plan Plan;
+            public Vector2 MovePosition;
+            public float DesiredFacing;
+            public float SpeedLimit;
+            public float VariableNumber;
+            public string VariableString;
+            public Planet TargetPlanet;
+            public Fleet fleet;
+            public Goal goal;
+
+            public ShipGoal(Plan p, Vector2 pos, float facing)
+            {
+                Plan = p;
+                MovePosition = pos;
+                DesiredFacing = facing;
+            }
+        }
+
+        public static UniverseScreen universeScreen;
+
+        public bool hasPriorityTarget;
+        public bool HasPriorityOrder;
+        public bool HadPO;
+        public bool IgnoreCombat;
+        public bool Intercepting;
+        public bool BadGuysNear;
+        public bool ReadyToWarp = true;
+        public CombatAI CombatAI = new CombatAI();
+        public Queue<Vector2> ActiveWayPoints = new Queue<Vector2>();
+        public List<Ship> TargetQueue = new List<Ship>();
+        public List<Ship> FriendliesNearby = new List<Ship>();
+        public List<Ship> PotentialTargets = new List<Ship>();
+        public BatchRemovalCollection<ShipWeight> NearbyShips = new BatchRemovalCollection<ShipWeight>();
+        public Ship EscortTarget;
+        public Planet OrbitTarget;
+        public Planet ColonizeTarget;
+        public Planet start;
+        public Planet end;
+        public string FoodOrProd;
+        public SolarSystem SystemToDefend;
+        private float findNewPosTimer;
+        private Vector2 OrbitPos;
+        private float OrbitalAngle;
+        private Planet awaitClosest;
+        private float TryRepairsTimer;
+        private FleetDataNode node;
+        private Vector2 FinalFacingVector;
+        private float DesiredFacing;
+        private GameplayObject fireTarget;
+        private float ScanForThreatTimer;
+        private float runTimer;
+        private bool AttackRunStarted;
+        private Vector2 aiNewDir;
+        private float AttackRunAngle;
+        private Vector2 AttackVector;
+        private float DistanceLast;
+        private Goal ColonizeGoal;
+        private float countdown;
+
+        private void DoRepairDroneLogic(Weapon w, float elapsedTime)
+        {
+        }
+
+        public void OrderLandAllTroops(Planet target)
+        {
+            OrbitTarget = target;
+            State = AIState.AssaultPlanet;
+        }
+
+        public void OrderResupplyNearest()
+        {
+            State = AIState.Resupply;
+        }
+
+        public void OrderTroopToBoardShip(Ship s)
+        {
+            EscortTarget = s;
+            State = AIState.BoardShip;
+        }
+
+        public void OrderColonization(Planet toColonize)
+        {
+            ColonizeTarget = toColonize;
+            State = AIState.Colonize;
+        }
+
+        public void OrderMineAsteroids()
+        {
+        }
+
+        public void OrderReturnToHangar()
+        {
+            State = AIState.ReturnToHangar;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)] private void SetCombatStatus(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] public GameplayObject ScanForCombatTargets(Vector2 Position, float Radius) => Target;
+        [MethodImpl(MethodImplOptions.NoInlining)] private void FireOnTarget(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void FireOnTargetNonVisible(Weapon w, GameplayObject fireTarget) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoOrbit(Planet OrbitTarget, float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void AwaitOrders(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void AwaitOrdersPlayer(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoCombat(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoNonFleetArtillery(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoAttackRun(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoHoldPositionCombat(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoAssaultShipCombat(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoEvadeCombat(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] public void OrderAssaultPlanet(Planet p) { OrbitTarget = p; }
+        [MethodImpl(MethodImplOptions.NoInlining)] public void OrderMoveTowardsPosition(Vector2 position, float desiredFacing, Vector2 fVec, bool ClearOrders) { MovePosition = position; }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void RotateToFaceMovePosition(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void RotateToDesiredFacing(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void RotateInLineWithVelocity(float elapsedTime, ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoReturnToHangar(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void ScrapShip(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void MoveToWithin1000(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void MoveToWithin1000Fleet(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void MakeFinalApproach(float elapsedTime, ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void MakeFinalApproachFleet(float elapsedTime, ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void StopWithBackwardsThrust(float elapsedTime, ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void Stop(float elapsedTime, ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void PlotCourseToNew(Vector2 endPos, Vector2 startPos) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void Colonize(Planet TargetPlanet) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoRebase(ShipGoal Goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoSystemDefense(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoOreDrop(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void PickupPassengers() { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DropoffPassengers() { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoDeploy(ShipGoal shipgoal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void PickupGoods() { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DropoffGoods() { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoMineAsteroids(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoTroopToShip(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoBoardShip(float elapsedTime) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoSupplyShip(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoRefit(float elapsedTime, ShipGoal goal) { }
+        [MethodImpl(MethodImplOptions.NoInlining)] private void DoLandTroop(float elapsedTime, ShipGoal goal) { }
+
+        public ArtificialIntelligence()
+        {
+        }
     }
 
     public class Fleet
@@ -305,6 +514,8 @@ namespace Ship_Game.Gameplay
         public Vector2 findAveragePosition() => Position;
 
         public MilitaryTask Task;
+
+        public List<FleetDataNode> DataNodes = new List<FleetDataNode>();
     }
 }
 
@@ -325,7 +536,7 @@ namespace Ship_Game
         public string SelectionGraphic = "";
     }
 
-    public class ShipModule
+    public class ShipModule : GameplayObject
     {
         public string UID = "";
         public float Health;
@@ -372,6 +583,19 @@ namespace Ship_Game
 
         public void LaunchBoardingParty(Troop troop)
         {
+        }
+
+        public float hangarTimerConstant;
+        public string DeployBuildingOnColonize;
+        public float numberOfFood;
+        public float numberOfEquipment;
+        public float numberOfColonists;
+        public Gameplay.ModuleSlot installedSlot;
+        public Gameplay.Ship Parent;
+        public Gameplay.Ship GetParent() => Parent;
+        public void SetHangarShip(Gameplay.Ship ship)
+        {
+            hangarShip = ship;
         }
     }
 }

@@ -247,5 +247,7 @@ namespace Ship_Game
 
         public static FileInfo[] GetFilesFromDirectory(string dirPath) =>
             Directory.Exists(dirPath) ? new DirectoryInfo(dirPath).GetFiles() : new FileInfo[0];
+
+        public static Vector2 FindVectorToTarget(Vector2 Origin, Vector2 Target) => Vector2.Normalize(Target - Origin);
     }
 }

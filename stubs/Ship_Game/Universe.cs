@@ -47,6 +47,9 @@ namespace Ship_Game
 
         public Vector2 Size;
         public UniverseData.GameDifficulty GameDifficulty = UniverseData.GameDifficulty.Normal;
+
+        public static SpatialManager ShipSpatialManager = new SpatialManager();
+        public RandomThreadMath DeepSpaceRNG = new RandomThreadMath();
     }
 
     public class UniverseData
@@ -82,6 +85,8 @@ namespace Ship_Game
         public bool isVisible;
 
         public bool CombatInSystem;
+
+        public RandomThreadMath RNG = new RandomThreadMath();
     }
 
     public class Planet
@@ -253,6 +258,16 @@ namespace Ship_Game
         public float MaxProductionPotential;
         public float GetMaxProductionPotential() => MaxProductionPotential;
 
+
+        public List<Projectile> Projectiles = new List<Projectile>();
+
+        public void InitializeSliders(Empire o)
+        {
+        }
+
+        public void AssignBuildingToTileOnColonize(Building b)
+        {
+        }
     }
 
     public class Building
@@ -285,6 +300,8 @@ namespace Ship_Game
         public float CreditsPerColonist;
         public float StorageAdded;
         public float PlusTerraformPoints;
+
+        public bool Unique;
     }
 
     public class Troop
@@ -317,6 +334,7 @@ namespace Ship_Game
         {
             ship = s;
         }
+
     }
 
     public class Notification
@@ -389,6 +407,8 @@ namespace Ship_Game
         }
 
         public void AddPlanetDiedNotification(Planet died, Empire owner) => Add(died.Name, owner, died, "SnapToPlanet");
+
+        public void AddColonizedNotification(Planet wasColonized, Empire emp) => Add(wasColonized.Name, emp, wasColonized, "SnapToPlanet");
     }
 
     public class YouLoseScreen : GameScreen

@@ -16,12 +16,19 @@ namespace Ship_Game
         public Vector2 Velocity;
         public float Rotation;
         public bool Active = true;
+        public float Radius;
+        public float Health;
+
+        public virtual bool Damage(GameplayObject source, float damageAmount)
+        {
+            Health -= damageAmount;
+            return true;
+        }
     }
 
     public class Beam : Projectile
     {
         public Ship Owner;
-        public Weapon weapon;
         public bool collidedThisFrame;
         public float PowerCost;
         public float Duration;
@@ -83,11 +90,6 @@ namespace Ship_Game
 
 namespace Ship_Game.Gameplay
 {
-    public enum CombatState
-    {
-        ShortRange = 1
-    }
-
     public class Weapon
     {
         public ShipModule moduleAttachedTo;
@@ -117,9 +119,28 @@ namespace Ship_Game.Gameplay
         public bool Tag_Drone;
         public bool Tag_Subspace;
         public bool Tag_Warp;
-        private Ship owner;
+        public Ship Owner;
+        public string WeaponType = "";
+        public float timeToNextFire;
+        public float ProjectileSpeed;
+        public float OrdinanceRequiredToFire;
+        public float PowerRequiredToFire;
+        public bool IsRepairDrone;
 
-        public Ship GetOwner() => owner;
+        public Ship GetOwner() => Owner;
+
+        public void Fire(Vector2 direction)
+        {
+        }
+
+        public void FireMissile(Vector2 direction, GameplayObject target)
+        {
+        }
+
+        public void FireTargetedBeam(Vector2 destination, GameplayObject target)
+        {
+        }
+
         public float BombPopulationKillPerHit;
         public int BombTroopDamage_Min;
         public int BombTroopDamage_Max;
@@ -130,6 +151,7 @@ namespace Ship_Game.Gameplay
 
     public class Projectile : GameplayObject
     {
+        public Weapon weapon;
         public Ship owner;
         public Empire loyalty;
         public float speed;
