@@ -37,8 +37,10 @@ namespace Stardrive_RalreVex.Mods
                 return;
             applied = true;
 
+            // New game
             Redirect(typeof(MainMenuScreen), "OnPlayGame", typeof(GremlinMainMenuScreen), "OnPlayGame2");
 
+            // The empire's turn
             Redirect(typeof(Empire), "Update", typeof(GremlinEmpire), "Update");
             Redirect(typeof(Empire), "Initialize", typeof(GremlinEmpire), "Initialize");
             Redirect(typeof(Empire), "UnlockTech", typeof(GremlinEmpire), "UnlockTech");
@@ -50,17 +52,21 @@ namespace Stardrive_RalreVex.Mods
             Redirect(typeof(AgentComponent), "HandleInput", typeof(GremlinAgentComponent), "HandleInput2");
             Redirect(typeof(MissionEntry), "Initialize", typeof(GremlinMissionEntry), "Initialize2");
             Redirect(typeof(MissionEntry), "HandleInput", typeof(GremlinMissionEntry), "HandleInput2");
+
             // Save and load, with the notification record beside the save
             Redirect(typeof(SavedGame), "DoSave", typeof(GremlinSavedGame), "DoSave", typeof(object));
             Redirect(typeof(LoadUniverseScreen), "DecompressFile", typeof(GremlinLoadUniverseScreen), "DecompressFile");
-            // Rule options, the design list and the toolbar hotkeys.
+
+            // Rule options, the design list and the toolbar hotkeys
             Redirect(typeof(RuleOptionsScreen), "Draw", typeof(GremlinRuleOptionsScreen), "Draw");
             Redirect(typeof(LoadDesigns), "ResetSL", typeof(GremlinLoadDesigns), "ResetSL");
             Redirect(typeof(EmpireUIOverlay), "HandleInput", typeof(GEmpireUIOverlay), "HandleInput");
+
             // Fleets
             Redirect(typeof(Fleet), "SetSpeed", typeof(GremlinFleet), "SetSpeed");
             Redirect(typeof(Fleet), "findAveragePosition", typeof(GremlinFleet), "findAveragePosition");
             Redirect(typeof(Fleet), "AddShip", typeof(GremlinFleet), "AddShip");
+
             // Notifications and exploration events
             Redirect(typeof(NotificationManager), "Update", typeof(GremlinNotificationManager), "Update2");
             Redirect(typeof(NotificationManager), "HandleInput", typeof(GremlinNotificationManager), "HandleInput");
