@@ -62,13 +62,14 @@ namespace Stardrive_RalreVex.Mods {
            set { Set_zoom.Invoke(screen, value); }
         }
 
-        // Kept per manager: at run time this is the host's NotificationManager, which has no such field.
-        private static readonly Dictionary<NotificationManager, bool> GameStarted = new Dictionary<NotificationManager, bool>();
-
-        public bool gamestart {
-            get { bool value; return GameStarted.TryGetValue(this, out value) && value; }
-            set { GameStarted[this] = value; }
+        public bool gamestart
+        {
+            get { lock (GameStartedByManager) return GameStartedByManager.TryGetValue(this, out bool value) ? value : false; }
+            set { lock (GameStartedByManager) GameStartedByManager[this] = value; }
         }
+
+        // this is the host's NotificationManager at run time, so the flag is kept here, one per manager.
+        private static readonly Dictionary<NotificationManager, bool> GameStartedByManager = new Dictionary<NotificationManager, bool>();
 
         public void GremlinUpdate()
         {
