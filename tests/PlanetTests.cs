@@ -113,7 +113,7 @@ namespace Stardrive_RalreVex.Tests
             planet.Owner.GetTDict()["Shipyards"] = new TechEntry { Unlocked = true };
             planet.BuildingList.Clear();
             ResourceManager.BuildingsDict["Outpost"] = new Building { Name = "Outpost" };
-            ResourceManager.ShipsDict["Shipyard"] = new Ship { Name = "Shipyard" };
+            ResourceManager.ShipsDict["Shipyard"] = new Ship { Name = "Shipyard", shipData = new ShipData { Name = "Shipyard" } };
             Host.Get<List<Building>>(planet, "BuildingsCanBuild").AddRange(new[]
             {
                 new Building { Name = "Lab", Cost = 10f },

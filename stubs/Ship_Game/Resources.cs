@@ -57,10 +57,7 @@ namespace Ship_Game
 
         public static Building GetBuilding(string whichBuilding) => BuildingsDict[whichBuilding];
 
-        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit)
-        {
-            return new Ship { Name = key, loyalty = Owner };
-        }
+        public static Ship CreateShipAt(string key, Empire Owner, Planet p, bool DoOrbit) => CreateShipAtPoint(key, Owner, p.Position);
 
     }
 
