@@ -291,7 +291,7 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(("Zed", AgentMission.Training), (cunning.data.AgentList[2].Name, cunning.data.AgentList[2].Mission));
             Assert.Equal((AgentMission.Sabotage, "Rival"), (cunning.data.AgentList[0].Mission, cunning.data.AgentList[0].TargetEmpire));
             Assert.Equal(AgentMission.Defending, cunning.data.AgentList[1].Mission);
-            Assert.Contains(honorable.data.AgentList[2].Name, new[] { "Spy One", "Spy Two", "Spy Three" });
+            Assert.Contains(honorable.data.AgentList[2].Name, File.ReadAllText("Content/NameGenerators/spynames_Humans.txt").Split(','));
             Assert.Equal(AgentMission.Training, honorable.data.AgentList[2].Mission);
             Assert.All(honorable.data.AgentList.Take(2), a => Assert.Equal(AgentMission.Defending, a.Mission));
             Assert.Equal(new[] { 750f, 750f }, new[] { cunning.Money, honorable.Money });

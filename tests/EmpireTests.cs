@@ -57,7 +57,7 @@ namespace Stardrive_RalreVex.Tests
             UniverseScreen universe = NewUniverse(player, ai, pirates);
             SolarSystem sol = NewSystem("Sol", player, true);
             NewSystem("Far", player, false);
-            var home = new Planet { Owner = player, system = sol, GrossMoneyPT = 10, Fertility = 1, MineralRichness = 0.5f, Population = 3000 };
+            var home = new Planet { Owner = player, system = sol, GrossMoneyPT = 10, Fertility = 1, MineralRichness = 0.5f, Population = 3000, MaxPopulation = 3000 };
             home.BuildingList.Add(new Building { Cost = 40 });
             player.GetPlanets().Add(home);
             ai.GetPlanets().Add(new Planet { Owner = ai });
@@ -69,7 +69,8 @@ namespace Stardrive_RalreVex.Tests
             player.GetRelations()[ai].Treaty_Trade = true;
             player.GetRelations()[ai].Treaty_Trade_TurnsExisted = 16;
             ai.GetRelations()[player].IntelligencePenetration = 5;
-            var freighter = new Ship { Role = "freighter", CargoSpace_Max = 10, loyalty = player, Maintenance = 2, Strength = 50 };
+            var freighter = new Ship { Role = "freighter", CargoSpace_Max = 10, loyalty = player };
+            freighter.ModuleSlotList.Add(new ModuleSlot { module = new ShipModule { Powered = true, Active = true, InstalledWeapon = new Weapon { DamageAmount = 25, fireDelay = 0.5f, Range = 1000 } } });
             var scout = new Ship { Role = "scout", loyalty = player };
             var raider = new Ship { loyalty = pirates };
             player.AddShip(freighter);
@@ -81,8 +82,8 @@ namespace Stardrive_RalreVex.Tests
 
             Turn(player);
 
-            // Taxes 10 * 1.5, a 16-turn trade treaty -3 + 4, upkeep 2, counter-intelligence 10.
-            Assert.Equal(104f, player.Money);
+            // Taxes 10 * 1.5, a 16-turn trade treaty -3 + 4, upkeep 0.2 (small freighter) + 0.1 (scout), counter-intelligence 10.
+            Assert.Equal(105.7f, player.Money);
             Assert.Equal(4f, ai.GetRelations()[player].IntelligencePenetration);
             Assert.Equal(6, player.TotalScore);
             Assert.Equal(50f, player.MilitaryScore);

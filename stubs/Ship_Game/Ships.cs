@@ -88,7 +88,6 @@ namespace Ship_Game.Gameplay
         public bool IsWarpCapable;
         public bool InCombat;
         public bool Inhibited;
-        public bool Active;
         public ShipData shipData = new ShipData();
         public Planet GetTether() => TetheredTo;
 
