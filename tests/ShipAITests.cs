@@ -33,7 +33,7 @@ namespace Stardrive_RalreVex.Tests
 
         private static ShipGoal Goal(Plan plan, float x = 0f, float y = 0f) => new ShipGoal(plan, new Vector2(x, y), 0f) { SpeedLimit = 100f };
 
-        private static Planet NewPlanet(float x, float y) => new Planet { Position = new Vector2(x, y), system = new SolarSystem() };
+        private static Planet NewPlanet(float x, float y) => new Planet { Position = new Vector2(x, y), system = new SolarSystem(), TilesList = { new PlanetGridSquare() } };
 
         private static ShipModule Module(Ship parent) => new ShipModule { Parent = parent, installedSlot = new ModuleSlot() };
 
@@ -398,6 +398,7 @@ namespace Stardrive_RalreVex.Tests
             Empire e = NewEmpire("A");
             Ship ship = NewShip(e, 0f, 1000f);
             Planet planet = NewPlanet(0f, 0f);
+            planet.habitable = true;
             planet.Population = 10f;
             ship.ModuleSlotList.Add(new ModuleSlot { module = new ShipModule { ModuleType = ShipModuleType.Colony, numberOfColonists = 5f, numberOfFood = 3f } });
             var troop = new Troop();
@@ -555,7 +556,7 @@ namespace Stardrive_RalreVex.Tests
         {
             var (ship, enemy) = Enemies(1000f);
             enemy.Role = "frigate";
-            enemy.Strength = 100f;
+            enemy.ModuleSlotList.Add(new ModuleSlot { module = new ShipModule { Powered = true, InstalledWeapon = new Weapon { DamageAmount = 10f, fireDelay = 1f, Range = 1000f } } });
             enemy.MechanicalBoardingDefense = 2f;
             ship.TroopList.Add(new Troop { Strength = 10f });
             Ship troopShip = NewShip(ship.loyalty);
@@ -623,6 +624,9 @@ namespace Stardrive_RalreVex.Tests
         {
             var (ship, enemy) = Enemies(1000f);
             ship.InFrustum = true;
+            ship.Weapons[0].Range = 2000f;
+            ship.Weapons[0].moduleAttachedTo.Powered = true;
+            ship.Weapons[0].moduleAttachedTo.FieldOfFire = 90f;
             ShipModule inner = Module(enemy);
             enemy.ModuleSlotList.Add(new ModuleSlot { module = inner, Restrictions = Restrictions.I });
 

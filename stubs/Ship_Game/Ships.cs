@@ -81,14 +81,12 @@ namespace Ship_Game.Gameplay
         public bool FromSave;
         public Fleet fleet;
         public float speed;
-        public Vector2 Position;
         public Vector2 RelativeFleetOffset;
         public Vector2 FleetOffset;
         public bool EnginesKnockedOut;
         public bool IsWarpCapable;
         public bool InCombat;
         public bool Inhibited;
-        public bool Active;
         public ShipData shipData = new ShipData();
         public Planet GetTether() => TetheredTo;
 
@@ -103,7 +101,6 @@ namespace Ship_Game.Gameplay
         public float PowerStoreMax;
         public float Ordinance;
         public float OrdinanceMax;
-        public float Health;
         public float HealthMax;
         public float LastHitTimer;
         public float InCombatTimer;
@@ -539,7 +536,6 @@ namespace Ship_Game
     public class ShipModule : GameplayObject
     {
         public string UID = "";
-        public float Health;
         public float HealthMax;
         public float BonusRepairRate;
         public float PowerRadius;
@@ -549,7 +545,6 @@ namespace Ship_Game
 
         public bool isDummy;
         public bool Powered;
-        public bool Active;
         public Weapon InstalledWeapon;
         public string hangarShipUID;
         public bool IsSupplyBay;
@@ -575,7 +570,6 @@ namespace Ship_Game
         public float hangarTimer;
         public float FieldOfFire;
         public float facing;
-        public Vector2 Center;
         public Vector2 XMLPosition;
         private Ship hangarShip;
 
