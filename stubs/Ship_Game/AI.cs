@@ -241,7 +241,6 @@ namespace Ship_Game
 
     public class EconomicResearchStrategy
     {
-        public string Name = "";
         public List<Tech> TechPath = new List<Tech>();
 
         public class Tech

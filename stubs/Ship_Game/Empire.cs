@@ -28,7 +28,6 @@ namespace Ship_Game
         public float Research;
         public bool AutoFreighters;
         public bool AutoExplore;
-        public Color EmpireColor = Color.White;
         public List<Ship> KnownShips = new List<Ship>();
         public BatchRemovalCollection<InfluenceNode> BorderNodes = new BatchRemovalCollection<InfluenceNode>();
         public BatchRemovalCollection<InfluenceNode> SensorNodes = new BatchRemovalCollection<InfluenceNode>();

@@ -7,7 +7,6 @@ namespace Ship_Game
 {
     public class ExplorationEvent
     {
-        public string Name = "";
         public List<Outcome> PotentialOutcomes = new List<Outcome>();
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,10 +5,7 @@ namespace Ship_Game.Gameplay
 {
     public enum Restrictions
     {
-        I = 1,
-        IO,
-        O,
-        E
+        I = 1
     }
 
     public class ModuleSlot

@@ -262,7 +262,6 @@ namespace Ship_Game
 
     public class RandomEvent
     {
-        public string Name = "";
     }
 
     public static class RandomEventManager

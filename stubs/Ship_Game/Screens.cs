@@ -137,8 +137,7 @@ namespace Ship_Game
     {
         public enum GameMode
         {
-            Sandbox,
-            Elimination
+            Sandbox
         }
 
         private MainMenuScreen mainMenu;

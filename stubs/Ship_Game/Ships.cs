@@ -538,7 +538,6 @@ namespace Ship_Game
 
     public class ShipModule : GameplayObject
     {
-        public string UID = "";
         public float Health;
         public float HealthMax;
         public float BonusRepairRate;

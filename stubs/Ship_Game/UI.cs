@@ -108,12 +108,6 @@ namespace Ship_Game
             this.getter = getter;
             this.setter = setter;
         }
-
-        public T Value
-        {
-            get { return getter(); }
-            set { setter(value); }
-        }
     }
 
     public class Checkbox

@@ -30,8 +30,7 @@ namespace Ship_Game
         {
             ShipView,
             SystemView,
-            SectorView,
-            GalaxyView
+            SectorView
         }
 
         private float MaxCamHeight;

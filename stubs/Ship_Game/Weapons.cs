@@ -12,7 +12,6 @@ namespace Ship_Game
     public class GameplayObject
     {
         public Vector2 Center;
-        public Vector2 Position;
         public Vector2 Velocity;
         public float Rotation;
         public bool Active = true;

@@ -1,6 +1,5 @@
 // Stand-in for the XNA framework's game loop: one plain Windows Forms window, Update then Draw on a ~16 ms timer.
 using System;
-using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
@@ -12,7 +11,6 @@ namespace Microsoft.Xna.Framework
     {
         public TimeSpan TotalGameTime { get; set; }
         public TimeSpan ElapsedGameTime { get; set; }
-        public bool IsRunningSlowly { get; set; }
         public GameTime() { }
         public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime) { TotalGameTime = totalGameTime; ElapsedGameTime = elapsedGameTime; }
     }
@@ -23,8 +21,6 @@ namespace Microsoft.Xna.Framework
         public Rectangle ClientBounds { get; set; } = new Rectangle(0, 0, 800, 600);
     }
 
-    public class GameComponentCollection : Collection<object> { }
-
     public class Game : IDisposable
     {
         private readonly object gate = new object();
@@ -34,12 +30,8 @@ namespace Microsoft.Xna.Framework
         private ExceptionDispatchInfo tickError;
 
         public GameWindow Window { get; } = new GameWindow();
-        public bool IsMouseVisible { get; set; }
         public bool IsActive { get; set; } = true;
         public ContentManager Content { get; set; } = new ContentManager();
-        public GameComponentCollection Components { get; } = new GameComponentCollection();
-        public bool IsFixedTimeStep { get; set; } = true;
-        public TimeSpan TargetElapsedTime { get; set; } = TimeSpan.FromTicks(166667);
 
         protected virtual void Initialize() { }
         protected virtual void LoadContent() { }

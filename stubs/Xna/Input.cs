@@ -11,7 +11,6 @@ namespace Microsoft.Xna.Framework.Input
 
     public enum Keys
     {
-        None = 0,
         I = 73,
         O = 79,
         P = 80,
@@ -56,6 +55,5 @@ namespace Microsoft.Xna.Framework.Input
         }
 
         public bool IsKeyDown(Keys key) => down != null && down.Contains(key);
-        public bool IsKeyUp(Keys key) => !IsKeyDown(key);
     }
 }
