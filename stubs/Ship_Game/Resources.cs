@@ -259,7 +259,6 @@ namespace Ship_Game
 
     public class RandomEvent
     {
-        public string Name = "";
     }
 
     public static class RandomEventManager

@@ -535,7 +535,6 @@ namespace Ship_Game
 
     public class ShipModule : GameplayObject
     {
-        public string UID = "";
         public float HealthMax;
         public float BonusRepairRate;
         public float PowerRadius;
