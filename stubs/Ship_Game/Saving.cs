@@ -2,7 +2,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -88,26 +87,5 @@ namespace Ship_Game
     public class ModEntry
     {
         public string ModPath;
-    }
-
-    public static partial class HelperFunctions
-    {
-        public static void Compress(FileInfo fi)
-        {
-            using (FileStream input = fi.OpenRead())
-            using (FileStream output = File.Create(fi.FullName + ".gz"))
-            using (var gzip = new GZipStream(output, CompressionMode.Compress))
-                input.CopyTo(gzip);
-        }
-
-        public static string Decompress(FileInfo fi)
-        {
-            string decompressed = fi.FullName.Remove(fi.FullName.Length - fi.Extension.Length);
-            using (FileStream input = fi.OpenRead())
-            using (var gzip = new GZipStream(input, CompressionMode.Decompress))
-            using (FileStream output = File.Create(decompressed))
-                gzip.CopyTo(output);
-            return decompressed;
-        }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host game's interface widgets and helpers: plain state; text goes to the SpriteBatch, nothing is drawn.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -231,17 +230,5 @@ namespace Ship_Game
             if (Text != null)
                 screenManager.SpriteBatch.DrawString(Fonts.Arial12, Text, Vector2.Zero, Color.White);
         }
-    }
-
-    public static partial class HelperFunctions
-    {
-        public static bool CheckIntersection(Rectangle rect, Vector2 pos) => rect.Contains(pos);
-
-        public static string parseText(SpriteFont font, string text, float width) => text;
-
-        public static FileInfo[] GetFilesFromDirectory(string dirPath) =>
-            Directory.Exists(dirPath) ? new DirectoryInfo(dirPath).GetFiles() : new FileInfo[0];
-
-        public static Vector2 FindVectorToTarget(Vector2 Origin, Vector2 Target) => Vector2.Normalize(Target - Origin);
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the host game's game objects, weapons, projectiles, beams and missile guidance: plain state, only what the mod uses.
-using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
@@ -61,29 +60,6 @@ namespace Ship_Game
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Update(Vector2 srcCenter, Vector2 dstCenter, int Thickness, Matrix view, Matrix projection, float elapsedTime)
         {
-        }
-    }
-
-    public static partial class HelperFunctions
-    {
-        public static Vector2 findPointFromAngleAndDistanceUsingRadians(Vector2 position, float angle, float distance) =>
-            position + new Vector2((float)Math.Sin(angle), -(float)Math.Cos(angle)) * distance;
-
-        public static float findAngleToTarget(Vector2 origin, Vector2 target)
-        {
-            float degrees = MathHelper.ToDegrees((float)Math.Atan2(target.X - origin.X, origin.Y - target.Y));
-            return degrees < 0f ? degrees + 360f : degrees;
-        }
-
-        public static Vector3[] BeamPoints(Vector2 src, Vector2 dst, int thickness, Vector2[] points, int angle, float beamZ)
-        {
-            Vector2 along = Vector2.Normalize(dst - src);
-            Vector2 side = new Vector2(-along.Y, along.X) * (thickness / 2f);
-            points[0] = src + side;
-            points[1] = src - side;
-            points[2] = dst + side;
-            points[3] = dst - side;
-            return Array.ConvertAll(points, p => new Vector3(p, beamZ));
         }
     }
 }
