@@ -11,6 +11,8 @@ namespace Stardrive_RalreVex.Tests
         private static (AgentComponent, Empire) Panel(float money)
         {
             Host.Start();
+            if (Game1.Instance == null)
+                new Game1();
             var player = new Empire { Money = money };
             player.data.Traits.Name = "Us";
             player.data.Traits.ShipType = "Humans";
@@ -22,8 +24,6 @@ namespace Stardrive_RalreVex.Tests
             var screens = new ScreenManager();
             var mdscreen = new MainDiplomacyScreen { SelectedEmpire = them };
             screens.AddScreen(mdscreen);
-            Fonts.Arial12Bold = new SpriteFont();
-            Fonts.Arial12 = new SpriteFont();
             foreach (string icon in new[] { "NewUI/icon_money", "NewUI/icon_lock", "UI/icon_spy", "UI/icon_star" })
                 ResourceManager.TextureDict[icon] = new Texture2D();
             return (new AgentComponent(new Rectangle(0, 0, 300, 300), mdscreen), player);
@@ -51,11 +51,12 @@ namespace Stardrive_RalreVex.Tests
             }
             SpriteBatch batch = panel.mdscreen.ScreenManager.SpriteBatch;
             batch.Begin();
+            Fonts.Arial12Bold = null;
 
             panel.Draw();
 
             Assert.Contains(forHire, batch.DrawnStrings);
-            Assert.Contains("Agent 0", batch.DrawnStrings);
+            Assert.All(player.data.AgentList, agent => Assert.Contains(agent.Name, batch.DrawnStrings));
         }
 
         [Theory]

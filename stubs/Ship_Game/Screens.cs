@@ -122,6 +122,7 @@ namespace Ship_Game
         {
             Loaded = true;
             Arial20Bold = new SpriteFont();
+            Arial12Bold = new SpriteFont();
             Arial12 = new SpriteFont();
         }
 
