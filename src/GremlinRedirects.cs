@@ -8,12 +8,6 @@ using Ship_Game;
 using Ship_Game.SavedGame;
 using Ship_Game.Gameplay;
 
-using Ship_Game.Gameplay;
-
-using Ship_Game.Gameplay;
-
-using Ship_Game.Gameplay;
-
 namespace Stardrive_RalreVex.Mods
 {
     /// <summary>

@@ -615,9 +615,9 @@ namespace Stardrive_RalreVex.Mods
 
         public void ScrambleAssaultShips()
         {
-            // Filtering runs in parallel but the loop body runs in order, and each launch takes
-            // the first troop in the list.
-            foreach (ModuleSlot item in ModuleSlotList.AsParallel().Where(slot => (slot.module != null && slot.module.ModuleType == ShipModuleType.Hangar && slot.module.IsTroopBay && TroopList.Count > 0 && slot.module.GetHangarShip() == null && slot.module.hangarTimer <= 0.0f)))
+            // Filtering runs slot by slot as the loop goes, so each slot sees the troops that the
+            // launches before it left, and each launch takes the first troop in the list.
+            foreach (ModuleSlot item in ModuleSlotList.Where(slot => (slot.module != null && slot.module.ModuleType == ShipModuleType.Hangar && slot.module.IsTroopBay && TroopList.Count > 0 && slot.module.GetHangarShip() == null && slot.module.hangarTimer <= 0.0f)))
             {
                 item.module.LaunchBoardingParty(TroopList[0]);
                 TroopList.RemoveAt(0);

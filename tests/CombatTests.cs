@@ -32,6 +32,22 @@ namespace Stardrive_RalreVex.Tests
         }
 
         [Fact]
+        public void ScrambleLaunchesOneBoardingPartyPerTroopInSlotOrderAndLeavesTheOtherBaysIdle()
+        {
+            Host.Start();
+            var ship = new Ship();
+            var troops = new[] { new Troop { Name = "First" }, new Troop { Name = "Second" } };
+            ship.TroopList.AddRange(troops);
+            for (int i = 0; i < 5; i++)
+                ship.ModuleSlotList.Add(new ModuleSlot { module = new ShipModule { ModuleType = ShipModuleType.Hangar, IsTroopBay = true } });
+
+            ship.ScrambleAssaultShips();
+
+            Assert.Empty(ship.TroopList);
+            Assert.Equal(new[] { troops[0], troops[1], null, null, null }, ship.ModuleSlotList.Select(slot => slot.module.GetHangarShip()?.TroopList.Single()));
+        }
+
+        [Fact]
         public void FireArcHoldsPointsInsideTheArcAndRangeOnly()
         {
             Host.Start();

@@ -576,6 +576,7 @@ namespace Ship_Game
 
         public void LaunchBoardingParty(Troop troop)
         {
+            hangarShip = new Ship { TroopList = { troop } };
         }
 
         public float hangarTimerConstant;
