@@ -169,7 +169,7 @@ namespace Stardrive_RalreVex.Tests
             ResourceManager.BuildingsDict["Farm"] = new Building();
             ResourceManager.ShipModulesDict["Laser"] = new ShipModule();
             ResourceManager.ShipModulesDict["Farm"] = new ShipModule();
-            var empire = new Empire(new EmpireData { Traits = new RacialTrait { ShipType = "Human" } }, false);
+            var empire = new Empire(new EmpireData { Traits = new RacialTrait { ShipType = "Human" }, EconomicPersonality = new ETrait { Name = "Expansionist" } }, false);
 
             empire.Initialize();
 
@@ -186,6 +186,8 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(new Dictionary<string, bool> { ["Laser"] = true }, Host.Get<Dictionary<string, bool>>(empire, "UnlockedModulesDict"));
             Assert.Equal(new Dictionary<string, bool> { ["Farm"] = true }, Host.Get<Dictionary<string, bool>>(empire, "UnlockedBuildingsDict"));
             Assert.True(empire.WeCanBuildTroop("Marine"));
+            // The shipped Content/EconomicResearchStrategy/Expansionist.xml, in its order.
+            Assert.Equal(new[] { "ArmorTheory", "MissileTheory", "HeavyFighterHull" }, empire.getResStrat().TechPath.Select(tech => tech.id));
         }
 
         [Fact]
