@@ -174,7 +174,7 @@ namespace Stardrive_RalreVex.Mods
 
         /// <summary>
         /// Each ship in the system gets two services. Owned ships within 5000 units of a planet
-        /// with a shipyard are resupplied and repaired, and then any ship may pick up surplus
+        /// with a shipyard are resupplied and repaired, and then any owned ship may pick up surplus
         /// garrison troops.
         /// </summary>
         private new void AffectNearbyShips()
@@ -237,10 +237,9 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
 
-                // From here on the ship's owner is not checked. These guards decide whether troops
-                // may board: no enemies near, the ship's troops not deployed, and no foreign
-                // troops on the planet.
-                if (ship.GetAI().BadGuysNear)
+                // These guards decide whether troops may board: the owner's ship, no enemies near,
+                // the ship's troops not deployed, and no foreign troops on the planet.
+                if (ship.loyalty != this.Owner || ship.GetAI().BadGuysNear)
                 {
                     continue;
                 }
@@ -994,7 +993,7 @@ namespace Stardrive_RalreVex.Mods
                 }
 
                 // At zero population the planet is removed from its owner. If the player has
-                // explored it, the player is notified, the owner is dropped from the system when
+                // explored it, the player is notified. The owner is dropped from the system when
                 // no other planet there belongs to it, the queue is cleared and the planet is left
                 // unowned.
                 if ((double) Population <= 0)
@@ -1007,20 +1006,20 @@ namespace Stardrive_RalreVex.Mods
                         {
                             universeScreen.NotificationManager.AddPlanetDiedNotification(this,
                                 EmpireManager.GetEmpireByName((universeScreen.PlayerLoyalty)));
-                            bool flag3 = true;
-                            if (Owner != null)
-                            {
-                                foreach (var planet in system.PlanetList)
-                                    if (planet.Owner == Owner && planet != this)
-                                        flag3 = false;
-                                if (flag3)
-                                    system.OwnerList.Remove(Owner);
-                            }
-
-                            ConstructionQueue.Clear();
-                            Owner = (Empire) null;
-                            return;
                         }
+                        bool flag3 = true;
+                        if (Owner != null)
+                        {
+                            foreach (var planet in system.PlanetList)
+                                if (planet.Owner == Owner && planet != this)
+                                    flag3 = false;
+                            if (flag3)
+                                system.OwnerList.Remove(Owner);
+                        }
+
+                        ConstructionQueue.Clear();
+                        Owner = (Empire) null;
+                        return;
                     }
                 }
 

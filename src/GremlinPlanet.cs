@@ -308,8 +308,8 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
                 // Population can go negative from the subtraction above. It is clamped to zero
-                // here, and the planet is only released when the player has explored it; in every
-                // other case the owner stays on an empty planet.
+                // here and the planet is released; the player is told only when the player has
+                // explored it.
                 if (Population <= 0)
                 {
                     Population = 0;
@@ -319,31 +319,31 @@ namespace Stardrive_RalreVex.Mods
                         if (ExploredDict[EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty)])
                         {
                             universeScreen.NotificationManager.AddPlanetDiedNotification(this, EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty));
-                            // The empire keeps its place in the system's owner list while it still
-                            // holds any other planet in the same system.
-                            bool remove = true;
-                            if (Owner != null)
+                        }
+                        // The empire keeps its place in the system's owner list while it still
+                        // holds any other planet in the same system.
+                        bool remove = true;
+                        if (Owner != null)
+                        {
+                            foreach (Planet p in system.PlanetList)
                             {
-                                foreach (Planet p in system.PlanetList)
+                                if (p.Owner == Owner && p != this)
                                 {
-                                    if (p.Owner == Owner && p != this)
-                                    {
-                                        remove = false;
-                                    }
-                                }
-                                if (remove)
-                                {
-                                    system.OwnerList.Remove(Owner);
+                                    remove = false;
                                 }
                             }
-                            ConstructionQueue.Clear();
-                            Owner = null;
-                            #region BombTargeted Planet is now Gone
-                            // This return skips the HardCodedAction section, so a bomb that
-                            // depopulates the planet never runs its special action.
-                            return;
-                            #endregion
+                            if (remove)
+                            {
+                                system.OwnerList.Remove(Owner);
+                            }
                         }
+                        ConstructionQueue.Clear();
+                        Owner = null;
+                        #region BombTargeted Planet is now Gone
+                        // This return skips the HardCodedAction section, so a bomb that
+                        // depopulates the planet never runs its special action.
+                        return;
+                        #endregion
 
                     }
                 }

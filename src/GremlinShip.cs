@@ -847,7 +847,7 @@ namespace Stardrive_RalreVex.Mods
                 else
                     return;
             });
-            Parallel.ForEach(ModuleSlotList, moduleSlot =>
+            foreach (ModuleSlot moduleSlot in ModuleSlotList)
             {
                 Vector2 ModulePos = moduleSlot.module.XMLPosition - new Vector2(264, 264);
                 ModulePos = new Vector2(ModulePos.X/16, ModulePos.Y/16)*gridSquareSize;
@@ -879,7 +879,7 @@ namespace Stardrive_RalreVex.Mods
                     c = Color.OrangeRed;
                 }
                 Primitives2D.FillRectangle(spriteBatch, rect, c);
-            });
+            }
         }
 
         public float GetFTLSpeed()

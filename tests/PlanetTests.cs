@@ -191,6 +191,12 @@ namespace Stardrive_RalreVex.Tests
                 Assert.Empty(barracks.TroopsHere);
                 Assert.Empty(planet.TroopsHere);
                 Assert.Equal(1500f, planet.Population);
+
+                planet.ExploredDict[planet.Owner] = false;
+                planet.Population = 400f;
+                planet.DropBomb(bomb);
+                Assert.Equal(0f, planet.Population);
+                Assert.Null(planet.Owner);
             }
             finally
             {
