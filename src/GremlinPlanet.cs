@@ -161,7 +161,7 @@ namespace Stardrive_RalreVex.Mods
                     return workers;
                 }
             }
-            fs = Planet.GoodState.IMPORT;
+            ps = Planet.GoodState.IMPORT;
             // If the target is never reached, the loop leaves workers at about 1.0, and float
             // accumulation can push it slightly over. That is why the caller clamps the result to
             // 1.
@@ -2130,9 +2130,10 @@ namespace Stardrive_RalreVex.Mods
             }
             if (list.Count > 0)
             {
-                // RandomBetween can return its upper bound, and then list[Count] would throw. The
-                // index is not clamped the way it is in DropBomb2.
+                // RandomBetween can return its upper bound, so the index is clamped to the last
+                // entry the way it is in DropBomb2.
                 int pos = (int)RandomMath.RandomBetween(0f, (float)list.Count);
+                if (pos > list.Count - 1) pos = list.Count - 1;
                 PlanetGridSquare pgs = list[pos];
                 foreach (PlanetGridSquare pGridSquare in this.TilesList)
                 {
@@ -2215,7 +2216,7 @@ namespace Stardrive_RalreVex.Mods
                     {
                         if ((double)reWork.productionTowards == 0)
                         {
-                            this.ConstructionQueue.Remove(reWork);
+                            this.ConstructionQueue.QueuePendingRemoval(reWork);
                         }
                         else
                         {
@@ -2226,7 +2227,7 @@ namespace Stardrive_RalreVex.Mods
                             {
                                 reWork.pgs.QItem = null;
                             }
-                            this.ConstructionQueue.Remove(reWork);
+                            this.ConstructionQueue.QueuePendingRemoval(reWork);
                         }
                     }
                 }
@@ -2335,7 +2336,7 @@ namespace Stardrive_RalreVex.Mods
                         }
                         if (reWork.Goal == null)
                         {
-                            if ((reWork.sData.Role != "station" || reWork.sData.Role == "platform") && this.Owner != EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
+                            if ((reWork.sData.Role != "station" && reWork.sData.Role != "platform") && this.Owner != EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
                                 this.Owner.ForcePoolAdd(ship);
                         }
                         else if (reWork.Goal.GoalName == "BuildConstructionShip")

@@ -596,10 +596,9 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (number_Alive_Internal_modules < number_Internal_modules)
                 {
-                    // Example: 10 internal modules with 8 alive gives 2 - 1.25 = 0.75, which is
-                    // clamped to 1. With every internal module lost the division gives infinity,
-                    // which clamps to 1.
-                    float damageRatio = 2 - (number_Internal_modules/number_Alive_Internal_modules);
+                    // Example: 10 internal modules with 8 alive gives 2 - 0.8 = 1.2. With every
+                    // internal module lost it gives 2, which clamps to 1.5.
+                    float damageRatio = 2 - (number_Alive_Internal_modules/number_Internal_modules);
                     if (damageRatio > 1.5f)
                         damageRatio = 1.5f;
                     if (damageRatio < 1f)
