@@ -167,6 +167,7 @@ namespace Stardrive_RalreVex.Mods
                 if (!Triggerer.GetTDict()[triggeredOutcome.UnlockTech].Unlocked)
                 {
                     Triggerer.UnlockTech(triggeredOutcome.UnlockTech);
+                    triggeredOutcome.WeHadIt = false;
                 }
                 else
                 {
@@ -197,6 +198,8 @@ namespace Stardrive_RalreVex.Mods
                         potentialplanets.Add(p);
                     }
                 }
+                // The outcome is shared, so a planet picked on an earlier roll is dropped first.
+                triggeredOutcome.SetPlanet(null);
                 if (potentialplanets.Count > 0)
                 {
                     triggeredOutcome.SetPlanet(potentialplanets[GetRandomIndex(potentialplanets.Count)]);
@@ -267,8 +270,8 @@ namespace Stardrive_RalreVex.Mods
                     continue;
                 }
                 // The chosen outcome is the shared object from PotentialOutcomes, so values set on
-                // it below, such as the 500 money fallback or the picked planet, stay on it for
-                // later rolls of this event.
+                // it below, such as the 500 money fallback, stay on it for later rolls of this
+                // event.
                 triggeredOutcome = outcome;
                 break;
             }
@@ -411,6 +414,8 @@ namespace Stardrive_RalreVex.Mods
                             potentialplanets.Add(p1);
                         }
                     }
+                    // The outcome is shared, so a planet picked on an earlier roll is dropped first.
+                    triggeredOutcome.SetPlanet(null);
                     if (potentialplanets.Count > 0)
                     {
                         triggeredOutcome.SetPlanet(potentialplanets[GetRandomIndex(potentialplanets.Count)]);
@@ -475,6 +480,7 @@ namespace Stardrive_RalreVex.Mods
                     if (!Triggerer.GetTDict()[triggeredOutcome.UnlockTech].Unlocked)
                     {
                         Triggerer.UnlockTech(triggeredOutcome.UnlockTech);
+                        triggeredOutcome.WeHadIt = false;
                     }
                     else
                     {
@@ -740,6 +746,7 @@ namespace Stardrive_RalreVex.Mods
                 if (!spawnEmpire.GetTDict()[triggeredOutcome.UnlockTech].Unlocked)
                 {
                     spawnEmpire.UnlockTech(triggeredOutcome.UnlockTech);
+                    triggeredOutcome.WeHadIt = false;
                 }
                 else
                 {
@@ -776,6 +783,8 @@ namespace Stardrive_RalreVex.Mods
                         potentialplanets.Add(p);
                     }
                 }
+                // The outcome is shared, so a planet picked on an earlier roll is dropped first.
+                triggeredOutcome.SetPlanet(null);
                 if (potentialplanets.Count > 0)
                 {
                     triggeredOutcome.SetPlanet(potentialplanets[HelperFunctions.GetRandomIndex(potentialplanets.Count)]);

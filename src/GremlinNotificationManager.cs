@@ -274,6 +274,10 @@ namespace Stardrive_RalreVex.Mods {
         public void Update2(float elapsedTime)
         {
 
+            // A manager's first update starts a new or loaded game, so the timers of an earlier game
+            // in this session are dropped.
+            if (!gamestart)
+                Timer = FastTimer = 0;
             if (Timer == 0)
                 Timer = screen.StarDate;
 
@@ -449,8 +453,10 @@ namespace Stardrive_RalreVex.Mods {
             // No raid happens once the Corsairs are defeated.
             if (corsairs.data.Defeated) return;
 
+            // Defeated empires, factions and the Corsairs themselves are never raided.
             Empire targetEmpire =
                 EmpireManager.EmpireList
+                    .Where(str => !str.data.Defeated && !str.isFaction && str != corsairs)
                     .OrderBy(str => str.GetForcePoolStrength())
                     .FirstOrDefault();
 

@@ -114,6 +114,30 @@ namespace Stardrive_RalreVex.Tests
             Ship guardian = Assert.Single(remnant.GetShips());
             Assert.Equal(AIState.Exterminate, guardian.GetAI().DefaultAIState);
             Assert.Equal(target.Position, guardian.Position);
+
+            evt.TriggerOutcome(player, outcome);
+            Assert.Null(outcome.GetPlanet());
+        }
+
+        [Fact]
+        public void GalaxyEventRolledAgainWithNoMatchingPlanetDropsTheEarlierPick()
+        {
+            Empire player = Empire("Player");
+            Empire remnant = Empire("The Remnant");
+            Planet target = Planet(true, null);
+            UniverseScreen.SolarSystemList.Clear();
+            UniverseScreen.SolarSystemList.Add(new SolarSystem { PlanetList = { target } });
+            var outcome = new Outcome { Chance = 1000, DescriptionText = "planetHabitableOnly planetUnownedOnly", SelectRandomPlanet = true, SpawnFleetInOrbitOfPlanet = "The Remnant", RemnantShipsToSpawn = { "Guardian" } };
+            evt.PotentialOutcomes.Add(outcome);
+            var events = new Mods.GremlinExplorationEvent();
+
+            events.GremlinEvents(new UniverseScreen(), evt);
+            target.Owner = player;
+            events.GremlinEvents(new UniverseScreen(), evt);
+            UniverseScreen.SolarSystemList.Clear();
+
+            Assert.Null(outcome.GetPlanet());
+            Assert.Single(remnant.GetShips());
         }
 
         [Theory]

@@ -121,6 +121,47 @@ namespace Stardrive_RalreVex.Tests
         }
 
         [Fact]
+        public void ASecondGameInTheSessionStartsItsOwnTimers()
+        {
+            Manager(1500f).Update(0f);
+            ResourceManager.EventsDict["GameStart"] = Event(50);
+            ResourceManager.EventsDict["RandomEvent"] = Event(1);
+            universe.StarDate = 1000f;
+
+            new NotificationManager(screens, universe).Update(0f);
+
+            Assert.Equal(51f, player.Money);
+        }
+
+        private sealed class RaidRoll : System.Random
+        {
+            protected override double Sample() => 0.05;
+        }
+
+        [Fact]
+        public void PiratesRaidTheWeakestLivingEmpireNeverThemselvesOrTheDefeated()
+        {
+            Manager(1000f);
+            var corsairs = new Empire(new EmpireData { Traits = { Name = "Corsairs" } }, false);
+            EmpireManager.EmpireList.InsertRange(0, new[] { corsairs, new Empire(new EmpireData { Defeated = true }, false) });
+            var barren = new Planet();
+            player.GetOwnedSystems().Add(new SolarSystem { PlanetList = { barren } });
+            System.Random random = RandomMath.Random;
+            RandomMath.Random = new RaidRoll();
+            try
+            {
+                new GremlinNotificationManager(screens, universe).DoRandomEvents();
+            }
+            finally
+            {
+                RandomMath.Random = random;
+            }
+
+            Assert.Equal(new[] { "Corsair Asteroid Base", "Captured Gunship" }, corsairs.GetShips().Select(s => s.Name));
+            Assert.Same(barren, corsairs.GetShips()[0].GetTether());
+        }
+
+        [Fact]
         public void StarDate1000RunsGameStartAndRaisesCapitalsWithStartingRichness()
         {
             NotificationManager manager = Manager(1000f);
