@@ -92,10 +92,8 @@ namespace Stardrive_RalreVex.Mods
             // whole dtraits reference.
             dtraits.DiplomaticTraitsList.Clear();
             var xmlSerializer = new XmlSerializer(typeof (DiplomaticTraits));
-            dtraits =
-                (DiplomaticTraits)
-                xmlSerializer.Deserialize(new FileInfo(ResourceManager.WhichModPath + "/Diplomacy/DiplomaticTraits.xml")
-                    .OpenRead());
+            using (FileStream stream = new FileInfo(ResourceManager.WhichModPath + "/Diplomacy/DiplomaticTraits.xml").OpenRead())
+                dtraits = (DiplomaticTraits) xmlSerializer.Deserialize(stream);
 
             // The flag is set only after the file deserializes; an exception leaves it unchanged.
             GremlinEmpire.dTraitsLoaded = true;
@@ -135,10 +133,8 @@ namespace Stardrive_RalreVex.Mods
             // These traits come from the base Content folder, not the mod path used by
             // LoadDiplomaticTraits.
             var xmlSerializer = new XmlSerializer(typeof (DiplomaticTraits));
-            dtraits =
-                (DiplomaticTraits)
-                    xmlSerializer.Deserialize(
-                        new FileInfo("Content/Diplomacy/DiplomaticTraits.xml").OpenRead());
+            using (FileStream stream = new FileInfo("Content/Diplomacy/DiplomaticTraits.xml").OpenRead())
+                dtraits = (DiplomaticTraits) xmlSerializer.Deserialize(stream);
 
             ResourceManager.LoadEncounters();
             playerEmpire = empire;

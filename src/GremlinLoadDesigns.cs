@@ -62,10 +62,17 @@ namespace Stardrive_RalreVex.Mods
 			List<ShipData> FromSaveShips = new List<ShipData>();
 			foreach (FileInfo fi in shipVfi)
 			{
-				FileStream fs = fi.OpenRead();
-				ShipData ship = (ShipData)ResourceManager.serializer_shipdata.Deserialize(fs);
-				fs.Close();
-				fs.Dispose();
+				ShipData ship;
+				try
+				{
+					using (FileStream fs = fi.OpenRead())
+						ship = (ShipData)ResourceManager.serializer_shipdata.Deserialize(fs);
+				}
+				catch (InvalidOperationException)
+				{
+					// A WIP file that does not deserialize is left out; the rest of the list is built.
+					continue;
+				}
 				// A WIP design is listed only if the player's empire has its hull and the hull
 				// flag is true.
 				if (EmpireManager.GetEmpireByName(screen.EmpireUI.screen.PlayerLoyalty).GetHDict().ContainsKey(ship.Hull) && EmpireManager.GetEmpireByName(screen.EmpireUI.screen.PlayerLoyalty).GetHDict()[ship.Hull])

@@ -118,13 +118,18 @@ namespace Stardrive_RalreVex.Mods
 			string localPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 			FileInfo SaveFile = new FileInfo(HelperFunctions.Decompress(compFile));
 			XmlSerializer serializer = new XmlSerializer(typeof(UniverseSaveData));
-			FileStream fs = SaveFile.OpenRead();
-			UniverseSaveData uSData = (UniverseSaveData)serializer.Deserialize(fs);
-			fs.Close();
-			fs.Dispose();
-			// The decompressed temporary file is removed once deserialized; only the compressed
-			// save stays on disk.
-			SaveFile.Delete();
+			UniverseSaveData uSData;
+			try
+			{
+				using (FileStream fs = SaveFile.OpenRead())
+					uSData = (UniverseSaveData)serializer.Deserialize(fs);
+			}
+			finally
+			{
+				// The decompressed temporary file is removed once read, even when it does not
+				// deserialize; only the compressed save stays on disk.
+				SaveFile.Delete();
+			}
 			try
 			{
 				// Reset before reading so state from a previously loaded game never carries over,
@@ -134,9 +139,8 @@ namespace Stardrive_RalreVex.Mods
 				// NotifiedSystem empty and the load continues.
 				if (File.Exists(uSData.path + "/StarDrive/Saved Games/" + uSData.SaveAs + "-belverel.xml"))
 				{
-					XmlReader reader = XmlReader.Create(uSData.path + "/StarDrive/Saved Games/" + uSData.SaveAs + "-belverel.xml");
-					GremlinEmpire.NotifiedSystem.ReadXml(reader);
-					reader.Close();
+					using (XmlReader reader = XmlReader.Create(uSData.path + "/StarDrive/Saved Games/" + uSData.SaveAs + "-belverel.xml"))
+						GremlinEmpire.NotifiedSystem.ReadXml(reader);
 				}
 			}
 			catch (Exception)
