@@ -495,7 +495,6 @@ namespace Stardrive_RalreVex.Mods
                             GoalName = "Build Scout"
                         };
                         GSAI.Goals.Add(goal);
-                        GSAI.Goals.Add(goal);
                         return;
                     }
                 }
@@ -966,7 +965,8 @@ namespace Stardrive_RalreVex.Mods
             }
             UpdateShipsWeCanBuild();
             if (data.EconomicPersonality != null)
-                economicResearchStrategy = (EconomicResearchStrategy)ResourceManager.EconSerializer.Deserialize(new FileInfo("Content/EconomicResearchStrategy/" + data.EconomicPersonality.Name + ".xml").OpenRead());
+                using (FileStream stream = new FileInfo("Content/EconomicResearchStrategy/" + data.EconomicPersonality.Name + ".xml").OpenRead())
+                    economicResearchStrategy = (EconomicResearchStrategy)ResourceManager.EconSerializer.Deserialize(stream);
         }
 
         public void Update(float elapsedTime)
@@ -1348,10 +1348,8 @@ namespace Stardrive_RalreVex.Mods
                         }
                         foreach (KeyValuePair<Empire, Relationship> relationship in Relationships)
                         {
-                            // This skips every relationship whose key is not this empire, so the
-                            // open-borders loop only does work when Relationships holds an entry
-                            // for this empire itself.
-                            if (relationship.Key != this || !relationship.Value.Treaty_OpenBorders)
+                            // The borders of an empire we hold an open-borders treaty with count as ours.
+                            if (relationship.Key == this || !relationship.Value.Treaty_OpenBorders)
                                 continue;
                             foreach (InfluenceNode influenceNode in relationship.Key.BorderNodes)
                             {

@@ -248,8 +248,10 @@ namespace Stardrive_RalreVex.Tests
         [Fact]
         public void UpdateKnownShipsAddsTheShipsInThePlayersBordersAndSensorRange()
         {
-            Empire player = NewEmpire("Player", true), enemy = NewEmpire("Enemy", false);
-            UniverseScreen universe = NewUniverse(player, enemy);
+            Empire player = NewEmpire("Player", true), enemy = NewEmpire("Enemy", false), ally = NewEmpire("Ally", false);
+            UniverseScreen universe = NewUniverse(player, enemy, ally);
+            player.GetRelations()[ally].Treaty_OpenBorders = true;
+            ally.BorderNodes.Add(new Empire.InfluenceNode { Position = new Vector2(0, 9000), Radius = 1000 });
             player.GetRelations()[enemy].Known = true;
             player.GetRelations()[enemy].AtWar = true;
             var sol = new SolarSystem { Name = "Sol" };
@@ -258,14 +260,16 @@ namespace Stardrive_RalreVex.Tests
             var own = new Ship { loyalty = player, Center = new Vector2(500, 0) };
             var seen = new Ship { loyalty = enemy, Center = new Vector2(3000, 0), system = sol };
             var far = new Ship { loyalty = enemy, Center = new Vector2(9000, 0) };
-            universe.MasterShipList.AddRange(new[] { own, seen, far });
+            var guest = new Ship { loyalty = player, Center = new Vector2(0, 9000) };
+            universe.MasterShipList.AddRange(new[] { own, seen, far, guest });
 
             player.UpdateKnownShips();
 
-            Assert.Equal(2, player.KnownShips.Count);
+            Assert.Equal(3, player.KnownShips.Count);
             Assert.Contains(own, player.KnownShips);
             Assert.Contains(seen, player.KnownShips);
-            Assert.True(own.inborders && own.inSensorRange && seen.inSensorRange);
+            // An ally's open borders count as ours.
+            Assert.True(own.inborders && guest.inborders && own.inSensorRange && seen.inSensorRange);
             Assert.False(far.inSensorRange);
             Assert.Equal(120f, sol.DangerTimer);
             Assert.Equal(new[] { seen }, Host.Get<List<Ship>>(player, "UnownedShipsInOurBorders"));
