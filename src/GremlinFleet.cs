@@ -36,17 +36,19 @@ namespace Stardrive_RalreVex.Mods
         public Vector2 findAveragePosition()
         {
             Vector2 Average = Vector2.Zero;
+            bool anyUsable = false;
             foreach (Ship ship in Ships)
             {
                 if (ship.EnginesKnockedOut == false && ship.IsWarpCapable == true &&
                     ship.Inhibited == false && ship.Active)
                 {
                     Average = Average + ship.Position;
+                    anyUsable = true;
                 }
             }
-            // An all-zero sum is treated as no usable ships and replaced by the first ship's
-            // position, which throws on an empty fleet.
-            if (Average == Vector2.Zero)
+            // With no usable ship, the first ship's position stands in, which throws on an empty
+            // fleet.
+            if (!anyUsable)
             {
                 Average = Ships[0].Position;
             }

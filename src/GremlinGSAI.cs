@@ -455,10 +455,8 @@ namespace Stardrive_RalreVex.Mods
                 cruisers = cruisers - .1f;
                 frigates = frigates - .1f;
             }
-            // Operator precedence makes this a choice between weights: (n/20*fighters != 0) ?
-            // fighters : corvettes. It does not scale with n. For example, with 40 ships and
-            // fighters=7 the result is 7. With fighters=0 it is corvettes.
-            float goalCorvettes = numberOfFighters / 20 * fighters != 0 ? fighters : corvettes;
+            // Per 20 ships, the fighter weight, or the corvette weight when fighters are 0.
+            float goalCorvettes = numberOfFighters / 20 * (fighters != 0 ? fighters : corvettes);
             // Example with no big hulls unlocked: 30 ships × corvettes 7 / 10 gives 21 frigates
             // wanted.
             float goalFrigates = numberOfFighters / 10 * corvettes;
@@ -480,12 +478,10 @@ namespace Stardrive_RalreVex.Mods
                 {
                     foreach (string unit in empire.ShipsWeCanBuild)
                     {
-                        // && binds tighter than ||, so any warp-capable design whose power check
-                        // passes is added here whatever its role or upkeep.
                         if ((ResourceManager.ShipsDict[unit].Role == "capital" || ResourceManager.ShipsDict[unit].Role == "carrier")
                             && (ResourceManager.ShipsDict[unit].BaseStrength > 0 && Capacity >= ResourceManager.ShipsDict[unit].GetMaintCost())
-                            || ResourceManager.ShipsDict[unit].BaseCanWarp
-                            && ((empire.data.FTLPowerDrainModifier * ResourceManager.ShipsDict[unit].PowerDraw) >= ResourceManager.ShipsDict[unit].PowerFlowMax
+                            && ResourceManager.ShipsDict[unit].BaseCanWarp
+                            && ((empire.data.FTLPowerDrainModifier * ResourceManager.ShipsDict[unit].PowerDraw) <= ResourceManager.ShipsDict[unit].PowerFlowMax
                                 || ResourceManager.ShipsDict[unit].PowerStoreMax / (empire.data.FTLPowerDrainModifier * ResourceManager.ShipsDict[unit].PowerDraw - ResourceManager.ShipsDict[unit].PowerFlowMax) * ResourceManager.ShipsDict[unit].velocityMaximum > Properties.Settings.Default.minimumWarpRange))
                         {
                             List.Add(ResourceManager.ShipsDict[unit]);
@@ -543,9 +539,7 @@ namespace Stardrive_RalreVex.Mods
                         {
                             if (ResourceManager.ShipsDict[unit].Role == "cruiser")
                             {
-                                // This retry accepts only zero-strength designs whose upkeep is at
-                                // least Capacity, which is the opposite of the first pass.
-                                if ((ResourceManager.ShipsDict[unit]).BaseStrength <= 0 && ResourceManager.ShipsDict[unit].GetMaintCost() >= Capacity && ResourceManager.ShipsDict[unit].BaseCanWarp  && ResourceManager.ShipsDict[unit].IsWarpCapable)
+                                if ((ResourceManager.ShipsDict[unit]).BaseStrength >= 0 && Capacity >= ResourceManager.ShipsDict[unit].GetMaintCost() && ResourceManager.ShipsDict[unit].BaseCanWarp  && ResourceManager.ShipsDict[unit].IsWarpCapable)
                                 {
                                     if ((empire.data.FTLPowerDrainModifier * ResourceManager.ShipsDict[unit].PowerDraw) <= ResourceManager.ShipsDict[unit].PowerFlowMax
                                         || ResourceManager.ShipsDict[unit].PowerStoreMax / (empire.data.FTLPowerDrainModifier * ResourceManager.ShipsDict[unit].PowerDraw - ResourceManager.ShipsDict[unit].PowerFlowMax) * ResourceManager.ShipsDict[unit].velocityMaximum > Properties.Settings.Default.minimumWarpRange)
@@ -1617,7 +1611,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 foreach (Goal Goal in Goals)
                 {
-                    if (Goal.type != GoalType.Colonize || Goal.Held)
+                    if (Goal.type != GoalType.Colonize || Goal.Held || Goal.GetMarkedPlanet() == null)
                     {
                         continue;
                     }
@@ -1627,8 +1621,8 @@ namespace Stardrive_RalreVex.Mods
                     {
                         foreach (MilitaryTask MilitaryTask1 in TaskList)
                         {
-                            // A task with a null marked planet matches any DefendClaim or
-                            // ClearArea task. The Position access below would then throw.
+                            // A DefendClaim or ClearArea task on the goal's planet already
+                            // covers it.
                             if (MilitaryTask1.type != MilitaryTask.TaskType.DefendClaim &&
                                 MilitaryTask1.type != MilitaryTask.TaskType.ClearAreaOfEnemies ||
                                 Goal.GetMarkedPlanet() != null &&
@@ -2159,6 +2153,7 @@ namespace Stardrive_RalreVex.Mods
                         if (random > tally && random < tally + planet3.GetNetProductionPerTurn())
                         {
                             buildTroopPlanet = planet3;
+                            break;
                         }
                         else
                         {
@@ -2224,15 +2219,16 @@ namespace Stardrive_RalreVex.Mods
                 foreach (Planet planet in empire.GetPlanets())
                 {
                     // The average position is weighted by population, one sample per 1000
-                    // population. If no planet has 1000 population, this divides by zero and gives
-                    // NaN distances.
+                    // population. If no planet has 1000 population, the planets' plain average
+                    // stands in.
                     for (int i = 0; i < planet.Population / 1000; i++)
                     {
                         PositionsAvg = PositionsAvg + planet.Position;
                         countPositions = countPositions + 1;
                     }
                 }
-                PositionsAvg = PositionsAvg / countPositions;
+                PositionsAvg = countPositions > 0 ? PositionsAvg / countPositions
+                    : empire.GetPlanets().Aggregate(Vector2.Zero, (sum, planet) => sum + planet.Position) / empire.GetPlanets().Count;
                 var idealColonys = new List<Goal.PlanetRanker>();
                 var priorityColonys = new List<Goal.PlanetRanker>();
                 foreach (SolarSystem system in UniverseScreen.SolarSystemList)
@@ -2241,13 +2237,12 @@ namespace Stardrive_RalreVex.Mods
                     if (!empire.isFaction && empire.data != null && empire.data.DiplomaticPersonality != null)
                     {
                         // At war and not Honorable: every explored system is allowed. Otherwise
-                        // non-aggressive personalities skip systems held by empires that aren't
-                        // allies. The spelling "Agressive" means Aggressive empires are filtered
-                        // too.
+                        // other personalities than Aggressive, Ruthless and Cunning skip systems
+                        // held by empires that aren't allies.
                         if (empire.GetRelations().Where(war => war.Value.AtWar).Count() > 0 && empire.data.DiplomaticPersonality.Name != "Honorable")
                         { 
                         }
-                        else if (empire.data.DiplomaticPersonality.Name != "Agressive" && empire.data.DiplomaticPersonality.Name != "Ruthless" && empire.data.DiplomaticPersonality.Name != "Cunning")
+                        else if (empire.data.DiplomaticPersonality.Name != "Aggressive" && empire.data.DiplomaticPersonality.Name != "Ruthless" && empire.data.DiplomaticPersonality.Name != "Cunning")
                         {
                             foreach (Empire otherEmpires in system.OwnerList)
                             {

@@ -159,7 +159,7 @@ namespace Stardrive_RalreVex.Tests
             NewUniverse();
             Empire rich = AiEmpire("Rich", "Cunning");
             Empire broke = AiEmpire("Broke", "Cunning", money: -0.5f);
-            Empire capped = AiEmpire("Capped", "Cunning");
+            Empire capped = AiEmpire("Capped", "Ruthless");
             broke.GrossTaxes = 0.1f;
             foreach (Empire empire in EmpireManager.EmpireList)
             {
@@ -174,7 +174,12 @@ namespace Stardrive_RalreVex.Tests
                 for (int i = 0; i < 10; i++)
                     empire.AddShip(new Ship { Role = "corvette", loyalty = empire, shipData = new ShipData() });
             }
+            // With battleships the capital tier takes no cruiser, not even a strong one lacking the power to warp.
+            rich.GetTDict()["Battleships"].Unlocked = true;
+            ResourceManager.ShipsDict["ShortCruiser"].BaseStrength = 1e9f;
+            capped.GetGSAI().Goals.Add(new Goal { type = GoalType.Colonize });
             Tech("Cruisers");
+            Tech("Battleships");
             ResourceManager.TechTree["CruiserHulls"] = new Technology { UID = "CruiserHulls", Name = "CruiserConstruction" };
             broke.GetShips().Clear();
             var oldest = new Ship { Role = "cruiser", Maintenance = 2.5f, TechScore = 1 };
@@ -210,7 +215,9 @@ namespace Stardrive_RalreVex.Tests
             // Broke: the lowest-tech warships are scrapped until the deficit is covered; nothing new is ordered.
             Assert.Equal(new[] { false, false, true, true }, new[] { newest, freighter, older, oldest }.Select(s => s.GetAI().State == AIState.Scrap));
             Assert.Single(broke.GetGSAI().Goals);
-            Assert.Empty(capped.GetGSAI().Goals);
+            // Ruthless: a colony goal without a planet gets no claim task.
+            Assert.Equal(GoalType.Colonize, Assert.Single(capped.GetGSAI().Goals).type);
+            Assert.Empty(capped.GetGSAI().TaskList);
         }
 
         [Fact]
