@@ -158,7 +158,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 // Without a live escort target, the scan collects every enemy at war or any
                 // faction ship within both the radius and 15000.
-                foreach (Ship item in GetNearby(Owner).Select(item => item as Ship).Where(item => item.Active && !item.dying && Vector2.Distance(Owner.Center, item.Center) <= Radius))
+                foreach (Ship item in GetNearby(Owner).Select(item => item as Ship).Where(item => item != null && item.Active && !item.dying && Vector2.Distance(Owner.Center, item.Center) <= Radius))
                 {
                     Ship nearbyShip = item as Ship;
                     if (nearbyShip != null && nearbyShip.Active && !nearbyShip.dying)
@@ -228,9 +228,9 @@ namespace Stardrive_RalreVex.Mods
             }
 
 
-            // Shuttles are sent only when this ship has a supply bay and is not at sublight or
+            // Shuttles are sent only when this ship has a supply bay and is not at warp or
             // spooling.
-            if (this.Owner.GetHangars().Where(hangar => hangar.IsSupplyBay).Count() > 0 && this.Owner.engineState != Ship.MoveState.Sublight && !this.Owner.isSpooling)
+            if (this.Owner.GetHangars().Where(hangar => hangar.IsSupplyBay).Count() > 0 && this.Owner.engineState != Ship.MoveState.Warp && !this.Owner.isSpooling)
             {
                 IOrderedEnumerable<Ship> preferredTargets = null;
                 if (this.Owner.Role == "station" || this.Owner.Role == "platform")
@@ -242,7 +242,7 @@ namespace Stardrive_RalreVex.Mods
                     preferredTargets = (from ship in this.Owner.loyalty.GetShips()
                         where Vector2.Distance(this.Owner.Center, ship.Center) < 10f * this.Owner.SensorRange
                             && ship != this.Owner
-                            && ship.engineState != Ship.MoveState.Sublight && ship.Mothership == null
+                            && ship.engineState != Ship.MoveState.Warp && ship.Mothership == null
                             && ship.OrdinanceMax > 0f
                             && ship.Ordinance / ship.OrdinanceMax < 0.5
                             && !ship.IsTethered()
@@ -256,7 +256,7 @@ namespace Stardrive_RalreVex.Mods
                 {
                     preferredTargets = (from ship in this.FriendliesNearby
                                         where ship != this.Owner
-                                            && ship.engineState != Ship.MoveState.Sublight && ship.Mothership == null
+                                            && ship.engineState != Ship.MoveState.Warp && ship.Mothership == null
                                             && ship.OrdinanceMax > 0f
                                             && ship.Ordinance / ship.OrdinanceMax < 0.5
                                             && !ship.IsTethered()
@@ -306,7 +306,7 @@ namespace Stardrive_RalreVex.Mods
                                 if (preferredTargets.Skip(i).Count() > 0 && hangar.GetHangarShip().GetAI().EscortTarget == preferredTargets.Skip(i).First())
                                 {
                                     ord += 50;
-                                    if (ord + preferredTargets.Skip(i).First().Ordinance / preferredTargets.First().OrdinanceMax > 0.5 )
+                                    if (ord + preferredTargets.Skip(i).First().Ordinance / preferredTargets.Skip(i).First().OrdinanceMax > 0.5 )
                                     {
                                         i +=1; 
                                         ord = 0;

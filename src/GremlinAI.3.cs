@@ -138,8 +138,8 @@ namespace Stardrive_RalreVex.Mods
                 }
                 return;
             }
-            // The reverse scan stops at k > 0, so slot 0 is never chosen from this direction.
-            for (int k = (fireTarget as Ship).ExternalSlots.Count - 1; k > 0; k += -1)
+            // The reverse scan runs down to slot 0.
+            for (int k = (fireTarget as Ship).ExternalSlots.Count - 1; k >= 0; k += -1)
             {
                 if ((fireTarget as Ship).ExternalSlots[k].module.Active && (fireTarget as Ship).ExternalSlots[k].module.shield_power <= 0f)
                 {

@@ -372,9 +372,13 @@ namespace Stardrive_RalreVex.Mods
         {
             float distance = Vector2.Distance(Owner.Center, Goal.fleet.Position + Owner.FleetOffset);
             // The approach also ends as soon as the distance grows from the last frame, meaning
-            // the ship has passed its fleet slot.
-            if (distance < 100f || DistanceLast > distance)
+            // the ship has passed its fleet slot. A last distance of zero means the approach has
+            // just begun; an ended approach leaves zero for the next one.
+            if (distance < 100f || DistanceLast > 0f && distance > DistanceLast)
+            {
                 OrderQueue.RemoveFirst();
+                distance = 0f;
+            }
             else
             {
                 MoveTowardsPosition(Goal.fleet.Position + Owner.FleetOffset, elapsedTime, Goal.fleet.speed);
@@ -404,10 +408,8 @@ namespace Stardrive_RalreVex.Mods
             if (theta > 0.02)
             {
                 Owner.isTurning = true;
-                // Only a positive step is capped by theta here; a negative step uses the full
-                // per-frame turn rate and can overshoot the heading by up to one frame of
-                // rotation.
-                float rta = Math.Min(theta, directionToFace * elapsedTime * Owner.rotationRadiansPerSecond);
+                // The step is one frame of turn rate, capped by theta in either direction.
+                float rta = directionToFace * Math.Min(theta, elapsedTime * Owner.rotationRadiansPerSecond);
 
                 if (rta != 0.0)
                 {
@@ -453,7 +455,7 @@ namespace Stardrive_RalreVex.Mods
             if (theta > 0.02)
             {
                 Owner.isTurning = true;
-                float rta = Math.Min(theta, directionToFace * elapsedTime * Owner.rotationRadiansPerSecond);
+                float rta = directionToFace * Math.Min(theta, elapsedTime * Owner.rotationRadiansPerSecond);
                 if (rta > 0f)
                 {
                     if (Owner.yRotation > -Owner.maxBank)
@@ -537,8 +539,7 @@ namespace Stardrive_RalreVex.Mods
                 HadPO = true;
             HasPriorityOrder = false;
             float distance = Vector2.Distance(Owner.Center, Goal.MovePosition);
-            // Within 200 the goal and all waypoints are cleared, but execution continues and the
-            // check below may call RemoveFirst a second time in the same frame.
+            // Within 200 the goal and all waypoints are cleared and the ship stops there.
             if (distance < 200.0)
             {
                 OrderQueue.RemoveFirst();
@@ -548,6 +549,8 @@ namespace Stardrive_RalreVex.Mods
                 if (Owner.loyalty == EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
                     HadPO = true;
                 HasPriorityOrder = false;
+                Owner.HyperspaceReturn();
+                return;
             }
             Owner.HyperspaceReturn();
             var forward = new Vector2((float)Math.Sin(Owner.Rotation), -(float)Math.Cos(Owner.Rotation));

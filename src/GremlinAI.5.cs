@@ -204,7 +204,7 @@ namespace Stardrive_RalreVex.Mods
                         continue;
                     // A planet's spacing radius grows with population: ProjectorRadius + 10 *
                     // Population, so a planet of population 1000 adds 10000.
-                    if (wayPoints.Count < count || (!(Vector2.Distance(wayPoints.Last(), planet.Position) < (Empire.ProjectorRadius+ (10000.0f*planet.Population/1000f)) * 1.5) &&
+                    if (wayPoints.Count <= count || (!(Vector2.Distance(wayPoints.Last(), planet.Position) < (Empire.ProjectorRadius+ (10000.0f*planet.Population/1000f)) * 1.5) &&
                          !(Vector2.Distance(wayPoints.Last(), endPos) < (Empire.ProjectorRadius + (10000.0f * planet.Population / 1000f)) * 2.0)))
                         wayPoints.Add(planet.Position);
                 }
@@ -420,8 +420,8 @@ namespace Stardrive_RalreVex.Mods
                 if ((double)angleDiff > 0.025)
                 {
                     
-                    float desiredRotation = Math.Min(angleDiff,
-                        num2*elapsedTime*Owner.rotationRadiansPerSecond);
+                    float desiredRotation = num2*Math.Min(angleDiff,
+                        elapsedTime*Owner.rotationRadiansPerSecond);
                     if (desiredRotation > 0)
                     {
                         if(Owner.yRotation > (0 - Owner.maxBank))

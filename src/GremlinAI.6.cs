@@ -612,6 +612,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 OrderQueue.Clear();
                 State = AIState.AwaitingOrders;
+                return;
             }
 
             // Cost is the price difference, never negative, plus 10 × GamePaceStatic. For example,

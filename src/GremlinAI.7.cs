@@ -92,9 +92,9 @@ namespace Stardrive_RalreVex.Mods
             try
             {
                 Monitor.Enter(GlobalStats.WayPointLock, ref lockTaken1);
-                // For one waypoint the goal sequence is rotate, move to within 1000, stop, apply
-                // final facing, rotate to face the move position. Only the first waypoint gets the
-                // leading rotate. Only the last gets the stop and the two facing goals.
+                // For one waypoint the goal sequence is rotate toward it, move to within 1000, stop,
+                // apply final facing, rotate to face the move position. Only the first waypoint gets
+                // the leading rotate. Only the last gets the stop and the two facing goals.
                 for (int i = 0; i < this.ActiveWayPoints.Count; i++)
                 {
 
@@ -107,7 +107,7 @@ namespace Stardrive_RalreVex.Mods
                     }
                     else
                     {
-                        this.OrderQueue.AddLast(new Ship_Game.Gameplay.ArtificialIntelligence.ShipGoal(Ship_Game.Gameplay.ArtificialIntelligence.Plan.RotateToDesiredFacing, point, 0.0f));
+                        this.OrderQueue.AddLast(new Ship_Game.Gameplay.ArtificialIntelligence.ShipGoal(Ship_Game.Gameplay.ArtificialIntelligence.Plan.RotateToFaceMovePosition, point, 0.0f));
                         Ship_Game.Gameplay.ArtificialIntelligence.ShipGoal moveOrder = new Ship_Game.Gameplay.ArtificialIntelligence.ShipGoal(Ship_Game.Gameplay.ArtificialIntelligence.Plan.MoveToWithin1000, point, desiredFacing);
                         moveOrder.SpeedLimit = (float)this.Owner.speed;
                         this.OrderQueue.AddLast(moveOrder);
@@ -149,7 +149,7 @@ namespace Stardrive_RalreVex.Mods
                 {
                     if (Owner.AreaOfOperation.Count <= 0)
                     {
-                        if (!(p.MaxPopulation / p.Population < 0.5f) && (p != start))
+                        if (p.MaxPopulation - p.Population > 0.5 * p.MaxPopulation && (p != start))
                         {
                             destinations.Add(p);
                         }
@@ -192,7 +192,7 @@ namespace Stardrive_RalreVex.Mods
 
                     if (Owner.AreaOfOperation.Count <= 0)
                     {
-                        if (p.MaxPopulation - p.Population > 0.5 * p.MaxPopulation && (p != end))
+                        if (p.Population > 1500 && (p != end))
                         {
                             destinations.Add(p);
                         }

@@ -290,11 +290,14 @@ namespace Stardrive_RalreVex.Mods
 												}
 												if (nearby.Count > 0)
 												{
-													// Rolls in [0, Count - 1] and truncates, so the last
-													// module is only reached on an exact top roll. With
-													// 4 modules a roll of 2.9 gives index 2.
+													// Rolls in [0, Count] and truncates, so each module
+													// has an even share; an exact top roll is clamped to
+													// the last index. With 4 modules a roll of 2.9 gives
+													// index 2.
 													int index = (int)((Owner.GetSystem() != null ? Owner.GetSystem().RNG : universeScreen.DeepSpaceRNG).RandomBetween(0, 
-														nearby.Count - 1));
+														nearby.Count));
+													if (index > nearby.Count - 1)
+														index = nearby.Count - 1;
 													this.fireTarget = nearby[index];
 												}
 
@@ -616,11 +619,10 @@ namespace Stardrive_RalreVex.Mods
                     float seed =
                         (this.Owner.GetSystem() != null ? this.Owner.GetSystem().RNG : universeScreen.DeepSpaceRNG).RandomBetween(0f, 100f);
                     // A roll above 50 with the first external slot unshielded hits from the back
-                    // of the list. The loop stops at j > 0, so slot 0 is never hit on this path,
-                    // and if nothing matches no damage is done.
+                    // of the list, down to slot 0; if nothing matches no damage is done.
                     if (!(seed <= 50.0) && (fireTarget as Ship).ExternalSlots[0].module.shield_power <= 0.0)
 					{
-						for (int j = (fireTarget as Ship).ExternalSlots.Count - 1; j > 0; j--)
+						for (int j = (fireTarget as Ship).ExternalSlots.Count - 1; j >= 0; j--)
 						{
 							if (!(fireTarget as Ship).ExternalSlots[j].module.Active || !((fireTarget as Ship).ExternalSlots[j].module.shield_power <= 0.0))
 							{

@@ -200,7 +200,7 @@ namespace Stardrive_RalreVex.Tests
             ship.GetAI().OrderMoveTowardsPosition(new Vector2(0f, -5000f), 0f, new Vector2(0f, -1f), true);
 
             Assert.Equal(new Vector2(0f, -5000f), Assert.Single(ship.GetAI().ActiveWayPoints));
-            Assert.Equal(new[] { Plan.RotateToDesiredFacing, Plan.MoveToWithin1000, Plan.StopAtEndOfMove, Plan.ApplyFinalMovementFacing, Plan.RotateToFaceMovePosition },
+            Assert.Equal(new[] { Plan.RotateToFaceMovePosition, Plan.MoveToWithin1000, Plan.StopAtEndOfMove, Plan.ApplyFinalMovementFacing, Plan.RotateToFaceMovePosition },
                 ship.GetAI().OrderQueue.Select(g => g.Plan).ToArray());
             Assert.Equal(AIState.MoveTo, ship.GetAI().State);
         }
@@ -214,6 +214,19 @@ namespace Stardrive_RalreVex.Tests
             Ship projector = NewShip(e, 0f, -900f);
             projector.Name = "Subspace Projector";
             e.AddShip(projector);
+
+            Run(ship, "PlotCourseToNew", new Vector2(0f, -10000f), Vector2.Zero);
+
+            Assert.Equal(new[] { new Vector2(0f, -900f), new Vector2(0f, -10000f) }, ship.GetAI().ActiveWayPoints);
+        }
+
+        [Fact]
+        public void CourseOutOfRangeWithoutProjectorGoesThroughTheEmpiresPlanet()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            ship.Range = 1000f;
+            e.GetPlanets().Add(NewPlanet(0f, -900f));
 
             Run(ship, "PlotCourseToNew", new Vector2(0f, -10000f), Vector2.Zero);
 
@@ -247,6 +260,20 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(Vector2.Zero, ship.Velocity);
             Assert.Empty(ship.GetAI().OrderQueue);
             Assert.False(ship.GetAI().HasPriorityOrder);
+        }
+
+        [Fact]
+        public void BackwardsThrustWithinReachOfTheGoalEndsOnlyThatOrder()
+        {
+            Ship ship = NewShip(NewEmpire("A"));
+            ship.Velocity = new Vector2(0f, -100f);
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.StopAtEndOfMove, 0f, -100f));
+            ship.GetAI().OrderQueue.AddLast(Goal(Plan.ApplyFinalMovementFacing));
+
+            Run(ship, "StopWithBackwardsThrust", 1f, ship.GetAI().OrderQueue.First.Value);
+
+            Assert.Equal(Plan.ApplyFinalMovementFacing, Assert.Single(ship.GetAI().OrderQueue).Plan);
+            Assert.Equal(Vector2.Zero, ship.Velocity);
         }
 
         [Fact]
@@ -304,15 +331,21 @@ namespace Stardrive_RalreVex.Tests
         }
 
         [Fact]
-        public void FleetFinalApproachEndsAtTheFleetSlot()
+        public void FleetFinalApproachGoesOnWhileTheSlotComesCloserAndEndsThere()
         {
-            Ship ship = NewShip(NewEmpire("A"), 0f, 50f);
+            Ship ship = NewShip(NewEmpire("A"));
             ship.GetAI().OrderQueue.AddLast(new ShipGoal(Plan.MoveToWithin1000, Vector2.Zero, 0f) { fleet = new Fleet() });
+            ShipGoal goal = ship.GetAI().OrderQueue.First.Value;
 
-            Run(ship, "MakeFinalApproachFleet", 1f, ship.GetAI().OrderQueue.First.Value);
+            foreach (float y in new[] { 600f, 500f, 50f })
+            {
+                Assert.Single(ship.GetAI().OrderQueue);
+                ship.Center = new Vector2(0f, y);
+                Run(ship, "MakeFinalApproachFleet", 1f, goal);
+            }
 
             Assert.Empty(ship.GetAI().OrderQueue);
-            Assert.Equal(50f, Host.Get<float>(ship.GetAI(), "DistanceLast"));
+            Assert.Equal(0f, Host.Get<float>(ship.GetAI(), "DistanceLast"));
         }
 
         [Fact]
@@ -370,15 +403,20 @@ namespace Stardrive_RalreVex.Tests
         }
 
         [Fact]
-        public void RefitQueuesThePriceDifferenceAtThePlanet()
+        public void RefitQueuesThePriceDifferenceAtThePlanetOnlyForADesignWithData()
         {
             Ship ship = NewShip(NewEmpire("A"));
             ship.Cost = 420f;
             ship.GetAI().OrbitTarget = NewPlanet(0f, 0f);
             UniverseScreen.GamePaceStatic = 1f;
-            ResourceManager.ShipsDict["Test Refit"] = new Ship { Cost = 500f, shipData = new ShipData() };
+            ResourceManager.ShipsDict["Test Refit"] = new Ship { Cost = 500f, shipData = null };
             try
             {
+                Run(ship, "DoRefit", 1f, new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { VariableString = "Test Refit" });
+                Assert.Empty(ship.GetAI().OrbitTarget.ConstructionQueue);
+                Assert.True(ship.Active);
+
+                ResourceManager.ShipsDict["Test Refit"].shipData = new ShipData();
                 Run(ship, "DoRefit", 1f, new ShipGoal(Plan.DoCombat, Vector2.Zero, 0f) { VariableString = "Test Refit" });
 
                 QueueItem item = Assert.Single(ship.GetAI().OrbitTarget.ConstructionQueue);
@@ -491,9 +529,9 @@ namespace Stardrive_RalreVex.Tests
             Empire e = NewEmpire("A");
             Ship ship = NewShip(e);
             Planet near = NewPlanet(0f, -2000f), far = NewPlanet(0f, -9000f);
-            near.Population = 100f;
+            near.Population = 2000f;
             far.Population = 200f;
-            near.MaxPopulation = far.MaxPopulation = 1000f;
+            near.MaxPopulation = far.MaxPopulation = 4000f;
             e.GetPlanets().AddRange(new[] { far, near });
 
             ship.GetAI().OrderTransportPassengers();
@@ -502,6 +540,22 @@ namespace Stardrive_RalreVex.Tests
             Assert.Same(far, ship.GetAI().end);
             Assert.Equal(Plan.PickupGoods, ship.GetAI().OrderQueue.Last.Value.Plan);
             Assert.Equal(AIState.Orbit, ship.GetAI().State);
+        }
+
+        [Fact]
+        public void ColonistsAreTakenToAHalfEmptyPlanetNotAFullNearerOne()
+        {
+            Empire e = NewEmpire("A");
+            Ship ship = NewShip(e);
+            ship.GetCargo()["Colonists_1000"] = 3f;
+            Planet full = NewPlanet(0f, -2000f), empty = NewPlanet(0f, -9000f);
+            full.Population = full.MaxPopulation = empty.MaxPopulation = 1000f;
+            empty.Population = 100f;
+            e.GetPlanets().AddRange(new[] { full, empty });
+
+            ship.GetAI().OrderTransportPassengers();
+
+            Assert.Same(empty, ship.GetAI().end);
         }
 
         private static (Ship, Ship) Enemies(float distance)
@@ -664,7 +718,7 @@ namespace Stardrive_RalreVex.Tests
             small.Size = 20;
             large.Size = 150;
             ship.GetAI().CombatAI.LargeAttackWeight = 3f;
-            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new[] { ship, small, large });
+            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new GameplayObject[] { ship, small, large, new Projectile() });
             try
             {
                 var target = ship.GetAI().ScanForCombatTargets(ship.Center, 30000f);
@@ -672,6 +726,30 @@ namespace Stardrive_RalreVex.Tests
                 Assert.Same(large, target);
                 Assert.Equal(2, ship.GetAI().PotentialTargets.Count);
                 Assert.Contains(ship, ship.GetAI().FriendliesNearby);
+            }
+            finally
+            {
+                UniverseScreen.ShipSpatialManager.CollidableObjects.Clear();
+            }
+        }
+
+        [Fact]
+        public void ScanAtSublightSendsAShuttleToAFriendLowOnOrdnance()
+        {
+            Empire e = NewEmpire("A");
+            Ship carrier = NewShip(e), friend = NewShip(e, 0f, 1000f);
+            carrier.Ordinance = 100f;
+            ShipModule bay = Module(carrier);
+            bay.IsSupplyBay = bay.Active = true;
+            carrier.Hangars.Add(bay);
+            friend.OrdinanceMax = 100f;
+            UniverseScreen.ShipSpatialManager.CollidableObjects.AddRange(new[] { carrier, friend });
+            try
+            {
+                carrier.GetAI().ScanForCombatTargets(carrier.Center, 30000f);
+
+                Assert.Same(friend, bay.GetHangarShip().GetAI().EscortTarget);
+                Assert.Equal(50f, carrier.Ordinance);
             }
             finally
             {
