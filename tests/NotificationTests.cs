@@ -133,11 +133,6 @@ namespace Stardrive_RalreVex.Tests
             Assert.Equal(51f, player.Money);
         }
 
-        private sealed class RaidRoll : System.Random
-        {
-            protected override double Sample() => 0.05;
-        }
-
         [Fact]
         public void PiratesRaidTheWeakestLivingEmpireNeverThemselvesOrTheDefeated()
         {
@@ -147,7 +142,7 @@ namespace Stardrive_RalreVex.Tests
             var barren = new Planet();
             player.GetOwnedSystems().Add(new SolarSystem { PlanetList = { barren } });
             System.Random random = RandomMath.Random;
-            RandomMath.Random = new RaidRoll();
+            RandomMath.Random = new FixedRandom(0.05);
             try
             {
                 new GremlinNotificationManager(screens, universe).DoRandomEvents();

@@ -10,18 +10,6 @@ namespace Stardrive_RalreVex.Tests
 {
     public class PlanetTests
     {
-        private sealed class FixedRandom : Random
-        {
-            private readonly double value;
-
-            public FixedRandom(double value)
-            {
-                this.value = value;
-            }
-
-            public override double NextDouble() => value;
-        }
-
         // An owned planet of 2500 colonists on a 7 by 5 grid; the owner is the player unless named otherwise.
         private static Planet OwnedPlanet(string owner = "Player")
         {

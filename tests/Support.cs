@@ -7,6 +7,21 @@ using Xunit;
 namespace Stardrive_RalreVex.Tests
 {
     /// <summary>
+    /// A random source that always rolls the same value, for the host's RandomMath.
+    /// </summary>
+    internal sealed class FixedRandom : System.Random
+    {
+        private readonly double value;
+
+        public FixedRandom(double value)
+        {
+            this.value = value;
+        }
+
+        protected override double Sample() => value;
+    }
+
+    /// <summary>
     /// The redirect registry, applied once as the program's start applies it, and reflection on
     /// the host's private members, as a test reaches them.
     /// </summary>
