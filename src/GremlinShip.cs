@@ -139,7 +139,7 @@ namespace Stardrive_RalreVex.Mods
                         // A bay stops counting as out if it is a supply bay, empty, beyond sensor
                         // range, or holds a disabled, dying or engineless craft. The scan stops at
                         // the first fighter that can come back.
-                        foreach (var slot in from t in GetHangars() select t)
+                        foreach (var slot in GetHangars())
                         {
                             if (slot.IsSupplyBay)
                             {
@@ -239,8 +239,8 @@ namespace Stardrive_RalreVex.Mods
             float offense = 0f;
             float defense = 0f;
             int modules = ModuleSlotList.Count;
-            bool hasumodule = false;
-            bool wepmodule = false;
+            bool hasHangarModule = false;
+            bool hasWeaponModule = false;
             foreach (ModuleSlot slot in ModuleSlotList)
             {
                 if (!slot.module.isDummy && slot.module.Powered && slot.module.Active)
@@ -248,7 +248,7 @@ namespace Stardrive_RalreVex.Mods
                     ShipModule module = slot.module;
                     if (module.InstalledWeapon != null)
                     {
-                        wepmodule = true;
+                        hasWeaponModule = true;
                         float basepower = 0f;
                         Weapon w = module.InstalledWeapon;
                         // Beams are valued at 18 times damage. Explosive weapons get 75 percent of
@@ -284,7 +284,7 @@ namespace Stardrive_RalreVex.Mods
                     // craft's BaseStrength, or a flat 300 when the hull id is not in ShipsDict.
                     if (module.hangarShipUID != null && (!module.IsSupplyBay && !module.IsTroopBay))
                     {
-                        hasumodule = true;
+                        hasHangarModule = true;
                         Ship hangarship = new Ship();
                         // TryGetValue sets hangarship to null on a miss, replacing the new Ship
                         // created above.
@@ -306,7 +306,7 @@ namespace Stardrive_RalreVex.Mods
             }
             // Hangar strength alone is kept even without weapons. Only ships with neither bays nor
             // weapons drop to zero.
-            if (!hasumodule && !wepmodule)
+            if (!hasHangarModule && !hasWeaponModule)
                 offense = 0;
             if (defense > offense)
                 defense = offense;
@@ -638,17 +638,16 @@ namespace Stardrive_RalreVex.Mods
             float wFacing = w.moduleAttachedTo.facing + MathHelper.ToDegrees(Rotation);
             if (wFacing > 360f)
                 wFacing = wFacing - 360f;
-            float num = 0f;
-            num = Math.Abs(wLeftArcFacing2 - wFacing);
+            float facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
             // When the plain difference is outside the arc, both angles are moved into the -180 to
             // 180 range and compared again, so arcs that cross 0 or 360 degrees still match.
-            if (num > wFOF)
+            if (facingDifference > wFOF)
             {
                 if (wLeftArcFacing2 > 180f)
                     wLeftArcFacing2 = -1f*(360f - wLeftArcFacing2);
                 if (wFacing > 180f)
                     wFacing = -1f*(360f - wFacing);
-                num = Math.Abs(wLeftArcFacing2 - wFacing);
+                facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
             }
             // Targets may sit 50 units past range. Short-range fighters may use their speed as
             // slip instead.
@@ -657,7 +656,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 slip = speed;
             }
-            if (num < wFOF &&
+            if (facingDifference < wFOF &&
                 Vector2.Distance(Position, pos) < modifyRange(w) + slip)
             {
                 return true;
@@ -678,15 +677,14 @@ namespace Stardrive_RalreVex.Mods
             float wFacing = w.moduleAttachedTo.facing + MathHelper.ToDegrees(Rotation);
             if (wFacing > 360f)
                 wFacing = wFacing - 360f;
-            float num = 0f;
-            num = Math.Abs(wLeftArcFacing2 - wFacing);
-            if (num > wFOF)
+            float facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
+            if (facingDifference > wFOF)
             {
                 if (wLeftArcFacing2 > 180f)
                     wLeftArcFacing2 = -1f*(360f - wLeftArcFacing2);
                 if (wFacing > 180f)
                     wFacing = -1f*(360f - wFacing);
-                num = Math.Abs(wLeftArcFacing2 - wFacing);
+                facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
             }
             float slip = 50f;
             if (GetAI().CombatState == CombatState.ShortRange && maxWeaponsRange < 2000f && w.SalvoTimer > 0f)
@@ -695,7 +693,7 @@ namespace Stardrive_RalreVex.Mods
                 // reach.
                 slip = speed*w.SalvoTimer;
             }
-            if (num < wFOF &&
+            if (facingDifference < wFOF &&
                 Vector2.Distance(w.moduleAttachedTo.Center, PickedPos) < modifyRange(w) + slip)
             {
                 return true;
@@ -717,17 +715,16 @@ namespace Stardrive_RalreVex.Mods
             float wFacing = w.moduleAttachedTo.facing + MathHelper.ToDegrees(Rotation);
             if (wFacing > 360f)
                 wFacing = wFacing - 360f;
-            float num = 0f;
-            num = Math.Abs(wLeftArcFacing2 - wFacing);
-            if (num > wFOF)
+            float facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
+            if (facingDifference > wFOF)
             {
                 if (wLeftArcFacing2 > 180f)
                     wLeftArcFacing2 = -1f*(360f - wLeftArcFacing2);
                 if (wFacing > 180f)
                     wFacing = -1f*(360f - wFacing);
-                num = Math.Abs(wLeftArcFacing2 - wFacing);
+                facingDifference = Math.Abs(wLeftArcFacing2 - wFacing);
             }
-            if (num < wFOF &&
+            if (facingDifference < wFOF &&
                 Vector2.Distance(w.moduleAttachedTo.Center, PickedPos) < modifyRange(w) + 50)
             {
                 return true;
@@ -821,7 +818,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 AreaSize = (int) height/16 + 1;
             }
-            var gridSquareSize = (float) (where.Width/AreaSize);
+            float gridSquareSize = where.Width/AreaSize;
             if (gridSquareSize < 2f)
             {
                 gridSquareSize = (float) where.Width/AreaSize;
