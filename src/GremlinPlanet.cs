@@ -469,52 +469,51 @@ namespace Stardrive_RalreVex.Mods
         {
             for (int index = 0; index < this.system.ShipList.Count; ++index)
             {
-                Ship ship1 = this.system.ShipList[index];
+                Ship ship = this.system.ShipList[index];
                 // Ships get resupplied only when they are the owner's, the planet has a shipyard,
                 // and they sit within 5000 units.
-                if (ship1 != null && ship1.loyalty == this.Owner && this.HasShipyard && (double)Vector2.Distance(this.Position, ship1.Position) <= 5000.0)
+                if (ship != null && ship.loyalty == this.Owner && this.HasShipyard && Vector2.Distance(this.Position, ship.Position) <= 5000.0)
                 {
-                    ship1.PowerCurrent = ship1.PowerStoreMax;
-                    ship1.Ordinance = ship1.OrdinanceMax;
+                    ship.PowerCurrent = ship.PowerStoreMax;
+                    ship.Ordinance = ship.OrdinanceMax;
                     if (GlobalStats.HardcoreRuleset)
                     {
-                        foreach (KeyValuePair<string, float> keyValuePair in ship1.GetMaxGoods())
+                        foreach (KeyValuePair<string, float> keyValuePair in ship.GetMaxGoods())
                         {
-                            if ((double)ship1.GetCargo()[keyValuePair.Key] >= (double)keyValuePair.Value)
+                            if (ship.GetCargo()[keyValuePair.Key] >= keyValuePair.Value)
                                 continue;
                             // Cargo moves one unit at a time until the planet runs out or the ship
                             // is full. The branch below handles a last gap smaller than one unit.
-                            while ((double)this.ResourcesDict[keyValuePair.Key] > 0.0 && (double)ship1.GetCargo()[keyValuePair.Key] < (double)ship1.GetMaxGoods()[keyValuePair.Key])
+                            while (this.ResourcesDict[keyValuePair.Key] > 0.0 && ship.GetCargo()[keyValuePair.Key] < ship.GetMaxGoods()[keyValuePair.Key])
                             {
                                 #region FLEET SUPPLY BEING EPENSIVE
                                 //  added equals to readjust the goods with only taking what is need from the planet
-                                if ((double)keyValuePair.Value - (double)ship1.GetCargo()[keyValuePair.Key] < 1)
+                                if ((double)keyValuePair.Value - (double)ship.GetCargo()[keyValuePair.Key] < 1)
                                 {
                                     // When less than one unit is missing, only the exact gap is
                                     // moved, so the planet store is charged fractional amounts,
                                     // and that can take it below zero.
-                                    this.ResourcesDict[keyValuePair.Key] = this.ResourcesDict[keyValuePair.Key] - (keyValuePair.Value - ship1.GetCargo()[keyValuePair.Key]);
-                                    ship1.GetCargo()[keyValuePair.Key] = ship1.GetCargo()[keyValuePair.Key] + (keyValuePair.Value - ship1.GetCargo()[keyValuePair.Key]);
+                                    this.ResourcesDict[keyValuePair.Key] = this.ResourcesDict[keyValuePair.Key] - (keyValuePair.Value - ship.GetCargo()[keyValuePair.Key]);
+                                    ship.GetCargo()[keyValuePair.Key] = ship.GetCargo()[keyValuePair.Key] + (keyValuePair.Value - ship.GetCargo()[keyValuePair.Key]);
                                     // After this top-up the ship is full, so the while condition
                                     // fails and the loop ends.
                                     continue;
                                 }
                                 #endregion
                                 this.ResourcesDict[keyValuePair.Key] = this.ResourcesDict[keyValuePair.Key] - 1;
-                                ship1.GetCargo()[keyValuePair.Key] = ship1.GetCargo()[keyValuePair.Key] + 1;
+                                ship.GetCargo()[keyValuePair.Key] = ship.GetCargo()[keyValuePair.Key] + 1;
                             }
                         }
                     }
                     // Repairs only run on a damaged ship that has not been hit recently. Modules
                     // with the best repair bonus are repaired first, then power-radius modules.
-                    if (ship1.Health < ship1.HealthMax && (double)ship1.LastHitTimer <= 0.0)
+                    if (ship.Health < ship.HealthMax && ship.LastHitTimer <= 0.0)
                     {
-                        foreach (ModuleSlot moduleSlot in ship1.ModuleSlotList.OrderByDescending<ModuleSlot, float>((Func<ModuleSlot, float>)(slot => slot.module.BonusRepairRate)).ThenByDescending<ModuleSlot, bool>((Func<ModuleSlot, bool>)(slot => slot.module.PowerRadius > 0)))
+                        foreach (ModuleSlot moduleSlot in ship.ModuleSlotList.OrderByDescending(slot => slot.module.BonusRepairRate).ThenByDescending(slot => slot.module.PowerRadius > 0))
                         {
                             if ((double)moduleSlot.module.Health / (double)moduleSlot.module.HealthMax < 1.0)
                             {
-                                ShipModule module;
-                                (module = moduleSlot.module).Health = module.Health + (float)10;
+                                moduleSlot.module.Health += 10f;
                                 if ((double)moduleSlot.module.Health / (double)moduleSlot.module.HealthMax > 1.0)
                                     moduleSlot.module.Health = moduleSlot.module.HealthMax;
                             }
@@ -522,7 +521,7 @@ namespace Stardrive_RalreVex.Mods
                     }
                     // Troops are loaded when either the system or the ship is out of combat, and
                     // only when every troop on the planet belongs to the owner.
-                    if (ParentSystem.combatTimer <= 0f || ship1.InCombatTimer <= 0f)
+                    if (ParentSystem.combatTimer <= 0f || ship.InCombatTimer <= 0f)
                     {
                         if (TroopsHere.Count() > 0 && TroopsHere.Where(troop => !(troop.GetOwner() == Owner)).Count() == 0)
                         {
@@ -531,11 +530,11 @@ namespace Stardrive_RalreVex.Mods
                                 // Loading stops at the ship's troop capacity. Each tile gives up
                                 // its first troop only, and the troop is removed from the tile and
                                 // planet lists once it is added to the ship.
-                                if (ship1.TroopList.Count >= ship1.TroopCapacity) break;
+                                if (ship.TroopList.Count >= ship.TroopCapacity) break;
                                 if (planetGridSquare.TroopsHere.Count > 0 && planetGridSquare.TroopsHere[0].GetOwner() == Owner)
                                 {
                                     Troop troop = planetGridSquare.TroopsHere[0];
-                                    ship1.TroopList.Add(troop);
+                                    ship.TroopList.Add(troop);
                                     planetGridSquare.TroopsHere.Clear();
                                     TroopsHere.Remove(troop);
                                 }
