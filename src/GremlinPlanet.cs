@@ -52,11 +52,11 @@ namespace Stardrive_RalreVex.Mods
         }
 
 
-        private static readonly Fasterflect.MemberGetter GeResourcesDict = Fasterflect.FieldExtensions.DelegateForGetFieldValue(typeof(Planet), "ResourcesDict");
+        private static readonly Fasterflect.MemberGetter GetResourcesDict = Fasterflect.FieldExtensions.DelegateForGetFieldValue(typeof(Planet), "ResourcesDict");
         private static readonly Fasterflect.MemberSetter SetResourcesDict = Fasterflect.FieldExtensions.DelegateForSetFieldValue(typeof(Planet), "ResourcesDict");
         private Dictionary<string, float> ResourcesDict
         {
-            get { return (Dictionary<string, float>)GeResourcesDict(this); }
+            get { return (Dictionary<string, float>)GetResourcesDict(this); }
             set { SetResourcesDict(this, value); }
         }
 
@@ -298,13 +298,13 @@ namespace Stardrive_RalreVex.Mods
                 if (universeScreen.workersPanel is CombatScreen && universeScreen.LookingAtPlanet && ((universeScreen.workersPanel as CombatScreen).p == this))
                 {
                     AudioManager.PlayCue("Explo1");
-                    CombatScreen.SmallExplosion SE = new CombatScreen.SmallExplosion(4)
+                    CombatScreen.SmallExplosion explosion = new CombatScreen.SmallExplosion(4)
                     {
                         grid = target.Target.ClickRect
                     };
                     lock (GlobalStats.ExplosionLocker)
                     {
-                        (universeScreen.workersPanel as CombatScreen).Explosions.Add(SE);
+                        (universeScreen.workersPanel as CombatScreen).Explosions.Add(explosion);
                     }
                 }
                 // Population can go negative from the subtraction above. It is clamped to zero
@@ -550,19 +550,19 @@ namespace Stardrive_RalreVex.Mods
             // Density and max population are counted in thousands of colonists. For example, 2500
             // population gives a density of 2.5 and development level 3.
             this.Density = (this.Population / 1000f);
-            float num1 = this.MaxPopulation / 1000f;
+            float maxDensity = this.MaxPopulation / 1000f;
             if ((Density) <= 0.5f)
             {
                 this.developmentLevel = 1;
                 this.DevelopmentStatus = Localizer.Token(1763);
-                if (num1 >= 2f && Type != "Barren")
+                if (maxDensity >= 2f && Type != "Barren")
                     this.DevelopmentStatus += Localizer.Token(1764);
                 else
-                if (num1 >= 2f && Type == "Barren")
+                if (maxDensity >= 2f && Type == "Barren")
                     this.DevelopmentStatus += Localizer.Token(1765);
-                else if (num1 < 0.5f && Type != "Barren")
+                else if (maxDensity < 0.5f && Type != "Barren")
                     this.DevelopmentStatus += Localizer.Token(1766);
-                else if (num1 < 0.5f && Type == "Barren")
+                else if (maxDensity < 0.5f && Type == "Barren")
                     this.DevelopmentStatus += Localizer.Token(1767);
             }
             else
@@ -570,20 +570,20 @@ namespace Stardrive_RalreVex.Mods
             {
                 this.developmentLevel = 2;
                 this.DevelopmentStatus = Localizer.Token(1768);
-                if ((double)num1 >= 2.0)
+                if (maxDensity >= 2.0)
                     this.DevelopmentStatus += Localizer.Token(1769);
                 else
-                if ((double)num1 < 2.0)
+                if (maxDensity < 2.0)
                     this.DevelopmentStatus += Localizer.Token(1770);
             }
             else if ((double)this.Density > 2.0 && (double)this.Density <= 5.0)
             {
                 this.developmentLevel = 3;
                 this.DevelopmentStatus = Localizer.Token(1771);
-                if ((double)num1 >= 5.0)
+                if (maxDensity >= 5.0)
                     this.DevelopmentStatus += Localizer.Token(1772);
                 else
-                if ((double)num1 < 5.0)
+                if (maxDensity < 5.0)
                     this.DevelopmentStatus += Localizer.Token(1773);
             }
             else if ((double)this.Density > 5.0 && (double)this.Density <= 10.0)
@@ -719,13 +719,13 @@ namespace Stardrive_RalreVex.Mods
                 // Growth starts as the base rate times population, is clamped to the trait's min
                 // and max growth (a max of 0 means no cap), and then the flat and percent bonuses
                 // apply.
-                float num = Owner.data.BaseReproductiveRate * Population;
-                if (num > (Owner.data.Traits.PopGrowthMax * 1000f) && Owner.data.Traits.PopGrowthMax != 0f)
-                    num = Owner.data.Traits.PopGrowthMax * 1000f;
-                if (num < Owner.data.Traits.PopGrowthMin * 1000f)
-                    num = Owner.data.Traits.PopGrowthMin * 1000f;
-                num += PlusFlatPopulationPerTurn;
-                num += Owner.data.Traits.ReproductionMod * num;
+                float growth = Owner.data.BaseReproductiveRate * Population;
+                if (growth > (Owner.data.Traits.PopGrowthMax * 1000f) && Owner.data.Traits.PopGrowthMax != 0f)
+                    growth = Owner.data.Traits.PopGrowthMax * 1000f;
+                if (growth < Owner.data.Traits.PopGrowthMin * 1000f)
+                    growth = Owner.data.Traits.PopGrowthMin * 1000f;
+                growth += PlusFlatPopulationPerTurn;
+                growth += Owner.data.Traits.ReproductionMod * growth;
                 // Any shortfall overrides growth entirely. Since unfed is zero or negative, 10
                 // colonists are lost per missing unit; for example, -3 unfed costs 30 population.
                 if (Math.Abs(unfed) > 0f)
@@ -735,10 +735,10 @@ namespace Stardrive_RalreVex.Mods
                 }
                 else
                 {
-                    Population += num;
-                    // The cap test adds num a second time, so population is clamped once it comes
+                    Population += growth;
+                    // The cap test adds growth a second time, so population is clamped once it comes
                     // within one turn's growth of the limit.
-                    if ((Population + num) > (MaxPopulation + MaxPopBonus))
+                    if ((Population + growth) > (MaxPopulation + MaxPopBonus))
                     {
                         Population = MaxPopulation + MaxPopBonus;
                     }
@@ -1035,11 +1035,11 @@ namespace Stardrive_RalreVex.Mods
                             // This moves the first production building or Outpost found to the
                             // front. A building already at the front ends the pass, and its stored
                             // production is applied if it qualifies.
-                            int yy = 0;
-                            while (yy < ConstructionQueue.Count)
+                            int queueIndex = 0;
+                            while (queueIndex < ConstructionQueue.Count)
                             {
-                                QueueItem qi = ConstructionQueue[yy];
-                                if (yy == 0 && qi.isBuilding)
+                                QueueItem qi = ConstructionQueue[queueIndex];
+                                if (queueIndex == 0 && qi.isBuilding)
                                 {
                                     if (qi.Building.Name == "Outpost" || qi.Building.PlusFlatProductionAmount > 0)
                                     {
@@ -1050,7 +1050,7 @@ namespace Stardrive_RalreVex.Mods
                                 if (qi.isBuilding && (qi.Building.PlusFlatProductionAmount > 0 || qi.Building.PlusProdPerColonist > 0 || qi.Building.Name == "Outpost"))
                                 {
                                     // The queue is rebuilt through a linked list so that only the
-                                    // item's position changes. Since yy still moves forward, the
+                                    // item's position changes. Since queueIndex still moves forward, the
                                     // next index skips the item that was shifted down.
                                     LinkedList<QueueItem> list = new LinkedList<QueueItem>();
                                     foreach (QueueItem item in ConstructionQueue)
@@ -1060,12 +1060,12 @@ namespace Stardrive_RalreVex.Mods
                                     list.Remove(qi);
                                     list.AddFirst(qi);
                                     ConstructionQueue.Clear();
-                                    foreach (QueueItem bre in list)
+                                    foreach (QueueItem reorderedItem in list)
                                     {
-                                        ConstructionQueue.Add(bre);
+                                        ConstructionQueue.Add(reorderedItem);
                                     }
                                 }
-                                yy++;
+                                queueIndex++;
                             }
                             #endregion Reprioritize Spaceport and Outpost in CQ
                             // Stored production is only spent once storage is within 15 of full,
@@ -1136,7 +1136,7 @@ namespace Stardrive_RalreVex.Mods
                             // This looks only at the first production building in the buildable
                             // list. It is true if fewer than ten copies of that exact instance are
                             // built, because the comparison is by reference and not by name.
-                            bool maxBuildFound1 = false;
+                            bool maxBuildFound = false;
                             this.GetBuildingsWeCanBuildHere();
                             foreach (Building buildingsCanBuild in this.BuildingsCanBuild)
                             {
@@ -1150,28 +1150,28 @@ namespace Stardrive_RalreVex.Mods
                                     }
                                     if (count <= 9)
                                     {
-                                        maxBuildFound1 = true;
+                                        maxBuildFound = true;
                                         break;
                                     }
-                                    maxBuildFound1 = false;
+                                    maxBuildFound = false;
                                     break;
                                 }
                             }
                             // When room remains, a production building that is already queued
                             // blocks any second one.
-                            bool build1 = true;
-                            if (maxBuildFound1)
+                            bool buildFound = true;
+                            if (maxBuildFound)
                             {
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
                                 {
                                     if (queueItem.isBuilding && (queueItem.Building.PlusFlatProductionAmount > 0 || queueItem.Building.PlusProdPerColonist > 0 || queueItem.Building.PlusProdPerRichness > 0))
                                     {
-                                        build1 = false;
+                                        buildFound = false;
                                         break;
                                     }
                                 }
                             }
-                            if (build1 && buildingsInCQ < 2.0)
+                            if (buildFound && buildingsInCQ < 2.0)
                             {
                                 Building cheapest = null;
                                 foreach (Building buildingsCanBuild in this.BuildingsCanBuild)
@@ -1184,7 +1184,7 @@ namespace Stardrive_RalreVex.Mods
                                 }
                                 if (cheapest != null && (double)this.Owner.EstimateIncomeAtTaxRate(0.25f) - (double)cheapest.Maintenance > 0.0)
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1193,11 +1193,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                     {
                                         this.AddBuildingToCQ(cheapest);
                                         ++buildingsInCQ;
@@ -1205,7 +1205,7 @@ namespace Stardrive_RalreVex.Mods
                                 }
                                 else if (cheapest != null && (cheapest.PlusFlatProductionAmount > 0 || cheapest.PlusProdPerColonist > 0 || cheapest.PlusProdPerRichness > 0 && MineralRichness > 1.5f))
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1214,11 +1214,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                         this.AddBuildingToCQ(cheapest);
                                 }
                             }
@@ -1228,32 +1228,32 @@ namespace Stardrive_RalreVex.Mods
                             if (buildingsInCQ < 2.0)
                             {
                                 Building cheapest = null;
-                                float num = 99999f;
+                                float cost = 99999f;
                                 foreach (Building buildingsCanBuild in this.GetBuildingsWeCanBuildHere())
                                 {
                                     if (buildingsCanBuild.PlusFlatProductionAmount > 0 || buildingsCanBuild.PlusTaxPercentage > 0 || buildingsCanBuild.PlusProdPerColonist > 0 || buildingsCanBuild.Name == "Space Port" ||
                                         buildingsCanBuild.PlusProdPerColonist > 0 || buildingsCanBuild.Name == "Outpost")
                                     {
                                         if ((buildingsCanBuild.Name == "Space Port") && (this.GetNetProductionPerTurn() < 2)) continue;
-                                        num = buildingsCanBuild.Cost;
+                                        cost = buildingsCanBuild.Cost;
                                         cheapest = buildingsCanBuild;
                                         break;
                                     }
-                                    if ((double)buildingsCanBuild.Cost >= (double)num)
+                                    if (buildingsCanBuild.Cost >= cost)
                                         continue;
                                     if (buildingsCanBuild.CombatStrength > 0 || buildingsCanBuild.PlusFlatProductionAmount > 0 || buildingsCanBuild.PlusFlatResearchAmount > 0 || buildingsCanBuild.PlusFlatFoodAmount > 0
                                         || buildingsCanBuild.Name == "Space Port" || buildingsCanBuild.PlusProdPerColonist > 0 || buildingsCanBuild.Name == "Outpost" || buildingsCanBuild.CreditsPerColonist > 0 || buildingsCanBuild.StorageAdded > 0)
                                     {
                                         if (buildingsCanBuild.Name != "Space Port" || BuildingList.Count >= 2)
                                         {
-                                            num = buildingsCanBuild.Cost;
+                                            cost = buildingsCanBuild.Cost;
                                             cheapest = buildingsCanBuild;
                                         }
                                     }
                                 }
                                 if (cheapest != null && (double)this.Owner.EstimateIncomeAtTaxRate(0.25f) - (double)cheapest.Maintenance > 0.0)
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1262,11 +1262,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                         this.AddBuildingToCQ(cheapest);
                                 }
                             }
@@ -1341,30 +1341,30 @@ namespace Stardrive_RalreVex.Mods
                             {
                                 this.GetBuildingsWeCanBuildHere();
                                 Building cheapest = null;
-                                float num = 99999f;
+                                float cost = 99999f;
                                 foreach (Building buildingsCanBuild in this.BuildingsCanBuild)
                                 {
                                     if (buildingsCanBuild.PlusFlatProductionAmount > 0.0f || buildingsCanBuild.Name == "Outpost")
                                     {
-                                        num = buildingsCanBuild.Cost;
+                                        cost = buildingsCanBuild.Cost;
                                         cheapest = buildingsCanBuild;
                                         break;
                                     }
-                                    if ((double)buildingsCanBuild.Cost >= (double)num)
+                                    if (buildingsCanBuild.Cost >= cost)
                                         continue;
                                     if (buildingsCanBuild.CombatStrength > 0  
                                         || buildingsCanBuild.PlusResearchPerColonist > 0 || buildingsCanBuild.PlusFlatResearchAmount > 0 || buildingsCanBuild.PlusFlatFoodAmount > 0
                                         || buildingsCanBuild.PlusFlatProductionAmount > 0 || buildingsCanBuild.StorageAdded > 0 || buildingsCanBuild.Name == "Outpost" || buildingsCanBuild.CreditsPerColonist > 0 || buildingsCanBuild.StorageAdded > 0
                                         || buildingsCanBuild.PlusTaxPercentage > 0)
                                     {
-                                        num = buildingsCanBuild.Cost;
+                                        cost = buildingsCanBuild.Cost;
                                         cheapest = buildingsCanBuild;
                                     }
                                 } 
                                 
                                 if (cheapest != null && (double)this.Owner.EstimateIncomeAtTaxRate(0.25f) - (double)cheapest.Maintenance > 0.0)
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1373,11 +1373,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                         this.AddBuildingToCQ(cheapest);
                                 }
                             }
@@ -1399,17 +1399,17 @@ namespace Stardrive_RalreVex.Mods
                             if (FoodHere == MAX_STORAGE)
                             {
                                 FarmerPercentage = this.CalculateFarmerPercentForSurplus(0.0f);
-                                var farmers = 1f - FarmerPercentage;
+                                float remainingPop = 1f - FarmerPercentage;
 
-                                WorkerPercentage = farmers / 2f;
-                                ResearcherPercentage = farmers / 2f;
+                                WorkerPercentage = remainingPop / 2f;
+                                ResearcherPercentage = remainingPop / 2f;
                             }
                             // With production storage over 85% full, workers switch to research.
                             if (ProductionHere / MAX_STORAGE > 0.85f)
                             {
-                                float num2 = 1f - FarmerPercentage;
+                                float remainingPop = 1f - FarmerPercentage;
                                 WorkerPercentage = 0f;
-                                ResearcherPercentage = num2;
+                                ResearcherPercentage = remainingPop;
                             }
                             float buildingsInCQ = 0f;
                             bool terraformerInCons = false;
@@ -1559,15 +1559,15 @@ namespace Stardrive_RalreVex.Mods
                             if (this.Owner != EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty) && this.Shipyards.Count == 0
                                 && this.Owner.GetTDict()["Shipyards"].Unlocked == true && (double)this.GrossMoneyPT > 3.0)
                             {
-                                bool flag = false;
+                                bool shipyardFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
                                 {
                                     if (!queueItem.isShip || !queueItem.sData.IsShipyard)
                                         continue;
-                                    flag = true;
+                                    shipyardFound = true;
                                     break;
                                 }
-                                if (!flag)
+                                if (!shipyardFound)
                                 {
                                     QueueItem queueItem = new QueueItem()
                                     {
@@ -1582,18 +1582,18 @@ namespace Stardrive_RalreVex.Mods
                             {
                                 this.GetBuildingsWeCanBuildHere();
                                 Building cheapest = null;
-                                float num = 99999f;
+                                float cost = 99999f;
                                 foreach (Building buildingsCanBuild in this.BuildingsCanBuild)
                                 {
                                     if (buildingsCanBuild.PlusFlatProductionAmount > 0 || buildingsCanBuild.PlusFlatResearchAmount > 0 || buildingsCanBuild.PlusFlatFoodAmount > 0 || buildingsCanBuild.Name == "Space Port" ||
                                         buildingsCanBuild.PlusProdPerColonist > 0 || buildingsCanBuild.Name == "Outpost" || buildingsCanBuild.CreditsPerColonist > 0 || buildingsCanBuild.CombatStrength > 0)
                                     {
                                         if((buildingsCanBuild.Name == "Space Port") && (this.GetNetProductionPerTurn() < 2)) continue;
-                                        num = buildingsCanBuild.Cost;
+                                        cost = buildingsCanBuild.Cost;
                                         cheapest = buildingsCanBuild;
                                         break;
                                     }
-                                    if ((double)buildingsCanBuild.Cost >= (double)num)
+                                    if (buildingsCanBuild.Cost >= cost)
                                         continue;
                                     // This skips buildings that have none of the wanted traits.
                                     // The next line also drops combat buildings from the cheapest
@@ -1605,12 +1605,12 @@ namespace Stardrive_RalreVex.Mods
                                         continue;
                                     if ((buildingsCanBuild.Name == "Space Port") && BuildingList.Count < 2) continue;
                                     
-                                    num = buildingsCanBuild.Cost;
+                                    cost = buildingsCanBuild.Cost;
                                     cheapest = buildingsCanBuild;
                                 }
                                 if (cheapest != null && (double)this.Owner.EstimateIncomeAtTaxRate(0.25f) - (double)cheapest.Maintenance > 0.0)
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1619,16 +1619,16 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                         this.AddBuildingToCQ(cheapest);
                                 }
                                 else if (cheapest != null && (cheapest.PlusFlatProductionAmount > 0 || cheapest.PlusProdPerColonist > 0))
                                 {
-                                    bool flag = true;
+                                    bool canQueue = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int index = 0; index < this.Owner.GetPlanets().Count; ++index)
@@ -1637,11 +1637,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            flag = false;
+                                            canQueue = false;
                                             break;
                                         }
                                     }
-                                    if (flag)
+                                    if (canQueue)
                                         this.AddBuildingToCQ(cheapest);
                                 }
                             }
@@ -1832,11 +1832,11 @@ namespace Stardrive_RalreVex.Mods
                 if (((double)this.ProductionHere >= 50.0 || this.ps == GoodState.IMPORT) && (double)this.MAX_STORAGE - (double)this.ProductionHere <= 15.0)
                     this.ApplyStoredProduction();
                 //Reprioritize Spaceport and Outpost in CQ for new colonies
-                int i2 = 0;
-                while (i2 < this.ConstructionQueue.Count)
+                int queueIndex = 0;
+                while (queueIndex < this.ConstructionQueue.Count)
                 {
-                    QueueItem queueItem = this.ConstructionQueue[i2];
-                    if (i2 == 0 && queueItem.isBuilding)
+                    QueueItem queueItem = this.ConstructionQueue[queueIndex];
+                    if (queueIndex == 0 && queueItem.isBuilding)
                     {
                         if (queueItem.Building.Name == "Outpost" || queueItem.Building.PlusFlatProductionAmount > 0)
                         {
@@ -1854,12 +1854,12 @@ namespace Stardrive_RalreVex.Mods
                         list.Remove(queueItem);
                         list.AddFirst(queueItem);
                         this.ConstructionQueue.Clear();
-                        foreach (QueueItem bre in list)
+                        foreach (QueueItem reorderedItem in list)
                         {
-                            this.ConstructionQueue.Add(bre);
+                            this.ConstructionQueue.Add(reorderedItem);
                         }
                     }
-                    ++i2;
+                    ++queueIndex;
                 }
                 #endregion
             }
@@ -2200,18 +2200,18 @@ namespace Stardrive_RalreVex.Mods
                 QueueItem reWork = this.ConstructionQueue[index];
                 if (reWork.isTroop)
                 {
-                    int num = 0;
+                    int freeTiles = 0;
                     foreach (PlanetGridSquare pgs in this.TilesList)
                     {
                         if (pgs.TroopsHere.Count < pgs.number_allowed_troops
                             && (pgs.building == null || pgs.building != null && pgs.building.CombatStrength == 0))
                         {
-                            ++num;
+                            ++freeTiles;
                         }
                     }
                     // Queued troops with no free tile are cancelled, and any progress is refunded
                     // to storage up to its cap.
-                    if (num < 1)
+                    if (freeTiles < 1)
                     {
                         if ((double)reWork.productionTowards == 0)
                         {
@@ -2268,7 +2268,7 @@ namespace Stardrive_RalreVex.Mods
                     if (building.EventOnBuild != null
                         && this.Owner != null
                         && this.Owner == EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
-                        universeScreen.ScreenManager.AddScreen((GameScreen)new EventPopup(universeScreen,
+                        universeScreen.ScreenManager.AddScreen(new EventPopup(universeScreen,
                                                                                                EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty),
                                                                                                ResourceManager.EventsDict[building.EventOnBuild],
                                                                                                ResourceManager.EventsDict[building.EventOnBuild].PotentialOutcomes[0],
@@ -2327,10 +2327,10 @@ namespace Stardrive_RalreVex.Mods
                             // Stations and platforms sit in rings at 90-degree steps, and the
                             // radius grows by 2500 for every four shipyards. For example, the
                             // fifth sits at 5000 units.
-                            int num3 = (this.Shipyards.Count) / 4;
-                            ship.Position = this.Position + HelperFunctions.GeneratePointOnCircle(this.Shipyards.Count * 90, Vector2.Zero, 2500 + 2500 * num3);
-                            ship.Center = this.Position + HelperFunctions.GeneratePointOnCircle(this.Shipyards.Count * 90, Vector2.Zero, 2500 + 2500 * num3);
-                            ship.TetherToPlanet((Planet)this);
+                            int ringIndex = (this.Shipyards.Count) / 4;
+                            ship.Position = this.Position + HelperFunctions.GeneratePointOnCircle(this.Shipyards.Count * 90, Vector2.Zero, 2500 + 2500 * ringIndex);
+                            ship.Center = this.Position + HelperFunctions.GeneratePointOnCircle(this.Shipyards.Count * 90, Vector2.Zero, 2500 + 2500 * ringIndex);
+                            ship.TetherToPlanet(this);
                             this.Shipyards.Add(ship.guid, ship);
                         }
                         if (reWork.Goal == null)
