@@ -43,7 +43,7 @@ namespace Stardrive_RalreVex.Mods
         static readonly MemberGetter GetTurnsSinceTurnover =
             typeof(Planet).DelegateForGetFieldValue("TurnsSinceTurnover");
 
-        static readonly MemberGetter GeResourcesDict = typeof(Planet).DelegateForGetFieldValue("ResourcesDict");
+        static readonly MemberGetter GetResourcesDict = typeof(Planet).DelegateForGetFieldValue("ResourcesDict");
         static readonly MemberSetter SetResourcesDict = typeof(Planet).DelegateForSetFieldValue("ResourcesDict");
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Stardrive_RalreVex.Mods
         /// Returns the base dictionary object itself, so changes made through it, like the cargo
         /// transfers below, land in the planet's real stock.
         /// </summary>
-        private Dictionary<string, float> ResourcesDict { get=> (Dictionary<string, float>)GeResourcesDict(this);
+        private Dictionary<string, float> ResourcesDict { get=> (Dictionary<string, float>)GetResourcesDict(this);
 			set => SetResourcesDict(this, value); }
 
 
@@ -70,11 +70,11 @@ namespace Stardrive_RalreVex.Mods
         {
             // Population is counted in single colonists, so dividing by 1000 gives output per
             // thousand; for example 3000 colonists at fertility 1.5 with no bonus yield 4.5 food.
-            float num = 1f * this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
-            float num2 = this.FlatFoodAdded + num;
-            num = this.FoodPercentAdded * num2 + num2;
-            num = num - this.consumption;
-            return num > 0f;
+            float food = 1f * this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
+            float foodWithFlat = this.FlatFoodAdded + food;
+            food = this.FoodPercentAdded * foodWithFlat + foodWithFlat;
+            food = food - this.consumption;
+            return food > 0f;
         }
 
         /// <summary>
@@ -83,26 +83,26 @@ namespace Stardrive_RalreVex.Mods
         /// </summary>
         private new float CalculateFarmerPercentForSurplus(float desiredSurplus)
         {
-            float num = 0f;
+            float workers = 0f;
             if (this.Fertility == 0f)
             {
                 return 0f;
             }
 
-            // At most 100 passes. Float rounding can leave num just below 1 after the hundredth
+            // At most 100 passes. Float rounding can leave workers just below 1 after the hundredth
             // step, which allows one more pass.
             do
             {
-                num += 0.01f;
-                float num2 = num * this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
-                float num3 = this.FlatFoodAdded + num2;
-                num2 = this.FoodPercentAdded * num3 + num3;
-                num2 = num2 - this.consumption;
-                if (num2 >= desiredSurplus)
+                workers += 0.01f;
+                float food = workers * this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
+                float foodWithFlat = this.FlatFoodAdded + food;
+                food = this.FoodPercentAdded * foodWithFlat + foodWithFlat;
+                food = food - this.consumption;
+                if (food >= desiredSurplus)
                 {
-                    return num;
+                    return workers;
                 }
-            } while (num < 1f);
+            } while (workers < 1f);
 
             // No share up to 100% reaches the surplus, so food is marked for import and half the
             // population is farmed as a fallback.
@@ -117,21 +117,21 @@ namespace Stardrive_RalreVex.Mods
         /// </summary>
         private float AdjustResearchForProfit()
         {
-            float num = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
+            float colonyProfit = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
                 this.ResearcherPercentage);
-            float num2 = num + this.Owner.data.Traits.TaxMod * num -
+            float moneyAfterTaxes = colonyProfit + this.Owner.data.Traits.TaxMod * colonyProfit -
                          (this.TotalMaintenanceCostsPerTurn +
                           this.TotalMaintenanceCostsPerTurn * this.Owner.data.Traits.MaintMod);
             // The step size is fixed from the starting share. For example, 0.4 research moves 0.04
             // per pass, so after ten passes research is 0.
-            float num3 = this.ResearcherPercentage / 10f;
-            for (int i = 0; i < 10 && num2 <= 0f; i++)
+            float amountToChange = this.ResearcherPercentage / 10f;
+            for (int i = 0; i < 10 && moneyAfterTaxes <= 0f; i++)
             {
-                this.WorkerPercentage += num3;
-                this.ResearcherPercentage -= num3;
-                num = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
+                this.WorkerPercentage += amountToChange;
+                this.ResearcherPercentage -= amountToChange;
+                colonyProfit = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
                     this.ResearcherPercentage);
-                num2 = num + this.Owner.data.Traits.TaxMod * num -
+                moneyAfterTaxes = colonyProfit + this.Owner.data.Traits.TaxMod * colonyProfit -
                        (this.TotalMaintenanceCostsPerTurn +
                         this.TotalMaintenanceCostsPerTurn * this.Owner.data.Traits.MaintMod);
             }
@@ -139,7 +139,7 @@ namespace Stardrive_RalreVex.Mods
             // Taxes are estimated again with the shares as they now stand, so the figures the base
             // class keeps match the adjusted split.
             base.EstimateTaxes(this.Owner.data.TaxRate);
-            return num2;
+            return moneyAfterTaxes;
         }
 
         /// <summary>
@@ -151,25 +151,25 @@ namespace Stardrive_RalreVex.Mods
             if (this.Owner.data.TaxRate <= 0.15f)
                 return 0;
 
-            float num = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
+            float colonyProfit = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
                 this.ResearcherPercentage);
-            float num2 = num + this.Owner.data.Traits.TaxMod * num -
+            float moneyAfterTaxes = colonyProfit + this.Owner.data.Traits.TaxMod * colonyProfit -
                          (this.TotalMaintenanceCostsPerTurn +
                           this.TotalMaintenanceCostsPerTurn * this.Owner.data.Traits.MaintMod);
-            float num3 = this.ResearcherPercentage / 10f;
-            for (int i = 0; i < 10 && num2 <= 0f; i++)
+            float amountToChange = this.ResearcherPercentage / 10f;
+            for (int i = 0; i < 10 && moneyAfterTaxes <= 0f; i++)
             {
-                this.WorkerPercentage += num3;
-                this.ResearcherPercentage -= num3;
-                num = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
+                this.WorkerPercentage += amountToChange;
+                this.ResearcherPercentage -= amountToChange;
+                colonyProfit = base.EstimateNetWithWorkerPct(this.Owner.data.TaxRate, this.WorkerPercentage,
                     this.ResearcherPercentage);
-                num2 = num + this.Owner.data.Traits.TaxMod * num -
+                moneyAfterTaxes = colonyProfit + this.Owner.data.Traits.TaxMod * colonyProfit -
                        (this.TotalMaintenanceCostsPerTurn +
                         this.TotalMaintenanceCostsPerTurn * this.Owner.data.Traits.MaintMod);
             }
 
             base.EstimateTaxes(this.Owner.data.TaxRate);
-            return num2;
+            return moneyAfterTaxes;
         }
 
         /// <summary>
@@ -218,19 +218,19 @@ namespace Stardrive_RalreVex.Mods
                     // that give out power.
                     if (ship.Health < ship.HealthMax && ship.LastHitTimer <= 0f)
                     {
-                        foreach (ModuleSlot current in from slot in ship.ModuleSlotList
+                        foreach (ModuleSlot moduleSlot in from slot in ship.ModuleSlotList
                             orderby slot.module.BonusRepairRate descending,
                                 slot.module.PowerRadius > 0 descending
                             select slot)
                         {
-                            if (current.module.Health / current.module.HealthMax < 1f)
+                            if (moduleSlot.module.Health / moduleSlot.module.HealthMax < 1f)
                             {
                                 // Each damaged module gains a flat 10 health per call, capped at
                                 // its maximum.
-                                current.module.Health += 10f;
-                                if (current.module.Health / current.module.HealthMax > 1f)
+                                moduleSlot.module.Health += 10f;
+                                if (moduleSlot.module.Health / moduleSlot.module.HealthMax > 1f)
                                 {
-                                    current.module.Health = current.module.HealthMax;
+                                    moduleSlot.module.Health = moduleSlot.module.HealthMax;
                                 }
                             }
                         }
@@ -270,24 +270,24 @@ namespace Stardrive_RalreVex.Mods
 
                 // Only the first troop on each tile is taken. Loading stops once the ship's
                 // TroopCapacity is reached.
-                foreach (PlanetGridSquare current2 in this.TilesList)
+                foreach (PlanetGridSquare planetGridSquare in this.TilesList)
                 {
                     if (ship.TroopList.Count >= ship.TroopCapacity)
                     {
                         break;
                     }
 
-                    if (current2.TroopsHere.Count <= 0 || current2.TroopsHere[0].GetOwner() != this.Owner)
+                    if (planetGridSquare.TroopsHere.Count <= 0 || planetGridSquare.TroopsHere[0].GetOwner() != this.Owner)
                     {
                         continue;
                     }
 
-                    Troop current3 = current2.TroopsHere[0];
-                    ship.TroopList.Add(current3);
+                    Troop troop = planetGridSquare.TroopsHere[0];
+                    ship.TroopList.Add(troop);
                     // The troop is removed from both the tile and the planet-wide list so that the
                     // two stay in step.
-                    current2.TroopsHere.Clear();
-                    this.TroopsHere.Remove(current3);
+                    planetGridSquare.TroopsHere.Clear();
+                    this.TroopsHere.Remove(troop);
                 }
             }
         }
@@ -323,7 +323,7 @@ namespace Stardrive_RalreVex.Mods
                 // True while some technology is discovered but not yet unlocked, meaning there is
                 // still something to research. Research buildings are kept or queued only while
                 // this holds.
-                bool flag =
+                bool techLeftToResearch =
                     (from tech in this.Owner.GetTDict().Values
                         where !tech.Unlocked && tech.Discovered
                         select tech).Any<TechEntry>();
@@ -332,22 +332,22 @@ namespace Stardrive_RalreVex.Mods
                 this.FarmerPercentage = 0f;
                 this.WorkerPercentage = 0f;
                 this.ResearcherPercentage = 0f;
-                // Cybernetic owners eat production rather than food. num is the flat production
-                // after bonuses and tax, num2 is the output if the whole population worked, and
+                // Cybernetic owners eat production rather than food. flatProduction is after bonuses
+                // and tax, fullWorkerProduction is the output if the whole population worked, and
                 // the worker share aims to cover consumption plus 2.
                 if (this.Owner.data.Traits.Cybernetic > 0)
                 {
-                    float num = this.PlusFlatProductionPerTurn + this.PlusFlatProductionPerTurn * this.ProductionPercentAdded;
-                    num = num + num * this.Owner.data.Traits.ProductionMod;
-                    num = num - num * this.Owner.data.TaxRate;
-                    float num2 = this.Population / 1000f * (this.MineralRichness + this.PlusProductionPerColonist);
-                    num2 = num2 + num2 * this.ProductionPercentAdded;
-                    num2 = num2 + num2 * this.Owner.data.Traits.ProductionMod;
-                    num2 = num2 - num2 * this.Owner.data.TaxRate;
+                    float flatProduction = this.PlusFlatProductionPerTurn + this.PlusFlatProductionPerTurn * this.ProductionPercentAdded;
+                    flatProduction = flatProduction + flatProduction * this.Owner.data.Traits.ProductionMod;
+                    flatProduction = flatProduction - flatProduction * this.Owner.data.TaxRate;
+                    float fullWorkerProduction = this.Population / 1000f * (this.MineralRichness + this.PlusProductionPerColonist);
+                    fullWorkerProduction = fullWorkerProduction + fullWorkerProduction * this.ProductionPercentAdded;
+                    fullWorkerProduction = fullWorkerProduction + fullWorkerProduction * this.Owner.data.Traits.ProductionMod;
+                    fullWorkerProduction = fullWorkerProduction - fullWorkerProduction * this.Owner.data.TaxRate;
                     // For example, with consumption 10, flat net 4 and full-worker output 12, the
                     // share is (10 - 4 + 2) / 12 = 0.5. It then rises halfway toward 1, to 0.75,
                     // and research gets 0.25.
-                    this.WorkerPercentage = (this.consumption - num + 2f) / num2;
+                    this.WorkerPercentage = (this.consumption - flatProduction + 2f) / fullWorkerProduction;
                     // A 0/0 division gives NaN. With no research topic, or with a share above 1,
                     // everyone works.
                     if (this.WorkerPercentage > 1f || float.IsNaN(this.WorkerPercentage) ||
@@ -366,7 +366,7 @@ namespace Stardrive_RalreVex.Mods
                         this.ResearcherPercentage = 1f - this.WorkerPercentage;
                     }
 
-                    this.NetProductionPerTurn = num - this.consumption + num2 * this.WorkerPercentage;
+                    this.NetProductionPerTurn = flatProduction - this.consumption + fullWorkerProduction * this.WorkerPercentage;
                     // Production is offered for export only when the net is at least 5 per turn.
                     this.ps = this.NetProductionPerTurn < 5f ? GoodState.IMPORT : GoodState.EXPORT;
                     // With the net below 1, a non-empty queue, more than 500 money and storage
@@ -379,12 +379,12 @@ namespace Stardrive_RalreVex.Mods
                 }
                 else
                 {
-                    float num3 = this.FlatFoodAdded + this.FlatFoodAdded * this.FoodPercentAdded;
-                    float num4 = this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
-                    // num5 is the farmer share that exactly covers consumption. It is NaN only for
+                    float flatFood = this.FlatFoodAdded + this.FlatFoodAdded * this.FoodPercentAdded;
+                    float fullFarmerFood = this.Population / 1000f * (this.Fertility + this.PlusFoodPerColonist);
+                    // The break-even farmer share exactly covers consumption. It is NaN only for
                     // 0/0, and plus or minus infinity when there is no per-colonist food but the
                     // flat food falls short of or exceeds consumption.
-                    float num5 = (this.consumption - num3) / num4;
+                    float breakEvenFarmers = (this.consumption - flatFood) / fullFarmerFood;
                     if (this.colonyType == ColonyType.Core || this.colonyType == ColonyType.Military ||
                         this.colonyType == ColonyType.Agricultural ||
                         this.Owner != EmpireManager.GetEmpireByName(universeScreen.PlayerLoyalty))
@@ -397,11 +397,11 @@ namespace Stardrive_RalreVex.Mods
                         this.ps = ((double) this.ProductionHere / MAX_STORAGE > 0.25
                             ? GoodState.EXPORT
                             : GoodState.IMPORT);
-                        if (float.IsNaN(num5) && this.Owner.ResearchTopic == "")
+                        if (float.IsNaN(breakEvenFarmers) && this.Owner.ResearchTopic == "")
                         {
                             this.WorkerPercentage = 1f;
                         }
-                        else if (float.IsNaN(num5))
+                        else if (float.IsNaN(breakEvenFarmers))
                         {
                             this.WorkerPercentage = 0.5f;
                             this.ResearcherPercentage = 0.5f;
@@ -417,7 +417,7 @@ namespace Stardrive_RalreVex.Mods
                             // The farmer share grows as storage empties. For example, storage 60%
                             // full and a break-even share of 0.3 give 1 - 0.6 + 0.3 = 0.7, clamped
                             // to 0..1.
-                            this.FarmerPercentage = 1f - this.FoodHere / MAX_STORAGE + num5;
+                            this.FarmerPercentage = 1f - this.FoodHere / MAX_STORAGE + breakEvenFarmers;
                             if (this.FarmerPercentage > 1f)
                             {
                                 this.FarmerPercentage = 1f;
@@ -454,9 +454,9 @@ namespace Stardrive_RalreVex.Mods
                         this.ResearcherPercentage = 1f;
                         // Research colonies farm only while stored food falls short of one turn's
                         // consumption, and then only at the break-even share.
-                        if (this.consumption > this.FoodHere && !float.IsNaN(num5))
+                        if (this.consumption > this.FoodHere && !float.IsNaN(breakEvenFarmers))
                         {
-                            this.FarmerPercentage = num5;
+                            this.FarmerPercentage = breakEvenFarmers;
                             if (this.FarmerPercentage > 1f)
                             {
                                 this.FarmerPercentage = 1f;
@@ -475,9 +475,9 @@ namespace Stardrive_RalreVex.Mods
                         this.fs = GoodState.IMPORT;
                         this.ps = (double) this.ProductionHere > 20.0 ? GoodState.EXPORT : GoodState.IMPORT;
                         this.WorkerPercentage = 1f;
-                        if (this.consumption > this.FoodHere && !float.IsNaN(num5))
+                        if (this.consumption > this.FoodHere && !float.IsNaN(breakEvenFarmers))
                         {
-                            this.FarmerPercentage = num5;
+                            this.FarmerPercentage = breakEvenFarmers;
                             if (this.FarmerPercentage > 1f)
                             {
                                 this.FarmerPercentage = 1f;
@@ -495,37 +495,37 @@ namespace Stardrive_RalreVex.Mods
 
                 // ToList takes a copy because ScrapBuilding can remove from BuildingList during
                 // the loop.
-                foreach (Building item2 in this.BuildingList.ToList<Building>())
+                foreach (Building building in this.BuildingList.ToList<Building>())
                 {
                     // Terraformers are scrapped once fertility reaches 1, food buildings are
                     // scrapped for cybernetic owners, population buildings above 75% of the
                     // population cap, and research buildings once nothing is left to research.
                     // Only buildings with maintenance are scrapped under the terraform, population
                     // and research rules.
-                    if (item2.PlusTerraformPoints > 0f && item2.Maintenance > 0f && this.Fertility >= 1f)
+                    if (building.PlusTerraformPoints > 0f && building.Maintenance > 0f && this.Fertility >= 1f)
                     {
-                        this.ScrapBuilding(item2);
+                        this.ScrapBuilding(building);
                     }
 
                     if (this.Owner.data.Traits.Cybernetic > 0 &&
-                        ((double) item2.PlusFlatFoodAmount > 0.0 || (double) item2.PlusFoodPerColonist > 0.0))
+                        ((double) building.PlusFlatFoodAmount > 0.0 || (double) building.PlusFoodPerColonist > 0.0))
                     {
-                        this.ScrapBuilding(item2);
+                        this.ScrapBuilding(building);
                     }
 
-                    if ((double) item2.PlusFlatPopulation > 0.0 && item2.Maintenance > 0f &&
+                    if ((double) building.PlusFlatPopulation > 0.0 && building.Maintenance > 0f &&
                         (double) this.Population / (this.MaxPopulation + this.MaxPopBonus) > 0.75)
                     {
-                        this.ScrapBuilding(item2);
+                        this.ScrapBuilding(building);
                     }
 
-                    if (!flag && (double) item2.PlusResearchPerColonist > 0.0 && item2.Maintenance > 0f)
+                    if (!techLeftToResearch && (double) building.PlusResearchPerColonist > 0.0 && building.Maintenance > 0f)
                     {
-                        this.ScrapBuilding(item2);
+                        this.ScrapBuilding(building);
                     }
                 }
 
-                bool flag2 = false;
+                bool otherItemFirst = false;
 
                 // Finds the first queued building with flat production. If a non-matching item
                 // comes before it, every flat-production building is moved to the front, keeping
@@ -535,7 +535,7 @@ namespace Stardrive_RalreVex.Mods
                 {
                     if (queueItem1.isBuilding && (double) queueItem1.Building.PlusFlatProductionAmount > 0.0)
                     {
-                        if (!flag2)
+                        if (!otherItemFirst)
                             break;
                         BatchRemovalCollection queueItemList1 = new BatchRemovalCollection();
                         List<QueueItem> queueItemList2 = new List<QueueItem>();
@@ -563,7 +563,7 @@ namespace Stardrive_RalreVex.Mods
                         break;
                     }
                     else
-                        flag2 = true;
+                        otherItemFirst = true;
                 }
 
                 // While a flat-production building heads the queue, everyone works. Stored
@@ -614,7 +614,7 @@ namespace Stardrive_RalreVex.Mods
                 }
 
                 List<Building> buildingList = new List<Building>();
-                int num7 = 0;
+                int flatProductionCandidates = 0;
                 // Collects candidate buildings. Buildings that cut fertility are allowed only on
                 // low-fertility or cybernetic worlds with mineral richness of at least 0.5. Event
                 // buildings, buildings already queued and, for cybernetic owners, food buildings
@@ -631,14 +631,14 @@ namespace Stardrive_RalreVex.Mods
                              (double) buildingsWeCanBuildHere.PlusFlatFoodAmount <= 0.0 &&
                              (double) buildingsWeCanBuildHere.PlusFoodPerColonist <= 0.0))
                         {
-                            // num7 counts flat-production candidates while a building other than
+                            // This counts flat-production candidates while a building other than
                             // Biospheres heads the queue. Each one raises the queue limit checked
                             // below.
                             if ((double) buildingsWeCanBuildHere.PlusFlatProductionAmount > 0.0 &&
                                 this.ConstructionQueue.Count > 0 && this.ConstructionQueue[0].isBuilding &&
                                 this.ConstructionQueue[0].Building.Name != "Biospheres")
                             {
-                                ++num7;
+                                ++flatProductionCandidates;
                             }
 
                             if ((double) buildingsWeCanBuildHere.PlusFlatProductionAmount > 0.0 &&
@@ -658,7 +658,7 @@ namespace Stardrive_RalreVex.Mods
                 }
 
                 // Nothing more is queued once the queue holds 2 items plus the allowance above.
-                if (this.ConstructionQueue.Count >= 2 + num7)
+                if (this.ConstructionQueue.Count >= 2 + flatProductionCandidates)
                     return;
                 // Each loop below queues the first candidate that matches and returns, so the
                 // order of the loops is the build priority: flat production, terraforming,
@@ -738,19 +738,19 @@ namespace Stardrive_RalreVex.Mods
 
                 // A shipyard already built or already queued both count as having one, so only one
                 // is ever ordered here.
-                bool flag3 = this.Shipyards.Count > 0;
-                if (!flag3)
+                bool shipyardFound = this.Shipyards.Count > 0;
+                if (!shipyardFound)
                 {
                     if (this.ConstructionQueue.Any(item => item.isShip && item.sData.IsShipyard))
                     {
-                        flag3 = true;
+                        shipyardFound = true;
                     }
                 }
 
                 // A shipyard is ordered only when the technology is unlocked, net production is
                 // above 15 and the owner earned more than 6 last turn. Its cost is scaled by the
                 // game pace.
-                if (!flag3 && this.Owner.GetTDict()["Shipyards"].Unlocked &&
+                if (!shipyardFound && this.Owner.GetTDict()["Shipyards"].Unlocked &&
                     NetProductionPerTurn > 15 && Owner.MoneyLastTurn > 6)
                 {
                     QueueItem queueItem = new QueueItem
@@ -775,7 +775,7 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
 
-                if (flag &&
+                if (techLeftToResearch &&
                     this.colonyType != ColonyType.Industrial)
                 {
                     foreach (Building building in buildingList.Where(building => building.PlusResearchPerColonist > 0f)
@@ -880,11 +880,10 @@ namespace Stardrive_RalreVex.Mods
             {
                 // A roll below 75 picks a random tile. Only the other 25% of hits aim at a tile
                 // with a building or troops.
-                double num1 = (double) RandomMath.RandomBetween(0.0f, 100f);
-                bool flag2 = true;
-                double num2 = 75.0;
-                if (num1 < num2)
-                    flag2 = false;
+                double chance = RandomMath.RandomBetween(0.0f, 100f);
+                bool didDamage = true;
+                if (chance < 75.0)
+                    didDamage = false;
                 // The weapon's kill rate is per thousand colonists, hence the factor of 1000.
                 this.Population -= 1000f * ResourceManager.WeaponsDict[bomb.WeaponName].BombPopulationKillPerHit;
                 AudioEmitter audioEmitter = new AudioEmitter();
@@ -902,7 +901,7 @@ namespace Stardrive_RalreVex.Mods
 
                 OrbitalDrop orbitalDrop = new OrbitalDrop();
                 List<PlanetGridSquare> planetGridSquareList = new List<PlanetGridSquare>();
-                if (flag2)
+                if (didDamage)
                 {
                     foreach (PlanetGridSquare planetGridSquare in this.TilesList)
                     {
@@ -911,7 +910,7 @@ namespace Stardrive_RalreVex.Mods
                     }
 
                     if (planetGridSquareList.Count <= 0)
-                        flag2 = false;
+                        didDamage = false;
                     else
                     {
                         // RandomBetween runs up to Count + 1, so a value that lands past the last
@@ -923,21 +922,19 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
 
-                if (!flag2)
+                if (!didDamage)
                 {
                     // Picks row 0..4 and column 0..6 of the tile grid. An upper bound that
                     // truncates to 5 or 7 is clamped back inside.
-                    int num3 = (int) RandomMath.RandomBetween(0.0f, 5f);
-                    int num4 = (int) RandomMath.RandomBetween(0.0f, 7f);
-                    int num5 = num3;
-                    int num6 = num4;
-                    if (num5 > 4)
-                        num5 = 4;
-                    if (num6 > 6)
-                        num6 = 6;
+                    int x = (int) RandomMath.RandomBetween(0.0f, 5f);
+                    int y = (int) RandomMath.RandomBetween(0.0f, 7f);
+                    if (x > 4)
+                        x = 4;
+                    if (y > 6)
+                        y = 6;
                     foreach (PlanetGridSquare planetGridSquare in this.TilesList)
                     {
-                        if (planetGridSquare.x == num6 && planetGridSquare.y == num5)
+                        if (planetGridSquare.x == y && planetGridSquare.y == x)
                         {
                             orbitalDrop.Target = planetGridSquare;
                             break;
@@ -1007,13 +1004,13 @@ namespace Stardrive_RalreVex.Mods
                             universeScreen.NotificationManager.AddPlanetDiedNotification(this,
                                 EmpireManager.GetEmpireByName((universeScreen.PlayerLoyalty)));
                         }
-                        bool flag3 = true;
+                        bool remove = true;
                         if (Owner != null)
                         {
                             foreach (var planet in system.PlanetList)
                                 if (planet.Owner == Owner && planet != this)
-                                    flag3 = false;
-                            if (flag3)
+                                    remove = false;
+                            if (remove)
                                 system.OwnerList.Remove(Owner);
                         }
 
@@ -1083,12 +1080,12 @@ namespace Stardrive_RalreVex.Mods
                 this.shield.pointLight.Radius = 50f;
                 this.shield.pointLight.Intensity = 8f;
                 this.shield.pointLight.Enabled = true;
-                Vector3 vector3 = Vector3.Normalize(bomb.Position - this.shield.Center);
+                Vector3 velocitynormalized = Vector3.Normalize(bomb.Position - this.shield.Center);
                 if (universeScreen.viewState <= UniverseScreen.UnivScreenState.ShipView)
                 {
                     universeScreen.flash.AddParticleThreadB(bomb.Position, Vector3.Zero);
                     for (int index = 0; index < 200; ++index)
-                        universeScreen.sparks.AddParticleThreadB(bomb.Position, vector3 *
+                        universeScreen.sparks.AddParticleThreadB(bomb.Position, velocitynormalized *
                                                                                 new Vector3(
                                                                                     RandomMath.RandomBetween(
                                                                                         -25f, 25f),
@@ -1099,11 +1096,10 @@ namespace Stardrive_RalreVex.Mods
                                                                                         25f)));
                 }
 
-                Planet planet = this;
                 // The shield loses the weapon's maximum troop damage for each hit, floored at 0.
                 // Once it reaches 0, later hits take the unshielded path.
-                planet.ShieldStrengthCurrent =
-                    planet.ShieldStrengthCurrent -
+                this.ShieldStrengthCurrent =
+                    this.ShieldStrengthCurrent -
                     ResourceManager.WeaponsDict[bomb.WeaponName].BombTroopDamage_Max;
                 if ((double) this.ShieldStrengthCurrent < 0.0)
                     this.ShieldStrengthCurrent = 0.0f;
