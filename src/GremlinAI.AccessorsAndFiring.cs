@@ -16,7 +16,7 @@ namespace Stardrive_RalreVex.Mods
         /// Static switches shared by every GremlinAI instance.
         /// </summary>
         public static Boolean WarpRestriction = false;
-        public static Boolean WarpRestrictionInNuetral = false;
+        public static Boolean WarpRestrictionInNeutral = false;
         public static Boolean UseSensorsForTargets = false;
 
 
@@ -708,7 +708,7 @@ namespace Stardrive_RalreVex.Mods
         /// <summary>
         /// True when the given ship's AI is in the Resupply state.
         /// </summary>
-        private static bool jk(Ship defender)
+        private static bool IsResupplying(Ship defender)
         {
            return defender.GetAI().State == AIState.Resupply;
         }

@@ -98,7 +98,7 @@ namespace Stardrive_RalreVex.Mods
                     int ownerCount = system.OwnerList.Count();
                     // A system with no owners counts as neutral and blocks warp only when the
                     // neutral option is also on.
-                    if (ownerCount == 0 && GremlinAI.WarpRestrictionInNuetral)
+                    if (ownerCount == 0 && GremlinAI.WarpRestrictionInNeutral)
                     {
                         Inhibited = true;
                         // A blocked ship stays inhibited for ten seconds and then returns without
