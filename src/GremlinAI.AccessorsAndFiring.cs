@@ -321,15 +321,15 @@ namespace Stardrive_RalreVex.Mods
 											this.PotentialTargets.Add(this.Target as Ship);
 											this.BadGuysNear = true;
 										}
-										foreach (Ship ship1 in this.PotentialTargets)
+										foreach (Ship potentialTarget in this.PotentialTargets)
 										{
-											if (!ship1.Active)
+											if (!potentialTarget.Active)
 											{
 												continue;
 											}
 											if (weapon.TruePD || weapon.Tag_PD)
 											{
-												foreach (Projectile projectile2  in (ship1).Projectiles)
+												foreach (Projectile projectile2  in (potentialTarget).Projectiles)
 												{
 													if (!projectile2.weapon.Tag_Intercept)
 													{
@@ -345,11 +345,11 @@ namespace Stardrive_RalreVex.Mods
 											// A pick from an earlier ship, a TruePD weapon, a ship
 											// outside the arc or an inactive ship all go on to the
 											// next ship.
-											if (this.fireTarget != null || weapon.TruePD || !this.Owner.CheckIfInsideFireArc(weapon, ship1.Center) || !ship1.Active)
+											if (this.fireTarget != null || weapon.TruePD || !this.Owner.CheckIfInsideFireArc(weapon, potentialTarget.Center) || !potentialTarget.Active)
 											{
 												continue;
 											}
-											this.fireTarget = ship1;
+											this.fireTarget = potentialTarget;
 											List<ShipModule> nearby = new List<ShipModule>();
 											foreach (ModuleSlot slot in (this.fireTarget as Ship).ModuleSlotList)
 											{
@@ -381,30 +381,27 @@ namespace Stardrive_RalreVex.Mods
 								}
 								if (this.fireTarget != null)
 								{
-									float num2 = Vector2.Distance(weapon.Center, (this.fireTarget).Center);
+									float distance = Vector2.Distance(weapon.Center, (this.fireTarget).Center);
 									// Shot speed is the weapon's projectile speed along the line
 									// to the target plus the owner's velocity, so flight time is
 									// distance over that combined speed. At 1000 units and a speed
 									// of 500 the lead time is 2.
-									Vector2 velocity2 = Vector2.Normalize(this.findVectorToTarget(weapon.Center, (this.fireTarget).Center)) * weapon.ProjectileSpeed + this.Owner.Velocity;
-									float single2 = num2 / velocity2.Length();
+									Vector2 shotVelocity = Vector2.Normalize(this.findVectorToTarget(weapon.Center, (this.fireTarget).Center)) * weapon.ProjectileSpeed + this.Owner.Velocity;
+									float flightTime = distance / shotVelocity.Length();
 									Vector2 displacementVector = (this.fireTarget).Center;
 									if (this.fireTarget is Projectile)
 									{
-										displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * single2;
-										displacementVector = displacementVector - this.Owner.Velocity * single2;
-										num2 = Vector2.Distance(weapon.Center, displacementVector);
-										velocity2 = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
-										single2 = num2 / velocity2.Length();
+										displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * flightTime;
+										displacementVector = displacementVector - this.Owner.Velocity * flightTime;
+										distance = Vector2.Distance(weapon.Center, displacementVector);
+										shotVelocity = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
+										flightTime = distance / shotVelocity.Length();
 										// Second pass of the lead: the first flight time is
 										// refined against the predicted point, then only 85% of
 										// the target's own drift is applied, while the shooter's
 										// velocity is still subtracted in full.
-										displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * single2 * 0.85f;
-										displacementVector = displacementVector - this.Owner.Velocity * single2;
-										Vector2 normalized2 = this.findVectorToTarget(weapon.Center, displacementVector);
-										normalized2.Y = normalized2.Y * -1f;
-										normalized2 = Vector2.Normalize(normalized2);
+										displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * flightTime * 0.85f;
+										displacementVector = displacementVector - this.Owner.Velocity * flightTime;
 									}
 									else
 									{
@@ -422,16 +419,13 @@ namespace Stardrive_RalreVex.Mods
 											}
 											// A module has no motion of its own here, so the lead
 											// uses its parent ship's velocity.
-											displacementVector = this.fireTarget.Center + (this.fireTarget as ShipModule).GetParent().Velocity * single2;
-											displacementVector = displacementVector - this.Owner.Velocity * single2;
-											num2 = Vector2.Distance(weapon.Center, displacementVector);
-											velocity2 = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
-											single2 = num2 / velocity2.Length();
-											displacementVector = this.fireTarget.Center + (this.fireTarget as ShipModule).GetParent().Velocity * single2;
-											displacementVector = displacementVector - this.Owner.Velocity * single2;
-											Vector2 normalized3 = this.findVectorToTarget(weapon.Center, displacementVector);
-											normalized3.Y = normalized3.Y * -1f;
-											normalized3 = Vector2.Normalize(normalized3);
+											displacementVector = this.fireTarget.Center + (this.fireTarget as ShipModule).GetParent().Velocity * flightTime;
+											displacementVector = displacementVector - this.Owner.Velocity * flightTime;
+											distance = Vector2.Distance(weapon.Center, displacementVector);
+											shotVelocity = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
+											flightTime = distance / shotVelocity.Length();
+											displacementVector = this.fireTarget.Center + (this.fireTarget as ShipModule).GetParent().Velocity * flightTime;
+											displacementVector = displacementVector - this.Owner.Velocity * flightTime;
 										}
 										else
 										{
@@ -441,16 +435,13 @@ namespace Stardrive_RalreVex.Mods
 												// against the ship itself.
 												continue;
 											}
-											displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * single2;
-											displacementVector = displacementVector - this.Owner.Velocity * single2;
-											num2 = Vector2.Distance(weapon.Center, displacementVector);
-											velocity2 = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
-											single2 = num2 / velocity2.Length();
-											displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * single2 * 0.85f;
-											displacementVector = displacementVector - this.Owner.Velocity * single2;
-											Vector2 vector21 = this.findVectorToTarget(weapon.Center, displacementVector);
-											vector21.Y = vector21.Y * -1f;
-											vector21 = Vector2.Normalize(vector21);
+											displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * flightTime;
+											displacementVector = displacementVector - this.Owner.Velocity * flightTime;
+											distance = Vector2.Distance(weapon.Center, displacementVector);
+											shotVelocity = Vector2.Normalize(this.findVectorToTarget(weapon.Center, displacementVector)) * weapon.ProjectileSpeed + this.Owner.Velocity;
+											flightTime = distance / shotVelocity.Length();
+											displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * flightTime * 0.85f;
+											displacementVector = displacementVector - this.Owner.Velocity * flightTime;
 										}
 									}
 									if (weapon.isBeam)
@@ -514,25 +505,22 @@ namespace Stardrive_RalreVex.Mods
 							}
 							if (this.fireTarget != null)
 							{
-								float num2 = Vector2.Distance(weapon.Center, (this.fireTarget).Center);
+								float distance = Vector2.Distance(weapon.Center, (this.fireTarget).Center);
 								// Time of flight is distance over projectile speed; a speed of
 								// zero would give infinity or NaN.
-								float single2 = num2 / weapon.ProjectileSpeed;
+								float flightTime = distance / weapon.ProjectileSpeed;
 								Vector2 displacementVector = (this.fireTarget).Center;
 								if (this.fireTarget is Projectile)
 								{
-									displacementVector = (this.fireTarget).Center + (this.fireTarget).Velocity * single2;
-									displacementVector = displacementVector - this.Owner.Velocity * single2;
-									num2 = Vector2.Distance(weapon.Center, displacementVector);
-									single2 = num2 / weapon.ProjectileSpeed;
-									displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * single2 * 0.85f;
-									displacementVector = displacementVector - this.Owner.Velocity * single2;
-									Vector2 vector22 = this.findVectorToTarget(weapon.Center, displacementVector);
-									vector22.Y = vector22.Y * -1f;
-									vector22 = Vector2.Normalize(vector22);
-									Vector2 vector23 = this.findVectorToTarget(weapon.Center, displacementVector);
-									vector23.Y = vector23.Y * -1f;
-									weapon.Fire(Vector2.Normalize(vector23));
+									displacementVector = (this.fireTarget).Center + (this.fireTarget).Velocity * flightTime;
+									displacementVector = displacementVector - this.Owner.Velocity * flightTime;
+									distance = Vector2.Distance(weapon.Center, displacementVector);
+									flightTime = distance / weapon.ProjectileSpeed;
+									displacementVector = this.fireTarget.Center + this.fireTarget.Velocity * flightTime * 0.85f;
+									displacementVector = displacementVector - this.Owner.Velocity * flightTime;
+									Vector2 aimVector = this.findVectorToTarget(weapon.Center, displacementVector);
+									aimVector.Y = aimVector.Y * -1f;
+									weapon.Fire(Vector2.Normalize(aimVector));
 								}
 							}
 						}
@@ -545,7 +533,6 @@ namespace Stardrive_RalreVex.Mods
 		private void FireOnTargetNonVisible(Weapon w, GameplayObject fireTarget)
 		{
 
-			Ship owner;
 			// No ordnance or power is spent and the fire delay is not reset when the ship cannot
 			// pay for the shot.
 			if (this.Owner.Ordinance < w.OrdinanceRequiredToFire || this.Owner.PowerCurrent < w.PowerRequiredToFire)
@@ -559,10 +546,8 @@ namespace Stardrive_RalreVex.Mods
             {
 				return;
             }
-			owner = this.Owner;
-			owner.Ordinance -= w.OrdinanceRequiredToFire;
-			owner = this.Owner;
-			owner.PowerCurrent = owner.PowerCurrent - w.PowerRequiredToFire;
+			Owner.Ordinance -= w.OrdinanceRequiredToFire;
+			Owner.PowerCurrent = Owner.PowerCurrent - w.PowerRequiredToFire;
 			if (fireTarget is Projectile)
             {
 				// Projectiles take raw damage, with none of the beam, salvo or explosion
