@@ -55,20 +55,20 @@ namespace Stardrive_RalreVex.Mods
                     // Damage scaling is the same in every branch: beams x90, then x SalvoCount
                     // when it is positive, then halved for explosive weapons. Example:
                     // DamageAmount 10, beam, salvo 3, explodes gives 10*90*3/2 = 1350.
-                    float num = w.DamageAmount;
+                    float damage = w.DamageAmount;
                     if (w.isBeam)
                     {
-                        num *= 90f;
+                        damage *= 90f;
                     }
                     if (w.SalvoCount > 0)
                     {
-                        num *= (float)w.SalvoCount;
+                        damage *= (float)w.SalvoCount;
                     }
                     if (w.explodes)
                     {
-                        num /= 2f;
+                        damage /= 2f;
                     }
-                    slots.First<ModuleSlot>().module.Damage(Owner, num);
+                    slots.First<ModuleSlot>().module.Damage(Owner, damage);
                 }
                 return;
             }
@@ -88,20 +88,20 @@ namespace Stardrive_RalreVex.Mods
                 {
                     if ((fireTarget as Ship).GetShields()[i].Active && (fireTarget as Ship).GetShields()[i].shield_power > 0f)
                     {
-                        float num2 = w.DamageAmount;
+                        float damage = w.DamageAmount;
                         if (w.isBeam)
                         {
-                            num2 *= 90f;
+                            damage *= 90f;
                         }
                         if (w.SalvoCount > 0)
                         {
-                            num2 *= (float)w.SalvoCount;
+                            damage *= (float)w.SalvoCount;
                         }
                         if (w.explodes)
                         {
-                            num2 /= 2f;
+                            damage /= 2f;
                         }
-                        (fireTarget as Ship).GetShields()[i].Damage(Owner, num2);
+                        (fireTarget as Ship).GetShields()[i].Damage(Owner, damage);
                         return;
                     }
                 }
@@ -119,20 +119,20 @@ namespace Stardrive_RalreVex.Mods
                     // damaged.
                     if ((fireTarget as Ship).ExternalSlots[j].module.Active && (fireTarget as Ship).ExternalSlots[j].module.shield_power <= 0f)// Don't damage ShipModule if it has shields
                     {
-                        float num3 = w.DamageAmount;
+                        float damage = w.DamageAmount;
                         if (w.isBeam)
                         {
-                            num3 *= 90f;
+                            damage *= 90f;
                         }
                         if (w.SalvoCount > 0)
                         {
-                            num3 *= (float)w.SalvoCount;
+                            damage *= (float)w.SalvoCount;
                         }
                         if (w.explodes)
                         {
-                            num3 /= 2f;
+                            damage /= 2f;
                         }
-                        (fireTarget as Ship).ExternalSlots[j].module.Damage(Owner, num3);
+                        (fireTarget as Ship).ExternalSlots[j].module.Damage(Owner, damage);
                         return;
                     }
                 }
@@ -143,20 +143,20 @@ namespace Stardrive_RalreVex.Mods
             {
                 if ((fireTarget as Ship).ExternalSlots[k].module.Active && (fireTarget as Ship).ExternalSlots[k].module.shield_power <= 0f)
                 {
-                    float num4 = w.DamageAmount;
+                    float damage = w.DamageAmount;
                     if (w.isBeam)
                     {
-                        num4 *= 90f;
+                        damage *= 90f;
                     }
                     if (w.SalvoCount > 0)
                     {
-                        num4 *= (float)w.SalvoCount;
+                        damage *= (float)w.SalvoCount;
                     }
                     if (w.explodes)
                     {
-                        num4 /= 2f;
+                        damage /= 2f;
                     }
-                    (fireTarget as Ship).ExternalSlots[k].module.Damage(Owner, num4);
+                    (fireTarget as Ship).ExternalSlots[k].module.Damage(Owner, damage);
                     return;
                 }
             }
@@ -190,10 +190,10 @@ namespace Stardrive_RalreVex.Mods
                 }
                 this.findNewPosTimer = 1.5f;
             }
-            float num = Vector2.Distance(Owner.Center, this.OrbitPos);
+            float distance = Vector2.Distance(Owner.Center, this.OrbitPos);
             // Within 7500 units the ship drops out of hyperspace. Unless it is bombarding, it also
             // drops its priority order so it can take new orders.
-            if (num < 7500f)
+            if (distance < 7500f)
             {
                 base.Owner.HyperspaceReturn();
                 if (State != AIState.Bombard)
@@ -220,21 +220,15 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
             }
-            // Far from the orbit point the ship travels at full speed. The heading values computed
-            // here (num2, num3) are never used.
-            if (num > 15000f)
+            // Far from the orbit point the ship travels at full speed.
+            if (distance > 15000f)
             {
-                Vector2 a = Vector2.Normalize(HelperFunctions.FindVectorToTarget(base.Owner.Center, OrbitTarget.Position));
-                Vector2 value = new Vector2((float)Math.Sin((double)base.Owner.Rotation), -(float)Math.Cos((double)base.Owner.Rotation));
-                Vector2 value2 = new Vector2(-value.Y, value.X);
-                double num2 = Math.Acos((double)Vector2.Dot(a, value));
-                float num3 = Vector2.Dot(a, value2);
                 this.ThrustTowardsPosition(this.OrbitPos, elapsedTime, base.Owner.speed);
                 return;
             }
             // Within 1000 units the ship creeps at 50 or less, and it does not steer at all while
             // in warp.
-            if (num <= 1000f)
+            if (distance <= 1000f)
             {
                 if (Owner.engineState != Ship.MoveState.Warp)
                 {
@@ -284,8 +278,8 @@ namespace Stardrive_RalreVex.Mods
                 this.findNewPosTimer = 1.5f;
             }
 
-            float num = Vector2.Distance(Owner.Center, this.OrbitPos);
-            if (num < 7500f)
+            float distance = Vector2.Distance(Owner.Center, this.OrbitPos);
+            if (distance < 7500f)
             {
                 base.Owner.HyperspaceReturn();
                 if (State != AIState.Bombard)
@@ -305,13 +299,8 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
             }
-            if (num > 15000f)
+            if (distance > 15000f)
             {
-                Vector2 a = Vector2.Normalize(HelperFunctions.FindVectorToTarget(base.Owner.Center, OrbitTarget.Position));
-                Vector2 value = new Vector2((float)Math.Sin((double)base.Owner.Rotation), -(float)Math.Cos((double)base.Owner.Rotation));
-                Vector2 value2 = new Vector2(-value.Y, value.X);
-                double num2 = Math.Acos((double)Vector2.Dot(a, value));
-                float num3 = Vector2.Dot(a, value2);
                 ThrustTowardsPosition(this.OrbitPos, elapsedTime, base.Owner.speed);
                 return;
             }
@@ -387,16 +376,16 @@ namespace Stardrive_RalreVex.Mods
         
                 // Inside a system the nearest planet is chosen but not orbited until the next
                 // call. 999999 acts as an upper bound on any in-system distance.
-                float num = 999999;
-                foreach (Planet key in Owner.GetSystem().PlanetList)
+                float nearestDistance = 999999;
+                foreach (Planet planet in Owner.GetSystem().PlanetList)
                 {
-                    float num2 = Vector2.Distance(Owner.Center, key.Position);
+                    float distance = Vector2.Distance(Owner.Center, planet.Position);
 
                    
-                    if (!(num2 >= num))
+                    if (!(distance >= nearestDistance))
                     {
-                        num = num2;
-                        awaitClosest = key;
+                        nearestDistance = distance;
+                        awaitClosest = planet;
                     }
                 }
             }
