@@ -29,14 +29,14 @@ namespace Stardrive_RalreVex.Mods
             Vector2 left = new Vector2(-facing.Y, facing.X);
             // Positive means the target lies to the left-hand side of facing and the turn is
             // positive; zero counts as a negative turn.
-            float num2 = Vector2.Dot(vectorToTarget, left) > 0.0 ? 1f : -1f;
+            float turnDirection = Vector2.Dot(vectorToTarget, left) > 0.0 ? 1f : -1f;
 
             if ((angleDiff > .22f))
             {
                 Owner.isTurning = true;
                 // Only a positive turn is capped at angleDiff here; negative turns are clamped on
                 // the next line.
-                float desiredRotation = Math.Min(angleDiff, num2 * elapsedTime * Owner.rotationRadiansPerSecond);
+                float desiredRotation = Math.Min(angleDiff, turnDirection * elapsedTime * Owner.rotationRadiansPerSecond);
                 if (Math.Abs(desiredRotation) > angleDiff)
                     desiredRotation = desiredRotation <= 0.0 ? -angleDiff : angleDiff;
                 // Banking rolls opposite to the turn, one yBankAmount per frame, up to maxBank
@@ -213,26 +213,26 @@ namespace Stardrive_RalreVex.Mods
                 IOrderedEnumerable<Vector2> source =
                     wayPoints.OrderBy<Vector2, float>(
                         (Func<Vector2, float>)(point => Vector2.Distance(startPos, point)));
-                var vector2List = new List<Vector2>();
-                int num3 = 0;
+                var nearestToStart = new List<Vector2>();
+                int candidateCount = 0;
             
-                foreach (Vector2 vector2 in source)
+                foreach (Vector2 point in source)
                 {
-                    vector2List.Add(vector2);
-                    ++num3;
-                    if (num3 == 3)
+                    nearestToStart.Add(point);
+                    ++candidateCount;
+                    if (candidateCount == 3)
                         break;
                 }
             
                 // Of the three candidates nearest the start, the one nearest the destination wins,
                 // so each hop makes the most progress without jumping far.
-                source = vector2List.OrderBy<Vector2, float>((Func<Vector2, float>)(point => Vector2.Distance(point, endPos)));
+                source = nearestToStart.OrderBy<Vector2, float>((Func<Vector2, float>)(point => Vector2.Distance(point, endPos)));
                 
-                bool flag;
+                bool waypointQueued;
                 // Empty candidates, or a best candidate farther away than the destination itself,
                 // mean no waypoint helps; the destination is queued directly.
                 if (wayPoints.Count() <= 0 || (double)Vector2.Distance(endPos, startPos) < (double)Vector2.Distance(startPos, source.First<Vector2>()))
-                    flag = false;
+                    waypointQueued = false;
                 else
                 {
                     lock (GlobalStats.WayPointLock)
@@ -241,10 +241,10 @@ namespace Stardrive_RalreVex.Mods
                     // projector and planet spacing filters apply only to the first hop.
                     this.PlotCourseToNew(endPos, source.First<Vector2>());
                 
-                flag = true;
+                waypointQueued = true;
                 }  
                     
-                if (flag)
+                if (waypointQueued)
                     return;
                 lock (GlobalStats.WayPointLock)
                     ActiveWayPoints.Enqueue(endPos);
@@ -284,24 +284,24 @@ namespace Stardrive_RalreVex.Mods
                 // kept for the final pick.
                 IOrderedEnumerable<Vector2> source =
                     wayPoints.OrderBy<Vector2, float>((Func<Vector2, float>)(point => Vector2.Distance(startPos, point)));
-                var vector2List = new List<Vector2>();
-                int num3 = 0;
+                var nearestToStart = new List<Vector2>();
+                int candidateCount = 0;
                 
-                foreach (Vector2 vector2 in source)
+                foreach (Vector2 point in source)
                 {
-                    vector2List.Add(vector2);
-                    ++num3;
-                    if (num3 == 3)
+                    nearestToStart.Add(point);
+                    ++candidateCount;
+                    if (candidateCount == 3)
                         break;
                 }
                 
-                source = vector2List.OrderBy<Vector2, float>((Func<Vector2, float>)(point => Vector2.Distance(point, endPos)));
+                source = nearestToStart.OrderBy<Vector2, float>((Func<Vector2, float>)(point => Vector2.Distance(point, endPos)));
                 
-                bool flag;
+                bool waypointQueued;
                 // Empty candidates, or a best candidate farther away than the destination itself,
                 // mean no waypoint helps; the destination is queued directly.
                 if (wayPoints.Count() <= 0 || (double)Vector2.Distance(endPos, startPos) < (double)Vector2.Distance(startPos, source.First<Vector2>()))
-                    flag = false;
+                    waypointQueued = false;
                 else
                 {
                     
@@ -311,9 +311,9 @@ namespace Stardrive_RalreVex.Mods
                         // order: this hop, then every later hop, then the destination.
                         this.PlotCourseToNew(endPos, source.First<Vector2>());
                     
-                    flag = true;
+                    waypointQueued = true;
                 }
-                if (flag)
+                if (waypointQueued)
                     return;
                 
                 lock (GlobalStats.WayPointLock)
@@ -344,7 +344,7 @@ namespace Stardrive_RalreVex.Mods
                 Vector2 left = new Vector2(-facing.Y, facing.X);
                 float angleDiff =
                     (float)Math.Acos(Vector2.Dot(vectorToTarget, facing));
-                float num2 = Vector2.Dot(vectorToTarget, left) > 0.0 ? 1f : -1f;
+                float turnDirection = Vector2.Dot(vectorToTarget, left) > 0.0 ? 1f : -1f;
                 // While warping off-course and more than 2500 units out, the ship checks the next
                 // waypoint, target or ordered planet to decide whether to drop out.
                 if (angleDiff > .25 && distance > 2500 && Owner.engineState == Ship.MoveState.Warp)
@@ -420,7 +420,7 @@ namespace Stardrive_RalreVex.Mods
                 if ((double)angleDiff > 0.025)
                 {
                     
-                    float desiredRotation = num2*Math.Min(angleDiff,
+                    float desiredRotation = turnDirection*Math.Min(angleDiff,
                         elapsedTime*Owner.rotationRadiansPerSecond);
                     if (desiredRotation > 0)
                     {
