@@ -142,7 +142,6 @@ namespace Stardrive_RalreVex.Mods
                 RotateToFacing(elapsedTime, theta, directionToFace);
                 return;
             }
-            Vector2 vectorToTarget = findVectorToTarget(Owner.Center, Target.Center);
             var forward2 = new Vector2((float)Math.Sin(Owner.Rotation), -(float)Math.Cos(Owner.Rotation));
             var right2 = new Vector2(-forward2.Y, forward2.X);
             Vector2 vectorToTarget2 = HelperFunctions.FindVectorToTarget(Owner.Center, Target.Center);
@@ -208,7 +207,7 @@ namespace Stardrive_RalreVex.Mods
         {
             Vector2 vectorSum;
             vectorSum = Vector2.Zero;
-            int num = 0;
+            int hostileCount = 0;
             foreach (ShipWeight shipWeight in NearbyShips)
             {
                 if (shipWeight.ship.loyalty != Owner.loyalty)
@@ -219,16 +218,16 @@ namespace Stardrive_RalreVex.Mods
                     if (shipWeight.ship.loyalty.isFaction || Owner.loyalty.GetRelations()[shipWeight.ship.loyalty].AtWar)
                     {
                         vectorSum = vectorSum + findVectorToTarget(Owner.Center, shipWeight.ship.Center);
-                        ++num;
+                        ++hostileCount;
                     }
                 }
             }
-            if (num == 0)
+            if (hostileCount == 0)
                 return;
             // Flee target: the opposite of the average direction to hostile ships, 7500 away.
             // Opposing threats can cancel to a zero average, and normalizing that gives NaN.
-            Vector2 vector2 = vectorSum / (float)num;
-            Vector2 vector = Vector2.Normalize(vector2);
+            Vector2 averageDirection = vectorSum / (float)hostileCount;
+            Vector2 vector = Vector2.Normalize(averageDirection);
             Vector2 position = Vector2.Negate(vector);
             Vector2 pos = position * 7500f;
             ThrustTowardsPosition(pos + Owner.Center, elapsedTime, Owner.speed);
@@ -398,12 +397,12 @@ namespace Stardrive_RalreVex.Mods
             if (Owner.EnginesKnockedOut)
                 return;
             Owner.isThrusting = true;
-            Vector2 vector2 = Vector2.Normalize(HelperFunctions.FindVectorToTarget(Owner.Center, Position));
+            Vector2 vectorToTarget = Vector2.Normalize(HelperFunctions.FindVectorToTarget(Owner.Center, Position));
             var forward = new Vector2((float)Math.Sin(Owner.Rotation), -(float)Math.Cos(Owner.Rotation));
             var right = new Vector2(-forward.Y, forward.X);
-            var theta = (float)Math.Acos(Vector2.Dot(vector2, forward));
+            var theta = (float)Math.Acos(Vector2.Dot(vectorToTarget, forward));
 
-            float dotRight = Vector2.Dot(vector2, right);
+            float dotRight = Vector2.Dot(vectorToTarget, right);
             float directionToFace = dotRight > 0 ? 1f : -1f;
             if (theta > 0.02)
             {
@@ -445,11 +444,11 @@ namespace Stardrive_RalreVex.Mods
             if (Owner.EnginesKnockedOut)
                 return;
             Owner.isThrusting = true;
-            Vector2 vector2 = Vector2.Normalize(HelperFunctions.FindVectorToTarget(Owner.Center, Position));
+            Vector2 vectorToTarget = Vector2.Normalize(HelperFunctions.FindVectorToTarget(Owner.Center, Position));
             var forward = new Vector2((float)Math.Sin(Owner.Rotation), -(float)Math.Cos(Owner.Rotation));
             var right = new Vector2(-forward.Y, forward.X);
-            var theta = (float)Math.Acos(Vector2.Dot(vector2, forward));
-            float dotRight = Vector2.Dot(vector2, right);
+            var theta = (float)Math.Acos(Vector2.Dot(vectorToTarget, forward));
+            float dotRight = Vector2.Dot(vectorToTarget, right);
             float directionToFace = dotRight > 0 ? 1f : -1f;
 
             if (theta > 0.02)
@@ -574,8 +573,7 @@ namespace Stardrive_RalreVex.Mods
                 if (Vector2.Distance(Owner.Center, Goal.MovePosition) / Goal.SpeedLimit <= time + 0.005)
                 {
                     Owner.Velocity = Owner.Velocity + Vector2.Normalize(-forward) * (elapsedTime * Goal.SpeedLimit);
-                    var bug = Owner.Velocity;
-                    if (bug.Length() <= Goal.SpeedLimit)
+                    if (Owner.Velocity.Length() <= Goal.SpeedLimit)
                         return;
                     Owner.Velocity = Vector2.Normalize(Owner.Velocity) * Goal.SpeedLimit;
                 }
@@ -595,27 +593,27 @@ namespace Stardrive_RalreVex.Mods
 
             // With facing = -1 the product is negative and always wins the Min, so a left turn is
             // never limited by angleDiff here; the clamp after this line handles that case.
-            float num = Math.Min(angleDiff, facing * elapsedTime * Owner.rotationRadiansPerSecond);
+            float turnStep = Math.Min(angleDiff, facing * elapsedTime * Owner.rotationRadiansPerSecond);
 
             // Math.Min only caps a positive step; a negative step (turning left) can exceed
             // angleDiff in size, so this clamps its magnitude to the remaining angle in either
             // direction.
-            if (Math.Abs(num) > angleDiff)
-                num = num <= 0.0 ? -angleDiff : angleDiff;
+            if (Math.Abs(turnStep) > angleDiff)
+                turnStep = turnStep <= 0.0 ? -angleDiff : angleDiff;
 
-            if (num > 0.0)
+            if (turnStep > 0.0)
             {
                 if (Owner.yRotation > -Owner.maxBank)
                     Owner.yRotation -= Owner.yBankAmount;
             }
-            else if (num < 0.0 && Owner.yRotation < Owner.maxBank)
+            else if (turnStep < 0.0 && Owner.yRotation < Owner.maxBank)
                 Owner.yRotation += Owner.yBankAmount;
 
             // A NaN step can come from Math.Acos when a dot product of unit vectors lands just
             // outside [-1, 1], or from normalizing a zero vector; skipping it keeps Rotation from
             // becoming NaN for good.
-            if (!float.IsNaN(num))
-                Owner.Rotation = Owner.Rotation + num;
+            if (!float.IsNaN(turnStep))
+                Owner.Rotation = Owner.Rotation + turnStep;
         }
 
     }
