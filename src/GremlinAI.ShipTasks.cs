@@ -70,7 +70,7 @@ namespace Stardrive_RalreVex.Mods
                 if ((slot.module != null) && (slot.module.ModuleType == ShipModuleType.Colony) && (slot.module.DeployBuildingOnColonize != null) && !(ItemsToInstasll.Contains(slot.module.DeployBuildingOnColonize)))
                 {
                     Building template = ResourceManager.GetBuilding(slot.module.DeployBuildingOnColonize);
-                    bool flag = true;
+                    bool placeBuilding = true;
                     if (template.Unique)
                     {
                         foreach (Building b in ColonizeTarget.BuildingList)
@@ -79,11 +79,11 @@ namespace Stardrive_RalreVex.Mods
                             {
                                 continue;
                             }
-                            flag = false;
+                            placeBuilding = false;
                             break;
                         }
                     }
-                    if (flag)
+                    if (placeBuilding)
                     {
                         ItemsToInstasll.Add(slot.module.DeployBuildingOnColonize);
                         ColonizeTarget.BuildingList.Add(template);
@@ -105,9 +105,8 @@ namespace Stardrive_RalreVex.Mods
             {
                 Owner.TroopList.Remove(p);
             }
-            Planet colonizeTarget = ColonizeTarget;
             // The empire fertility bonus is added to the terraform points the planet already has.
-            colonizeTarget.TerraformPoints = colonizeTarget.TerraformPoints + Owner.loyalty.data.EmpireFertilityBonus;
+            ColonizeTarget.TerraformPoints = ColonizeTarget.TerraformPoints + Owner.loyalty.data.EmpireFertilityBonus;
             ColonizeTarget.Crippled_Turns = 0;
             // Snapshots are keyed by star date formatted with one decimal, so 12.34 gives "12.3".
             // The event is logged only if a snapshot exists for that key. The inner index is the
@@ -174,12 +173,9 @@ namespace Stardrive_RalreVex.Mods
                 {
                     continue;
                 }
-                Planet colonizeTarget1 = ColonizeTarget;
-                colonizeTarget1.FoodHere = colonizeTarget1.FoodHere + (float)slot.module.numberOfFood;
-                Planet productionHere = ColonizeTarget;
-                productionHere.ProductionHere = productionHere.ProductionHere + (float)slot.module.numberOfEquipment;
-                Planet population = ColonizeTarget;
-                population.Population = population.Population + (float)slot.module.numberOfColonists;
+                ColonizeTarget.FoodHere = ColonizeTarget.FoodHere + (float)slot.module.numberOfFood;
+                ColonizeTarget.ProductionHere = ColonizeTarget.ProductionHere + (float)slot.module.numberOfEquipment;
+                ColonizeTarget.Population = ColonizeTarget.Population + (float)slot.module.numberOfColonists;
             }
             Owner.QueueTotalRemoval();
         }
@@ -225,14 +221,12 @@ namespace Stardrive_RalreVex.Mods
         {
             if (Owner.GetCargo()["Production"] > 0f)
             {
-                Planet productionHere = start;
-                productionHere.ProductionHere = productionHere.ProductionHere + Owner.GetCargo()["Production"];
+                start.ProductionHere = start.ProductionHere + Owner.GetCargo()["Production"];
                 Owner.GetCargo()["Production"] = 0f;
             }
             if (Owner.GetCargo()["Food"] > 0f)
             {
-                Planet foodHere = start;
-                foodHere.FoodHere = foodHere.FoodHere + Owner.GetCargo()["Food"];
+                start.FoodHere = start.FoodHere + Owner.GetCargo()["Food"];
                 Owner.GetCargo()["Food"] = 0f;
             }
             // One "Colonists_1000" unit is loaded per pass until the hold is full. Each unit takes
@@ -241,8 +235,7 @@ namespace Stardrive_RalreVex.Mods
             while (Owner.CargoSpace_Used < Owner.CargoSpace_Max)
             {
                 Owner.AddGood("Colonists_1000", 1);
-                Planet population = start;
-                population.Population = population.Population - Owner.loyalty.data.Traits.PassengerModifier;
+                start.Population = start.Population - Owner.loyalty.data.Traits.PassengerModifier;
             }
             OrderQueue.RemoveFirst();
             OrderMoveTowardsPosition(end.Position, 0f, new Vector2(0f, -1f), true);
@@ -259,8 +252,7 @@ namespace Stardrive_RalreVex.Mods
             while (Owner.GetCargo()["Colonists_1000"] > 0f)
             {
                 Owner.GetCargo()["Colonists_1000"] -= 1f;
-                Planet population = end;
-                population.Population = population.Population + Owner.loyalty.data.Traits.PassengerModifier;
+                end.Population = end.Population + Owner.loyalty.data.Traits.PassengerModifier;
             }
             if (end.Population > end.MaxPopulation + end.MaxPopBonus)
             {
@@ -340,14 +332,12 @@ namespace Stardrive_RalreVex.Mods
             {
                 if (Owner.GetCargo()["Production"] > 0f)
                 {
-                    Planet productionHere = start;
-                    productionHere.ProductionHere = productionHere.ProductionHere + Owner.GetCargo()["Production"];
+                    start.ProductionHere = start.ProductionHere + Owner.GetCargo()["Production"];
                     Owner.GetCargo()["Production"] = 0f;
                 }
                 if (Owner.GetCargo()["Colonists_1000"] > 0f)
                 {
-                    Planet population = start;
-                    population.Population = population.Population + (Owner.GetCargo()["Colonists_1000"] * Owner.loyalty.data.Traits.PassengerModifier);
+                    start.Population = start.Population + (Owner.GetCargo()["Colonists_1000"] * Owner.loyalty.data.Traits.PassengerModifier);
                     Owner.GetCargo()["Colonists_1000"] = 0f;
                 }
                 // Below 10 units of stock the trip is not worth making, and a new trade route is
@@ -364,8 +354,7 @@ namespace Stardrive_RalreVex.Mods
                     while ((start.FoodHere <= 0f ? false : ((int)Owner.CargoSpace_Max - (int)Owner.CargoSpace_Used) > 0))
                     {
                         Owner.AddGood("Food", 1);
-                        Planet foodHere = start;
-                        foodHere.FoodHere = foodHere.FoodHere - 1f;
+                        start.FoodHere = start.FoodHere - 1f;
                     }
                     // The destination gets a random offset of 500 units, so freighters heading to
                     // the same planet do not stack on one point. The system RNG is used when in a
@@ -383,14 +372,12 @@ namespace Stardrive_RalreVex.Mods
             {
                 if (Owner.GetCargo()["Food"] > 0f)
                 {
-                    Planet foodHere1 = start;
-                    foodHere1.FoodHere = foodHere1.FoodHere + Owner.GetCargo()["Food"];
+                    start.FoodHere = start.FoodHere + Owner.GetCargo()["Food"];
                     Owner.GetCargo()["Food"] = 0f;
                 }
                 if (Owner.GetCargo()["Colonists_1000"] > 0f)
                 {
-                    Planet planet = start;
-                    planet.Population = planet.Population + (Owner.GetCargo()["Colonists_1000"] * Owner.loyalty.data.Traits.PassengerModifier);
+                    start.Population = start.Population + (Owner.GetCargo()["Colonists_1000"] * Owner.loyalty.data.Traits.PassengerModifier);
                     Owner.GetCargo()["Colonists_1000"] = 0f;
                 }
                 if (start.ProductionHere < 10f)
@@ -402,8 +389,7 @@ namespace Stardrive_RalreVex.Mods
                     while ((start.ProductionHere <= 0f ? false : ((int)Owner.CargoSpace_Max - (int)Owner.CargoSpace_Used) > 0))
                     {
                         Owner.AddGood("Production", 1);
-                        Planet productionHere1 = start;
-                        productionHere1.ProductionHere = productionHere1.ProductionHere - 1f;
+                        start.ProductionHere = start.ProductionHere - 1f;
                     }
                     OrderMoveTowardsPosition(end.Position + (Owner.GetSystem() != null ? Owner.GetSystem().RNG : universeScreen.DeepSpaceRNG).RandomDirection() * 500f, 0f, new Vector2(0f, -1f), true);
                     OrderQueue.AddLast(new ShipGoal(Plan.DropOffGoods, Vector2.Zero, 0f));
@@ -432,17 +418,13 @@ namespace Stardrive_RalreVex.Mods
                 int amount = (int)end.MAX_STORAGE - (int)end.FoodHere;
                 if (end.FoodHere + Owner.CargoSpace_Used <= end.MAX_STORAGE)
                 {
-                    Planet foodHere = end;
-                    foodHere.FoodHere = foodHere.FoodHere + (float)((int)Owner.CargoSpace_Used);
+                    end.FoodHere = end.FoodHere + (float)((int)Owner.CargoSpace_Used);
                     Owner.GetCargo()["Food"] = 0f;
                 }
                 else
                 {
-                    Planet planet = end;
-                    planet.FoodHere = planet.FoodHere + (float)amount;
-                    Dictionary<string, float> objs = Owner.GetCargo();
-                    Dictionary<string, float> strs = objs;
-                    objs["Food"] = strs["Food"] - (float)amount;
+                    end.FoodHere = end.FoodHere + (float)amount;
+                    Owner.GetCargo()["Food"] -= (float)amount;
                 }
             }
             else if (FoodOrProd == "Prod")
@@ -450,17 +432,13 @@ namespace Stardrive_RalreVex.Mods
                 int amount = (int)end.MAX_STORAGE - (int)end.ProductionHere;
                 if (end.ProductionHere + Owner.CargoSpace_Used <= end.MAX_STORAGE)
                 {
-                    Planet productionHere = end;
-                    productionHere.ProductionHere = productionHere.ProductionHere + (float)((int)Owner.CargoSpace_Used);
+                    end.ProductionHere = end.ProductionHere + (float)((int)Owner.CargoSpace_Used);
                     Owner.GetCargo()["Production"] = 0f;
                 }
                 else
                 {
-                    Planet planet1 = end;
-                    planet1.ProductionHere = planet1.ProductionHere + (float)amount;
-                    Dictionary<string, float> objs1 = Owner.GetCargo();
-                    Dictionary<string, float> strs1 = objs1;
-                    objs1["Production"] = strs1["Production"] - (float)amount;
+                    end.ProductionHere = end.ProductionHere + (float)amount;
+                    Owner.GetCargo()["Production"] -= (float)amount;
                 }
             }
             // After unloading, the freighter always asks for the next trade.
@@ -574,8 +552,7 @@ namespace Stardrive_RalreVex.Mods
             ThrustTowardsPosition(EscortTarget.Center, elapsedTime, Owner.speed);
             if (Vector2.Distance(Owner.Center, EscortTarget.Center) < 300f)
             {
-                Ship escortTarget = EscortTarget;
-                escortTarget.Ordinance = escortTarget.Ordinance + goal.VariableNumber;
+                EscortTarget.Ordinance = EscortTarget.Ordinance + goal.VariableNumber;
                 if (EscortTarget.Ordinance > EscortTarget.OrdinanceMax)
                 {
                     EscortTarget.Ordinance = EscortTarget.OrdinanceMax;
