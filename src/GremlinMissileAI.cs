@@ -73,16 +73,16 @@ namespace Stardrive_RalreVex.Mods
 		{
 			if (Owner.owner != null)
 			{
-				bool flag = false;
+				bool isEnemy = false;
 				// Only a live ship of a different loyalty than the missile is taken over from the
 				// launcher.
 				if (Owner.owner.GetAI().Target is Ship && Owner.owner.GetAI().Target != null)
 				{
 					Ship s = Owner.owner.GetAI().Target as Ship;
-					flag = s.loyalty != Owner.loyalty;
+					isEnemy = s.loyalty != Owner.loyalty;
 					if (Owner.owner.GetAI().Target.Active)
 					{
-						if (flag)
+						if (isEnemy)
 						{
 							Target = Owner.owner.GetAI().Target;
 							return;
@@ -101,14 +101,14 @@ namespace Stardrive_RalreVex.Mods
 		{
 			if (Owner.owner != null)
 			{
-				bool flag = false;
+				bool isEnemy = false;
 				if (Owner.owner.GetAI().Target is Ship && Owner.owner.GetAI().Target != null)
 				{
 					Ship s = Owner.owner.GetAI().Target as Ship;
-					flag = s.loyalty != Owner.loyalty;
+					isEnemy = s.loyalty != Owner.loyalty;
 					if (Owner.owner.GetAI().Target.Active)
 					{
-						if (flag)
+						if (isEnemy)
 						{
 							SetTarget(Owner.owner.GetAI().Target);
 							return;
@@ -147,7 +147,6 @@ namespace Stardrive_RalreVex.Mods
 		{
 			Vector2 dir = new Vector2((float)Math.Sin((double)Owner.Rotation), -(float)Math.Cos((double)Owner.Rotation));
 			Vector2 temp2 = Vector2.Normalize(dir);
-			temp2 = Vector2.Normalize(dir);
 			Owner.Velocity = temp2 * (elapsedTime * Owner.speed);
 			// Speed is fixed to velocityMaximum in the facing direction; elapsedTime only matters
 			// if the first product is zero, where Normalize yields NaN.
@@ -175,10 +174,9 @@ namespace Stardrive_RalreVex.Mods
 				// jitter when nearly aligned.
 				if ((double)angleDiff > 0.200000002980232)
 				{
-					Projectile projectile = Owner;
 					// Math.Min caps only left turns at angleDiff; a right turn (negative step)
 					// always applies the full rate step.
-					projectile.Rotation = projectile.Rotation + Math.Min(angleDiff, turnDir * elapsedTime * Owner.RotationRadsPerSecond);
+					Owner.Rotation = Owner.Rotation + Math.Min(angleDiff, turnDir * elapsedTime * Owner.RotationRadsPerSecond);
 				}
 				normalizedVTT = Vector2.Normalize(dir);
 				Owner.Velocity = normalizedVTT * (elapsedTime * Owner.speed);
@@ -203,8 +201,7 @@ namespace Stardrive_RalreVex.Mods
 		/// </summary>
 		public void Think2(float elapsedTime)
 		{
-			GremlinMissileAI expr_06 = this;
-			expr_06.thinkTimer -= elapsedTime;
+			thinkTimer -= elapsedTime;
 			bool dying = false;
 			if (Target is Ship)
 			{
@@ -235,8 +232,7 @@ namespace Stardrive_RalreVex.Mods
 		/// </summary>
 		public void Think(float elapsedTime)
 		{
-			GremlinMissileAI expr_06 = this;
-			expr_06.thinkTimer -= elapsedTime;
+			thinkTimer -= elapsedTime;
 			if (thinkTimer <= 0f)
 			{
 				thinkTimer = 5f * elapsedTime;
