@@ -327,18 +327,16 @@ namespace Stardrive_RalreVex.Mods
                                 resupplier.Role = "supply";
                                 resupplier.GetAI().IgnoreCombat = true;
                                 resupplier.GetAI().DefaultAIState = AIState.Flee;
-                                Ship shuttle = resupplier;
                                 RandomThreadMath rng = this.Owner.GetSystem() != null ? this.Owner.GetSystem().RNG : ArtificialIntelligence.universeScreen.DeepSpaceRNG;
                                 // The launch velocity is a random direction at shuttle speed plus
                                 // the carrier's velocity. If that exceeds the maximum, it is cut
                                 // back to shuttle speed in the same direction.
                                 Vector2 launchVelocity = rng.RandomDirection() * resupplier.speed + this.Owner.Velocity;
-                                shuttle.Velocity = launchVelocity;
+                                resupplier.Velocity = launchVelocity;
                                 if (resupplier.Velocity.Length() > resupplier.velocityMaximum)
                                     resupplier.Velocity = Vector2.Normalize(resupplier.Velocity) * resupplier.speed;
                                 float ordCost = 50f;
-                                Ship owner = this.Owner;
-                                owner.Ordinance = owner.Ordinance - 50f;
+                                this.Owner.Ordinance = this.Owner.Ordinance - 50f;
                                 hangar.SetHangarShip(resupplier);
                                 ShipGoal firstGoal = new ShipGoal(Plan.SupplyShip, Vector2.Zero, 0.0f);
                                 resupplier.GetAI().EscortTarget = preferredTargets.Skip(i).First();
