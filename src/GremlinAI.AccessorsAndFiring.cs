@@ -151,7 +151,7 @@ namespace Stardrive_RalreVex.Mods
             typeof(ArtificialIntelligence)
 	        	.DelegateForSetFieldValue("aiNewDir");
 
-        public static readonly MemberGetter GeAttackRunAngle =
+        public static readonly MemberGetter GetAttackRunAngle =
             typeof(ArtificialIntelligence)
 	        	.DelegateForGetFieldValue("AttackRunAngle");
 

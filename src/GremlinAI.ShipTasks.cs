@@ -64,10 +64,10 @@ namespace Stardrive_RalreVex.Mods
             ColonizeTarget.ExploredDict[Owner.loyalty] = true;
             // Each distinct building named by a colony module is placed at most once per ship. A
             // Unique template is also skipped if the planet already has a building with that name.
-            List<string> ItemsToInstasll = new List<string>();
+            List<string> ItemsToInstall = new List<string>();
             foreach (ModuleSlot slot in Owner.ModuleSlotList)
             {
-                if ((slot.module != null) && (slot.module.ModuleType == ShipModuleType.Colony) && (slot.module.DeployBuildingOnColonize != null) && !(ItemsToInstasll.Contains(slot.module.DeployBuildingOnColonize)))
+                if ((slot.module != null) && (slot.module.ModuleType == ShipModuleType.Colony) && (slot.module.DeployBuildingOnColonize != null) && !(ItemsToInstall.Contains(slot.module.DeployBuildingOnColonize)))
                 {
                     Building template = ResourceManager.GetBuilding(slot.module.DeployBuildingOnColonize);
                     bool placeBuilding = true;
@@ -85,7 +85,7 @@ namespace Stardrive_RalreVex.Mods
                     }
                     if (placeBuilding)
                     {
-                        ItemsToInstasll.Add(slot.module.DeployBuildingOnColonize);
+                        ItemsToInstall.Add(slot.module.DeployBuildingOnColonize);
                         ColonizeTarget.BuildingList.Add(template);
                         ColonizeTarget.AssignBuildingToTileOnColonize(template);
                     }

@@ -203,9 +203,7 @@ namespace Stardrive_RalreVex.Mods
         {
             get
             {
-                // This getter delegate has a different naming pattern from the others, so renaming
-                // it must update both the declaration and this use.
-                return (float)GeAttackRunAngle.Invoke(this);
+                return (float)GetAttackRunAngle.Invoke(this);
             }
             set
             {
