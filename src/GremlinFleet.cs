@@ -55,7 +55,7 @@ namespace Stardrive_RalreVex.Mods
 
             // With one fallback position and a count of 0, the count is raised to 1 so the
             // fallback position is returned unchanged.
-            float Count = (float) Ships.Count(ship =>
+            float Count = Ships.Count(ship =>
                 ship.EnginesKnockedOut == false && ship.IsWarpCapable == true
                 && ship.Inhibited == false && ship.Active);
 
@@ -76,7 +76,7 @@ namespace Stardrive_RalreVex.Mods
                 if (this == null)
                     return;
                 Ships.Add(shiptoadd);
-                shiptoadd.fleet = (Fleet) this;
+                shiptoadd.fleet = this;
 
 
                 IOrderedEnumerable<Ship> ships = from ship in Ships
@@ -87,9 +87,7 @@ namespace Stardrive_RalreVex.Mods
                 speed = ships.Count() > 0 ? ships.ElementAt(0).speed : 200;
 
 
-                Vector2 Position = this.Position;
                 Vector2 MovePosition = shiptoadd.GetAI().MovePosition;
-                bool flag = MovePosition.Equals(shiptoadd.fleet.Position);
                 this.AssignPositions(this.facing);
             }
             catch (Exception ex)
@@ -117,7 +115,6 @@ namespace Stardrive_RalreVex.Mods
             speed = ships.Count() > 0 ? ships.ElementAt(0).speed : 200;
 
 
-            Vector2 RelativeFleetOffset = shiptoadd.RelativeFleetOffset;
             AssignPositions(this.facing);
             
         }
