@@ -279,10 +279,10 @@ namespace Stardrive_RalreVex.Mods
                     // Each trade treaty starts at -3 per turn and gains 0.25 per turn it has
                     // existed, capped at +3. It breaks even after 12 turns and reaches the cap
                     // after 24.
-                    float num = -3f + 0.25f * (float)relationship.Value.Treaty_Trade_TurnsExisted;
-                    if ((double)num > 3.0)
-                        num = 3f;
-                    TradeMoneyAddedThisTurn += num;
+                    float treatyIncome = -3f + 0.25f * relationship.Value.Treaty_Trade_TurnsExisted;
+                    if (treatyIncome > 3.0)
+                        treatyIncome = 3f;
+                    TradeMoneyAddedThisTurn += treatyIncome;
                 }
             }
             totalShipMaintenance = 0.0f;
@@ -373,11 +373,11 @@ namespace Stardrive_RalreVex.Mods
             int numFreighterShipsPassengerBalance = OwnedPlanets.Count / 3;
             // Freighters already carrying passengers, and pending IncreaseFreighters goals, count
             // toward the trade target.
-            int num1 = 0 + previousFreightersPassengers;
+            int tradeFreighters = 0 + previousFreightersPassengers;
             foreach (Goal goal in GSAI.Goals)
             {
                 if (goal.GoalName == "IncreaseFreighters")
-                    ++num1;
+                    ++tradeFreighters;
             }
             var list = new List<Ship>();            
             foreach(var freighter in freighters)
@@ -385,17 +385,17 @@ namespace Stardrive_RalreVex.Mods
                 var ship = freighter;
                 ship.GetAI().OrderTrade();
                 list.Add(ship);
-                ++num1;
+                ++tradeFreighters;
                 // Equality is checked after the increment, so if the count already meets or passes
                 // the target, every idle freighter is still ordered to trade.
-                if (num1 == numFreightersPlanetBalance)
+                if (tradeFreighters == numFreightersPlanetBalance)
                     break;
             }
             foreach (Ship ship in list)
                 freighters.Remove(ship);
             list.Clear();
             // The goals built here make up any shortfall against the trade target.
-            while (num1 < numFreightersPlanetBalance)
+            while (tradeFreighters < numFreightersPlanetBalance)
             {
                 Goal goal = new Goal(this)
                 {
@@ -403,27 +403,27 @@ namespace Stardrive_RalreVex.Mods
                     type = GoalType.BuildFreighters
                 };
                 GSAI.Goals.Add(goal);
-                ++num1;
+                ++tradeFreighters;
             }
             // Shuttles already in SupplyShuttle state count toward the passenger balance.
-            int num2 = 0 + previousFreightersNone;
+            int passengerShips = 0 + previousFreightersNone;
             foreach (Goal goal in GSAI.Goals)
             {
                 if (goal.GoalName == "IncreasePassengerShips")
-                    ++num2;
+                    ++passengerShips;
             }   
             foreach(var ship in freighters)
             {
                 ship.GetAI().OrderTransportPassengers();
                 list.Add(ship);
-                ++num2;
-                if (num2 == numFreightersPlanetBalance)
+                ++passengerShips;
+                if (passengerShips == numFreightersPlanetBalance)
                     break;
             }
             foreach (Ship ship in list)
                 freighters.Remove(ship);
             list.Clear();
-            while (num2 < numFreighterShipsPassengerBalance)
+            while (passengerShips < numFreighterShipsPassengerBalance)
             {
                 Goal goal = new Goal(this)
                 {
@@ -431,7 +431,7 @@ namespace Stardrive_RalreVex.Mods
                     GoalName = "IncreasePassengerShips"
                 };
                 GSAI.Goals.Add(goal);
-                ++num2;
+                ++passengerShips;
             }
             // Any idle freighter left over is put on passenger transport.
             foreach (Ship ship in freighters)
@@ -440,18 +440,18 @@ namespace Stardrive_RalreVex.Mods
 
         private void AssignExplorationTasks()
         {
-            bool flag1 = false;
+            bool unexploredLeft = false;
             foreach (SolarSystem solarSystem in UniverseScreen.SolarSystemList)
             {
                 // Looks for any solar system this empire has not yet explored; if none is left,
                 // exploring ships are sent home.
                 if (!solarSystem.ExploredDict[this])
                 {
-                    flag1 = true;
+                    unexploredLeft = true;
                     break;
                 }
             }
-            if (!flag1)
+            if (!unexploredLeft)
             {
                 foreach (Ship ownedShip in OwnedShips)
                 {
@@ -461,32 +461,32 @@ namespace Stardrive_RalreVex.Mods
             }
             else
             {
-                int num = 0;
+                int scoutsSent = 0;
                 foreach (Ship ownedShip in OwnedShips)
                 {
                     // At most two AI scouts are sent to explore each turn. Scouts the player
                     // controls are skipped.
-                    if (num >= 2)
+                    if (scoutsSent >= 2)
                         break;
                     else if (ownedShip.Role == "scout"&& !ownedShip.isPlayerShip())
                     {
                         ownedShip.DoExplore();
-                        ++num;
+                        ++scoutsSent;
                     }
                 }
                 // With no scout available, a scout goal is added only if none is already pending.
-                if (num == 0)
+                if (scoutsSent == 0)
                 {
-                    bool flag2 = true;
+                    bool noScoutGoal = true;
                     foreach (Goal goal in GSAI.Goals)
                     {
                         if (goal.type == GoalType.BuildScout)
                         {
-                            flag2 = false;
+                            noScoutGoal = false;
                             break;
                         }
                     }
-                    if (flag2)
+                    if (noScoutGoal)
                     {
                         Goal goal = new Goal()
                         {
@@ -498,18 +498,18 @@ namespace Stardrive_RalreVex.Mods
                         return;
                     }
                 }
-                else if (num < 2 && data.DiplomaticPersonality != null)
+                else if (scoutsSent < 2 && data.DiplomaticPersonality != null)
                 {
-                    bool flag2 = true;
+                    bool noScoutGoal = true;
                     foreach (Goal goal in GSAI.Goals)
                     {
                         if (goal.type == GoalType.BuildScout)
                         {
-                            flag2 = false;
+                            noScoutGoal = false;
                             break;
                         }
                     }
-                    if (flag2)
+                    if (noScoutGoal)
                     {
                         Goal goal = new Goal()
                         {
@@ -519,7 +519,7 @@ namespace Stardrive_RalreVex.Mods
                         };
                         GSAI.Goals.Add(goal);
                     }
-                    if (data.DiplomaticPersonality.Name == "Expansionist" && flag2)
+                    if (data.DiplomaticPersonality.Name == "Expansionist" && noScoutGoal)
                     {
                         Goal goal = new Goal()
                         {
@@ -576,8 +576,8 @@ namespace Stardrive_RalreVex.Mods
                 // factions have no snapshot entry.
                 if (!data.IsRebelFaction && StatTracker.SnapshotsDict.ContainsKey(universeScreen.StarDate.ToString("#.0")))
                 {
-                    Snapshot index1 = StatTracker.SnapshotsDict[universeScreen.StarDate.ToString("#.0")][EmpireManager.EmpireList.IndexOf(this)];
-                    ++index1.ShipCount;
+                    Snapshot snapshot = StatTracker.SnapshotsDict[universeScreen.StarDate.ToString("#.0")][EmpireManager.EmpireList.IndexOf(this)];
+                    ++snapshot.ShipCount;
                 }
             }
             
@@ -609,7 +609,6 @@ namespace Stardrive_RalreVex.Mods
                         Snapshot snapshot1 = StatTracker.SnapshotsDict[universeScreen.StarDate.ToString("#.0")][EmpireManager.EmpireList.IndexOf(this)];
                         snapshot1.Population += ownedPlanet.Population;
                     }
-                    bool flag = ownedPlanet.HasWinBuilding;
                 }
             }
             else
@@ -621,38 +620,38 @@ namespace Stardrive_RalreVex.Mods
                 {
                     try
                     {
-                        float num1 = 0.0f;
-                        float num2 = 0.0f;
-                        List<Empire> list1 = new List<Empire>();
+                        float scoreSum = 0.0f;
+                        float bestAIScore = 0.0f;
+                        List<Empire> aggressiveEmpires = new List<Empire>();
                         foreach (Empire empire in EmpireManager.EmpireList)
                         {
                             if (!empire.isFaction && !empire.data.Defeated && empire != EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty))
                             {
-                                num1 += (float)empire.TotalScore;
-                                if (empire.TotalScore > (double)num2)
-                                    num2 = empire.TotalScore;
+                                scoreSum += empire.TotalScore;
+                                if (empire.TotalScore > (double)bestAIScore)
+                                    bestAIScore = empire.TotalScore;
                                 if (empire.data.DiplomaticPersonality.Name == "Aggressive" || empire.data.DiplomaticPersonality.Name == "Ruthless" || empire.data.DiplomaticPersonality.Name == "Xenophobic")
-                                    list1.Add(empire);
+                                    aggressiveEmpires.Add(empire);
                             }
                         }
                         float totalScore = EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty).TotalScore;
-                        num1 += totalScore;
+                        scoreSum += totalScore;
                         // At least two Aggressive, Ruthless or Xenophobic empires are needed for a
                         // merger.
-                        if ((float)totalScore > 0.5 * (double)num1 && (double)(int)totalScore > num2 * 2.0 && list1.Count >= 2)
+                        if (totalScore > 0.5 * scoreSum && (double)(int)totalScore > bestAIScore * 2.0 && aggressiveEmpires.Count >= 2)
                         {
-                            var firstEmpire = list1.OrderByDescending(emp => emp.TotalScore).First();
-                            List<Empire> list2 = new List<Empire>();
-                            foreach (Empire empire in list1)
+                            var firstEmpire = aggressiveEmpires.OrderByDescending(emp => emp.TotalScore).First();
+                            List<Empire> weakerEmpires = new List<Empire>();
+                            foreach (Empire empire in aggressiveEmpires)
                             {
-                                if (empire != firstEmpire && empire.GetRelations()[firstEmpire].Known && (double)(firstEmpire.TotalScore * 0.660000026226044) > (double)empire.TotalScore)
-                                    list2.Add(empire);
+                                if (empire != firstEmpire && empire.GetRelations()[firstEmpire].Known && firstEmpire.TotalScore * 0.660000026226044 > empire.TotalScore)
+                                    weakerEmpires.Add(empire);
                             }
-                            if (list2.Count > 0)
+                            if (weakerEmpires.Count > 0)
                             {
                                 // Of the candidates, the one with the highest relationship
                                 // strength toward the top empire is absorbed.
-                                var weakestEmpire = list2.OrderByDescending(emp => firstEmpire.GetRelations()[emp].GetStrength()).First();
+                                var weakestEmpire = weakerEmpires.OrderByDescending(emp => firstEmpire.GetRelations()[emp].GetStrength()).First();
                                 if (firstEmpire.GetRelations()[weakestEmpire].AtWar)
                                     Ship.universeScreen.NotificationManager.AddSurrendered(firstEmpire, weakestEmpire);
                                 else
@@ -672,16 +671,16 @@ namespace Stardrive_RalreVex.Mods
                 if (data.TurnsBelowZero == 5 && Money < 0.0)
                     universeScreen.NotificationManager.AddMoneyWarning();
                 // The player wins when no other non-faction empire owns any planet.
-                bool flag = true;
+                bool playerWins = true;
                 foreach (Empire empire in EmpireManager.EmpireList)
                 {
                     if (empire.GetPlanets().Count > 0 && !empire.isFaction && empire != this)
                     {
-                        flag = false;
+                        playerWins = false;
                         break;
                     }
                 }
-                if (flag)
+                if (playerWins)
                 {
                     universeScreen.ScreenManager.AddScreen(new YouWinScreen());
                     return;
@@ -731,15 +730,15 @@ namespace Stardrive_RalreVex.Mods
                 // Rebels are looked up by the rebel name, which must match the traits name set
                 // above.
                 var rebelsEmp = EmpireManager.GetEmpireByName(data.RebelName);
-                var comparator = 0;
+                var troopsPlaced = 0;
                 // The planet chosen is the one farthest from the empire's weighted center.
-                var list1 = OwnedPlanets.OrderByDescending(planet => Vector2.Distance(GetWeightedCenter(), planet.Position));
-                if (list1.Count() > 0)
+                var planetsByDistance = OwnedPlanets.OrderByDescending(planet => Vector2.Distance(GetWeightedCenter(), planet.Position));
+                if (planetsByDistance.Count() > 0)
                 {
-                    Empire.universeScreen.NotificationManager.AddRebellionNotification(list1.First(), rebelsEmp);
+                    Empire.universeScreen.NotificationManager.AddRebellionNotification(planetsByDistance.First(), rebelsEmp);
                     // Four troops are placed, each the first buildable type found in TroopsDict.
                     // If none can be built, no troops are placed.
-                    while (comparator < 4)
+                    while (troopsPlaced < 4)
                     {
                         foreach (KeyValuePair<string, Troop> troop in ResourceManager.TroopsDict)
                         {
@@ -748,24 +747,24 @@ namespace Stardrive_RalreVex.Mods
                                 Troop troop1 = ResourceManager.CreateTroop(troop.Value, rebelsEmp);
                                 troop1.Name = Localizer.Token(rebelsEmp.data.TroopNameIndex);
                                 troop1.Description = Localizer.Token(rebelsEmp.data.TroopDescriptionIndex);
-                                list1.First().AssignTroopToTile(troop1);
+                                planetsByDistance.First().AssignTroopToTile(troop1);
                                 break;
                             }
                         }
-                        ++comparator;
+                        ++troopsPlaced;
                     }
                 }
             }
             CalculateScore();
             if (ResearchTopic != "")
             {
-                float num = 0.0f;
+                float researchThisTurn = 0.0f;
                 foreach (Planet ownedPlanet in OwnedPlanets)
-                    num += ownedPlanet.NetResearchPerTurn;
-                TechnologyDict[ResearchTopic].Progress += num;
+                    researchThisTurn += ownedPlanet.NetResearchPerTurn;
+                TechnologyDict[ResearchTopic].Progress += researchThisTurn;
                 // Research carried past the cost goes on to the next topic. For example progress
                 // of 120 against a cost of 100 carries 20.
-                float num1 = TechnologyDict[ResearchTopic].Progress - ResourceManager.TechTree[ResearchTopic].Cost * UniverseScreen.GamePaceStatic;
+                float carriedProgress = TechnologyDict[ResearchTopic].Progress - ResourceManager.TechTree[ResearchTopic].Cost * UniverseScreen.GamePaceStatic;
                 if (TechnologyDict[ResearchTopic].Progress >= ResourceManager.TechTree[ResearchTopic].Cost * (double)UniverseScreen.GamePaceStatic)
                 {
                     UnlockTech(ResearchTopic);
@@ -779,7 +778,7 @@ namespace Stardrive_RalreVex.Mods
                         // The next topic comes off the head of the queue and is removed from it.
                         // This also runs when the queue held only the tech just finished.
                         ResearchTopic = data.ResearchQueue[0];
-                        TechnologyDict[ResearchTopic].Progress += num1;
+                        TechnologyDict[ResearchTopic].Progress += carriedProgress;
                         data.ResearchQueue.RemoveAt(0);
                     }
                     Research = 0.0f;
@@ -1061,16 +1060,16 @@ namespace Stardrive_RalreVex.Mods
                         InitialziedHostilesDict = true;
                         foreach (SolarSystem solarSystem in UniverseScreen.SolarSystemList)
                         {
-                            bool flag = false;
+                            bool hostile = false;
                             foreach (Ship ship in solarSystem.ShipList)
                             {
                                 if (ship.loyalty != this)
                                 {
                                     if (ship.loyalty.isFaction || Relationships[ship.loyalty].AtWar)
-                                        flag = true;
+                                        hostile = true;
                                 }
                             }
-                            HostilesPresent.Add(solarSystem, flag);
+                            HostilesPresent.Add(solarSystem, hostile);
                         }
                     }
 
@@ -1083,17 +1082,17 @@ namespace Stardrive_RalreVex.Mods
                         {
                             if (solarSystem.ExploredDict[this])
                             {
-                                var flag = true;
+                                var allPlanetsExplored = true;
                                 foreach (Planet planet in solarSystem.PlanetList)
                                 {
                                     if (!planet.ExploredDict[this])
                                     {
-                                        flag = false;
+                                        allPlanetsExplored = false;
                                     }
                                 }
-                                if (!flag)
+                                if (!allPlanetsExplored)
                                 {
-                                    flag = true;
+                                    allPlanetsExplored = true;
                                 }
                                 else
                                 {
@@ -1111,17 +1110,17 @@ namespace Stardrive_RalreVex.Mods
                             // explored and every one of its planets explored too.
                             if (!NotifiedSystem.ContainsKey(solarSystem.Name) && solarSystem.ExploredDict[this])
                             {
-                                var flag = true;
+                                var allPlanetsExplored = true;
                                 foreach (Planet planet in solarSystem.PlanetList)
                                 {
                                     if (!planet.ExploredDict[this])
                                     {
-                                        flag = false;
+                                        allPlanetsExplored = false;
                                     }
                                 }
-                                if (!flag)
+                                if (!allPlanetsExplored)
                                 {
-                                    flag = true;
+                                    allPlanetsExplored = true;
                                 }
                                 else
                                 {
@@ -1143,11 +1142,7 @@ namespace Stardrive_RalreVex.Mods
                                             }
                                             else
                                             {
-                                                Dictionary<string, int> dictionary2 = dictionary;
-                                                Dictionary<string, int> dictionary3 = dictionary2;
-                                                var type = planet.Type;
-                                                string key = type;
-                                                dictionary2[type] = dictionary3[key] + 1;
+                                                dictionary[planet.Type] = dictionary[planet.Type] + 1;
                                             }
                                         }
                                         foreach (KeyValuePair<string, int> keyValuePair in dictionary)
@@ -1157,7 +1152,7 @@ namespace Stardrive_RalreVex.Mods
                                             text = text + "\n" + keyValuePair.Value + " " + keyValuePair.Key;
                                         }
                                     }
-                                    var notification2 = new Notification
+                                    var notification = new Notification
                                     {
                                         RelevantEmpire = this,
                                         Message = solarSystem.Name + " system explored.",
@@ -1167,14 +1162,14 @@ namespace Stardrive_RalreVex.Mods
                                         ClickRect = new Rectangle(Planet.universeScreen.NotificationManager.NotificationArea.X, Planet.universeScreen.NotificationManager.NotificationArea.Y, 64, 64),
                                         DestinationRect = new Rectangle(Planet.universeScreen.NotificationManager.NotificationArea.X, Planet.universeScreen.NotificationManager.NotificationArea.Y + Planet.universeScreen.NotificationManager.NotificationArea.Height - (Planet.universeScreen.NotificationManager.NotificationList.Count + 1) * 70, 64, 64)
                                     };
-                                    notification2.Message += text;
+                                    notification.Message += text;
                                     if (solarSystem.combatTimer > 0f)
                                     {
-                                        notification2.Message += "\nCombat in system!!!";
+                                        notification.Message += "\nCombat in system!!!";
                                     }
                                     if (solarSystem.OwnerList.Count > 0 && !solarSystem.OwnerList.Contains(this))
                                     {
-                                        notification2.Message += "\nContested system!!!";
+                                        notification.Message += "\nContested system!!!";
                                     }
                                     foreach(var planet in solarSystem.PlanetList)
                                     {
@@ -1183,7 +1178,7 @@ namespace Stardrive_RalreVex.Mods
                                             // Names at most one commodity building per planet.
                                             if (building.IsCommodity)
                                             {
-                                                notification2.Message += $"\n{building.Name} on {planet.Name}";
+                                                notification.Message += $"\n{building.Name} on {planet.Name}";
                                                 break;
                                             }
                                         }
@@ -1195,7 +1190,7 @@ namespace Stardrive_RalreVex.Mods
                                         // The notification list is shared with other threads, so
                                         // it is only added to under NotificationLocker.
                                         Monitor.Enter(GlobalStats.NotificationLocker, ref gotLock);
-                                        Planet.universeScreen.NotificationManager.NotificationList.Add(notification2);
+                                        Planet.universeScreen.NotificationManager.NotificationList.Add(notification);
                                     }
                                     finally
                                     {
@@ -1478,14 +1473,13 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
                 RacialTrait traits = data.Traits;
-                var emprireData = data;
                 if (str == "Xeno Compilers" || str == "Research Bonus")
                     traits.ResearchMod += unlockedBonus.Bonus;
                 if (str == "Afterburner Bonus")
-                    emprireData.AfterBurnerSpeedModifier += unlockedBonus.Bonus;
+                    data.AfterBurnerSpeedModifier += unlockedBonus.Bonus;
                 if (str == "Top Guns" || str == "Bonus Fighter Levels")
                 {
-                    emprireData.BonusFighterLevels += (int)unlockedBonus.Bonus;
+                    data.BonusFighterLevels += (int)unlockedBonus.Bonus;
                     foreach (Ship ownedShip in OwnedShips)
                     {
                         if (ownedShip.Role == "fighter")
@@ -1501,13 +1495,13 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
                 if (str == "Mass Reduction" || str == "Percent Mass Adjustment")
-                    emprireData.MassModifier += unlockedBonus.Bonus;
+                    data.MassModifier += unlockedBonus.Bonus;
                 if (str == "Resistance is Futile" || str == "Allow Assimilation")
                     data.Traits.Assimilators = true;
                 if (str == "Cryogenic Suspension" || str == "Passenger Modifier")
                     traits.PassengerModifier += (int)unlockedBonus.Bonus;
                 if (str == "ECM Bonus" || str == "Missile Dodge Change Bonus")
-                    emprireData.MissileDodgeChance += unlockedBonus.Bonus;
+                    data.MissileDodgeChance += unlockedBonus.Bonus;
                 if (str == "Set FTL Speed")
                     data.FTLSpeed = unlockedBonus.Bonus;
                 if (str == "Set FTL Drain Modifier")
@@ -1515,33 +1509,33 @@ namespace Stardrive_RalreVex.Mods
                 if (str == "Super Soldiers" || str == "Troop Strength Modifier Bonus")
                     traits.GroundCombatModifier += unlockedBonus.Bonus;
                 if (str == "Fuel Cell Upgrade" || str == "Fuel Cell Bonus")
-                    emprireData.FuelCellModifier += unlockedBonus.Bonus;
+                    data.FuelCellModifier += unlockedBonus.Bonus;
                 if (str == "Trade Tariff" || str == "Bonus Money Per Trade")
                     traits.Mercantile += (int)unlockedBonus.Bonus;
                 if (str == "Missile Armor" || str == "Missile HP Bonus")
-                    emprireData.MissileHPModifier += unlockedBonus.Bonus;
+                    data.MissileHPModifier += unlockedBonus.Bonus;
                 if (str == "Hull Strengthening" || str == "Module HP Bonus")
                     traits.ModHpModifier += unlockedBonus.Bonus;
                 if (str == "Kinetic Shield Penetration Chance Bonus")
-                    emprireData.KineticShieldPenBonusChance += unlockedBonus.Bonus;
+                    data.KineticShieldPenBonusChance += unlockedBonus.Bonus;
                 if (str == "Reaction Drive Upgrade" || str == "STL Speed Bonus")
-                    emprireData.SubLightModifier += unlockedBonus.Bonus;
+                    data.SubLightModifier += unlockedBonus.Bonus;
                 if (str == "Reactive Armor" || str == "Armor Explosion Reduction")
-                    emprireData.ExplosiveRadiusReduction += unlockedBonus.Bonus;
+                    data.ExplosiveRadiusReduction += unlockedBonus.Bonus;
                 if (str == "Slipstreams" || str == "In Borders FTL Bonus")
                     traits.InBordersSpeedBonus += unlockedBonus.Bonus;
                 if (str == "StarDrive Enhancement" || str == "FTL Speed Bonus")
                     data.FTLModifier = (int)(data.FTLModifier + unlockedBonus.Bonus * (double)data.FTLModifier);
                 if (str == "Warp Efficiency")
-                    emprireData.WarpEfficiencyBonus += unlockedBonus.Bonus;
+                    data.WarpEfficiencyBonus += unlockedBonus.Bonus;
                 if (str == "Burner Efficiency")
-                    emprireData.BurnerEfficiencyBonus += unlockedBonus.Bonus;
+                    data.BurnerEfficiencyBonus += unlockedBonus.Bonus;
                 if (str == "FTL Efficiency" || str == "FTL Efficiency Bonus")
                     data.FTLPowerDrainModifier -= unlockedBonus.Bonus * data.FTLPowerDrainModifier;
                 if (str == "Spy Offense" || str == "Spy Offense Roll Bonus")
-                    emprireData.OffensiveSpyBonus += unlockedBonus.Bonus;
+                    data.OffensiveSpyBonus += unlockedBonus.Bonus;
                 if (str == "Spy Defense" || str == "Spy Defense Roll Bonus")
-                    emprireData.DefensiveSpyBonus += unlockedBonus.Bonus;
+                    data.DefensiveSpyBonus += unlockedBonus.Bonus;
                 if (str == "Increased Lifespans" || str == "Population Growth Bonus")
                     traits.ReproductionMod += unlockedBonus.Bonus;
                 if (str == "Set Population Growth Min")
@@ -1551,13 +1545,13 @@ namespace Stardrive_RalreVex.Mods
                 if (str == "Xenolinguistic Nuance" || str == "Diplomacy Bonus")
                     traits.DiplomacyMod += unlockedBonus.Bonus;
                 if (str == "Ordnance Effectiveness" || str == "Ordnance Effectiveness Bonus")
-                    emprireData.OrdnanceEffectivenessBonus += unlockedBonus.Bonus;
+                    data.OrdnanceEffectivenessBonus += unlockedBonus.Bonus;
                 if (str == "Tachyons" || str == "Sensor Range Bonus")
-                    emprireData.SensorModifier += unlockedBonus.Bonus;
+                    data.SensorModifier += unlockedBonus.Bonus;
                 if (str == "Privatization")
                     data.Privatization = true;
                 if (str == "Armor Piercing" || str == "Armor Phasing")
-                    emprireData.ArmorPiercingBonus += (int)unlockedBonus.Bonus;
+                    data.ArmorPiercingBonus += (int)unlockedBonus.Bonus;
                 if (str == "Kulrathi Might")
                     traits.ModHpModifier += unlockedBonus.Bonus;
                 if (str == "Subspace Inhibition")
