@@ -392,15 +392,15 @@ namespace Stardrive_RalreVex.Mods
             // Convert.ToInt32 turns the unlock flag into 0 or 1. Later checks compare against 1,
             // so these values must stay 0 or 1.
             int battleships = Convert.ToInt32(empire.GetTDict()["Battleships"].Unlocked);
-            int cruisers1 = Convert.ToInt32(empire.GetTDict()["Cruisers"].Unlocked);
-            int frigates2 = Convert.ToInt32(empire.GetTDict()["FrigateConstruction"].Unlocked);
+            int cruiserTech = Convert.ToInt32(empire.GetTDict()["Cruisers"].Unlocked);
+            int frigateTech = Convert.ToInt32(empire.GetTDict()["FrigateConstruction"].Unlocked);
             // Mods can unlock hulls through differently named techs. Finding one marks the stock
             // tech entry as unlocked, so later turns skip this scan.
             if(Properties.Settings.Default.ModSupport) // add hard to detect techs
                 foreach (KeyValuePair<string, TechEntry> entry in empire.GetTDict())
                 {
                     // Stops the scan once all three tiers are known.
-                    if (battleships > 0 && cruisers1 > 0 && frigates2 > 0)
+                    if (battleships > 0 && cruiserTech > 0 && frigateTech > 0)
                         break;
                     if (!entry.Value.Unlocked)
                         continue;
@@ -409,14 +409,14 @@ namespace Stardrive_RalreVex.Mods
                         battleships = 1;
                         empire.GetTDict()["Battleships"].Unlocked= true;
                     }
-                    else if (cruisers1 == 0 && entry.Value.GetTech().Name == "CruiserConstruction")
+                    else if (cruiserTech == 0 && entry.Value.GetTech().Name == "CruiserConstruction")
                     {
-                       cruisers1 = 1;
+                       cruiserTech = 1;
                        empire.GetTDict()["Cruisers"].Unlocked= true;
                     }
-                    else if(frigates2 == 0 && entry.Value.GetTech().Name == "FrigateConstruction")
+                    else if(frigateTech == 0 && entry.Value.GetTech().Name == "FrigateConstruction")
                     {
-                        frigates2 = 1;
+                        frigateTech = 1;
                         empire.GetTDict()["FrigateConstruction"].Unlocked = true;
                     }
                 }
@@ -429,14 +429,14 @@ namespace Stardrive_RalreVex.Mods
                 frigates = 3;
                 cruisers = 1;
             }
-            else if (cruisers1>0)
+            else if (cruiserTech>0)
             {
                 fighters = 0;
                 corvettes = 5;
                 frigates = 2;
                 cruisers = 0;
             }
-            else if (frigates2>0)
+            else if (frigateTech>0)
             {
                 fighters = 7;
                 corvettes = 3;
@@ -467,7 +467,7 @@ namespace Stardrive_RalreVex.Mods
             int desiredCapitals = (int)(numberOfFighters / 10 * cruisers);
             // Before frigates are available, production stops entirely once more than 50 small
             // ships exist.
-            if (frigates2 == 0 && numberOfCorvettes > 50)
+            if (frigateTech == 0 && numberOfCorvettes > 50)
                 return null;
             {
                 string ship = null;
@@ -492,7 +492,7 @@ namespace Stardrive_RalreVex.Mods
                         // Roulette selection weighted by BaseStrength. A design's chance is its
                         // strength divided by the total, so stronger designs are picked more
                         // often.
-                        var orderedShips1 = List.OrderBy(ship1 => ship1.BaseStrength);
+                        var orderedShips1 = List.OrderBy(candidate => candidate.BaseStrength);
                         float cost1 = 0f;
                         foreach (var Ship2 in orderedShips1)
                         {
@@ -500,12 +500,12 @@ namespace Stardrive_RalreVex.Mods
                         }
                         // With a total of 0, the draw never exceeds the running sum, so nothing is
                         // returned and the next tier is tried.
-                        float num3 = RandomMath.RandomBetween(0f, cost1);
+                        float roll = RandomMath.RandomBetween(0f, cost1);
                         float cost = 0f;
                         foreach (Ship Ship in orderedShips1)
                         {
                             cost = cost + Ship.BaseStrength;
-                            if (cost > num3)
+                            if (cost > roll)
                             {
                                 ship = Ship.Name;
                                 return ship;
@@ -513,7 +513,7 @@ namespace Stardrive_RalreVex.Mods
                         }
                     }
                 }
-                if (cruisers1 == 1 && numberOfCruisers<desiredCruisers)
+                if (cruiserTech == 1 && numberOfCruisers<desiredCruisers)
                 {
                     foreach (string unit in empire.ShipsWeCanBuild)
                     {
@@ -580,18 +580,18 @@ namespace Stardrive_RalreVex.Mods
                         }
                         // Sorting on a bool only groups non-warp designs first. The roulette is
                         // still weighted by strength.
-                        var orderedShips1 = List.OrderBy(ship1 => ship1.BaseCanWarp);
+                        var orderedShips1 = List.OrderBy(candidate => candidate.BaseCanWarp);
                         float cost1 = 0f;
                         foreach (var Ship2 in orderedShips1)
                         {
                             cost1 = cost1 + Ship2.BaseStrength;
                         }
-                        float num3 = RandomMath.RandomBetween(0f, cost1);
+                        float roll = RandomMath.RandomBetween(0f, cost1);
                         float cost = 0f;
                         foreach (Ship Ship in orderedShips1)
                         {
                             cost = cost + Ship.BaseStrength;
-                            if (cost > num3)
+                            if (cost > roll)
                             {
                                 ship = Ship.Name;
                                 return ship;
@@ -619,18 +619,18 @@ namespace Stardrive_RalreVex.Mods
                     }
                     if (List.Count > 0)
                     {
-                        var orderedShips1 = List.OrderBy(ship1 => ship1.BaseStrength);
+                        var orderedShips1 = List.OrderBy(candidate => candidate.BaseStrength);
                         float cost1 = 0f;
                         foreach (var Ship2 in orderedShips1)
                         {
                             cost1 = cost1 + Ship2.BaseStrength;
                         }
-                        float num3 = RandomMath.RandomBetween(0f, cost1);
+                        float roll = RandomMath.RandomBetween(0f, cost1);
                         float cost = 0f;
                         foreach (Ship Ship in orderedShips1)
                         {
                             cost = cost + Ship.BaseStrength;
-                            if (cost > num3)
+                            if (cost > roll)
                             {
                                 ship = Ship.Name;
                                 return ship;
@@ -639,7 +639,7 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
 
-                if (frigates2 ==1 && numberOfFrigates<desiredFrigates)
+                if (frigateTech ==1 && numberOfFrigates<desiredFrigates)
                 {
                     foreach (string unit in empire.ShipsWeCanBuild)
                     {
@@ -658,18 +658,18 @@ namespace Stardrive_RalreVex.Mods
                     }
                     if (List.Count > 0)
                     {
-                        var orderedShips1 = List.OrderBy(ship1 => ship1.BaseStrength);
+                        var orderedShips1 = List.OrderBy(candidate => candidate.BaseStrength);
                         float cost1 = 0f;
                         foreach (var Ship2 in orderedShips1)
                         {
                             cost1 = cost1 + Ship2.BaseStrength;
                         }
-                        float num3 = RandomMath.RandomBetween(0f, cost1);
+                        float roll = RandomMath.RandomBetween(0f, cost1);
                         float cost = 0f;
                         foreach (Ship Ship in orderedShips1)
                         {
                             cost = cost + Ship.BaseStrength;
-                            if (cost > num3)
+                            if (cost > roll)
                             {
                                 ship = Ship.Name;
                                 return ship;
@@ -696,18 +696,18 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (List.Count > 0)
                 {
-                    var orderedShips1 = List.OrderBy(ship1 => ship1.BaseStrength);
+                    var orderedShips1 = List.OrderBy(candidate => candidate.BaseStrength);
                     float cost1 = 0f;
                     foreach (var Ship2 in orderedShips1)
                     {
                         cost1 = cost1 + Ship2.BaseStrength;
                     }
-                    float num3 = RandomMath.RandomBetween(0f, cost1);
+                    float roll = RandomMath.RandomBetween(0f, cost1);
                     float cost = 0f;
                     foreach (Ship Ship in orderedShips1)
                     {
                         cost = cost + Ship.BaseStrength;
-                        if (cost > num3)
+                        if (cost > roll)
                         {
                             ship = Ship.Name;
                             return ship;
@@ -730,18 +730,18 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (List.Count > 0)
                 {
-                    var orderedShips1 = List.OrderBy(ship1 => ship1.BaseStrength);
+                    var orderedShips1 = List.OrderBy(candidate => candidate.BaseStrength);
                     float cost1 = 0f;
                     foreach (var Ship2 in orderedShips1)
                     {
                         cost1 = cost1 + Ship2.BaseStrength;
                     }
-                    float num3 = RandomMath.RandomBetween(0f, cost1);
+                    float roll = RandomMath.RandomBetween(0f, cost1);
                     float cost = 0f;
                     foreach (Ship Ship in orderedShips1)
                     {
                         cost = cost + Ship.BaseStrength;
-                        if (cost > num3)
+                        if (cost > roll)
                         {
                             ship = Ship.Name;
                             return ship;
@@ -1437,15 +1437,15 @@ namespace Stardrive_RalreVex.Mods
                 numberOfShipGoals = numberOfShipGoals + 3;
             }
             // goalIncome adds up the upkeep of warships and construction ships still in the queue.
-            // num3 counts the queued warship goals.
+            // shipGoalCount counts the queued warship goals.
             float goalIncome = 0f;
-            float num3 = 0f;
+            float shipGoalCount = 0f;
             foreach (Goal goal in Goals)
             {
                 if (goal.GoalName == "BuildOffensiveShips")
                 {
                     goalIncome = goalIncome + ResourceManager.ShipsDict[goal.ToBuildUID].GetMaintCost();
-                    num3 = num3 + 1f;
+                    shipGoalCount = shipGoalCount + 1f;
                 }
                 if (goal.GoalName != "BuildConstructionShip")
                 {
@@ -1479,7 +1479,7 @@ namespace Stardrive_RalreVex.Mods
 
                 if (temp < Math.Abs(netWithoutShipMaintenance))
                 {
-                    float num10 = 0f;
+                    float scrappedMaintenance = 0f;
                     // Scraps the lowest-tech ships first.
                     foreach (Ship ship in empire.GetShips().OrderBy(s => s.GetTechScore()))
                     {
@@ -1506,10 +1506,10 @@ namespace Stardrive_RalreVex.Mods
                             if (maint_cost > 0)
                             {
                                 ship.GetAI().OrderScrapShip();
-                                num10 = num10 + maint_cost;
+                                scrappedMaintenance = scrappedMaintenance + maint_cost;
                             }
                         }
-                        if (num10 + temp >= Math.Abs(netWithoutShipMaintenance) + totalIncome)
+                        if (scrappedMaintenance + temp >= Math.Abs(netWithoutShipMaintenance) + totalIncome)
                             break;
                     }
                 }
@@ -1523,20 +1523,20 @@ namespace Stardrive_RalreVex.Mods
             totalMemory = totalMemory / 1000;
             // Keeps adding ships until the projected surplus is spent, the goal limit is reached,
             // or GetAShip finds nothing. Each new goal reduces the budget by its upkeep.
-            while (netWithoutShipMaintenance > totalIncome && num3 < numberOfShipGoals && totalMemory < SizeLimiter)
+            while (netWithoutShipMaintenance > totalIncome && shipGoalCount < numberOfShipGoals && totalMemory < SizeLimiter)
             {
-                string ship2 = GetAShip(netWithoutShipMaintenance);
-                if (ship2 == null)
+                string shipName = GetAShip(netWithoutShipMaintenance);
+                if (shipName == null)
                 {
                     break;
                 }
-                var goal = new Goal(ship2, "BuildOffensiveShips", empire)
+                var goal = new Goal(shipName, "BuildOffensiveShips", empire)
                 {
                     type = GoalType.BuildShips
                 };
                 Goals.Add(goal);
-                netWithoutShipMaintenance = netWithoutShipMaintenance - ResourceManager.ShipsDict[ship2].GetMaintCost();
-                num3 = num3 + 1f;
+                netWithoutShipMaintenance = netWithoutShipMaintenance - ResourceManager.ShipsDict[shipName].GetMaintCost();
+                shipGoalCount = shipGoalCount + 1f;
             }
             // Iterates over a copy because goals are queued for removal inside the loop.
             foreach (Goal Goal in Goals.ToArray())
@@ -1615,7 +1615,7 @@ namespace Stardrive_RalreVex.Mods
                     {
                         continue;
                     }
-                    bool flag = true;
+                    bool noClaimTask = true;
                     Monitor.Enter(GlobalStats.TaskLocker);
                     try
                     {
@@ -1630,7 +1630,7 @@ namespace Stardrive_RalreVex.Mods
                             {
                                 continue;
                             }
-                            flag = false;
+                            noClaimTask = false;
                             break;
                         }
                     }
@@ -1638,7 +1638,7 @@ namespace Stardrive_RalreVex.Mods
                     {
                         Monitor.Exit(GlobalStats.TaskLocker);
                     }
-                    if (!flag)
+                    if (!noClaimTask)
                     {
                         continue;
                     }
@@ -1670,10 +1670,10 @@ namespace Stardrive_RalreVex.Mods
             Monitor.Enter(GlobalStats.TaskLocker);
             try
             {
-                var list = new List<MilitaryTask>();
+                var toughNutTasks = new List<MilitaryTask>();
                 var militaryTasks = new List<MilitaryTask>();
                 var tasks = new List<MilitaryTask>();
-                var militaryTasks1 = new List<MilitaryTask>();
+                var remoteTasks = new List<MilitaryTask>();
                 // Sorts assault tasks into buckets: tough targets and ordinary targets, each split
                 // into three groups. The groups are in our own systems, in foreign systems inside
                 // one of our AOs, and elsewhere. Evaluation order follows the loops below.
@@ -1685,11 +1685,11 @@ namespace Stardrive_RalreVex.Mods
                     }
                     if (MilitaryTask2.IsToughNut)
                     {
-                        list.Add(MilitaryTask2);
+                        toughNutTasks.Add(MilitaryTask2);
                     }
                     else if (!empire.GetOwnedSystems().Contains(MilitaryTask2.GetTargetPlanet().system))
                     {
-                        bool flag1 = false;
+                        bool inAO = false;
                         foreach (KeyValuePair<Guid, Planet> keyValuePair in Ship.universeScreen.PlanetsDict)
                         {
                             if (MilitaryTask2.GetTargetPlanet() != keyValuePair.Value)
@@ -1703,16 +1703,16 @@ namespace Stardrive_RalreVex.Mods
                                     continue;
                                 }
                                 tasks.Add(MilitaryTask2);
-                                flag1 = true;
+                                inAO = true;
                                 break;
                             }
                             break;
                         }
-                        if (flag1)
+                        if (inAO)
                         {
                             continue;
                         }
-                        militaryTasks1.Add(MilitaryTask2);
+                        remoteTasks.Add(MilitaryTask2);
                     }
                     else
                     {
@@ -1721,12 +1721,12 @@ namespace Stardrive_RalreVex.Mods
                 }
                 var tasksWithinDefendRange = new List<MilitaryTask>();
                 var tasksWithinDefendRange2 = new List<MilitaryTask>();
-                var militaryTasks2 = new List<MilitaryTask>();
-                foreach (MilitaryTask MilitaryTask3 in list)
+                var remoteToughTasks = new List<MilitaryTask>();
+                foreach (MilitaryTask MilitaryTask3 in toughNutTasks)
                 {
                     if (!empire.GetOwnedSystems().Contains(MilitaryTask3.GetTargetPlanet().system))
                     {
-                        bool flag2 = false;
+                        bool inAO = false;
                         foreach (KeyValuePair<Guid, Planet> kvpair in Ship.universeScreen.PlanetsDict)
                         {
                             if (MilitaryTask3.GetTargetPlanet() != kvpair.Value)
@@ -1740,17 +1740,17 @@ namespace Stardrive_RalreVex.Mods
                                     continue;
                                 }
                                 tasksWithinDefendRange2.Add(MilitaryTask3);
-                                flag2 = true;
+                                inAO = true;
                                 break;
                             }
                             break;
                         }
-                        if (flag2)
+                        if (inAO)
                         {
                             continue;
                         }
 
-                        militaryTasks2.Add(MilitaryTask3);
+                        remoteToughTasks.Add(MilitaryTask3);
                     }
                     else
                     {
@@ -1771,7 +1771,7 @@ namespace Stardrive_RalreVex.Mods
                 {
                     t.Evaluate(empire);
                 }
-                foreach (var t in militaryTasks2)
+                foreach (var t in remoteToughTasks)
                 {
                     // only assault planets of empires we are at war with and clearly outscore
                     if (t.GetTargetPlanet().Owner != null && t.GetTargetPlanet().Owner != empire &&
@@ -1789,7 +1789,7 @@ namespace Stardrive_RalreVex.Mods
                 {
                     t.Evaluate(empire);
                 }
-                foreach (var t in militaryTasks1)
+                foreach (var t in remoteTasks)
                 {
                     t.Evaluate(empire);
                 }
@@ -1828,10 +1828,10 @@ namespace Stardrive_RalreVex.Mods
         private void RunEconomicPlanner()
         {
             float money = empire.Money;
-            float numberOfPlanets = 50f * empire.GetPlanets().Sum(development => development.developmentLevel);
+            float moneyReserve = 50f * empire.GetPlanets().Sum(development => development.developmentLevel);
 
             float taxRateToRecoverCost;
-            if (money < numberOfPlanets)
+            if (money < moneyReserve)
             {
                 taxRateToRecoverCost = FindTaxRateToReturnAmount(Math.Abs(empire.GrossTaxes * 0.1f));
 
@@ -1868,17 +1868,17 @@ namespace Stardrive_RalreVex.Mods
                 {
                     if (system != solarSystem)
                     {
-                        bool flag4 = true;
+                        bool noRoadYet = true;
                         foreach (SpaceRoad spaceRoad in empire.SpaceRoadsList)
                         {
                             // A system that already touches any road gets no new road. This keeps
                             // each system at roughly one link.
                             if (spaceRoad.GetOrigin() == solarSystem || spaceRoad.GetDestination() == solarSystem)
                             {
-                                flag4 = false;
+                                noRoadYet = false;
                             }
                         }
-                        if (!flag4)
+                        if (!noRoadYet)
                         {
                             continue;
                         }
@@ -1914,13 +1914,13 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
             }
-            var list = new List<SpaceRoad>();
+            var deadRoads = new List<SpaceRoad>();
             foreach (SpaceRoad spaceRoad1 in empire.SpaceRoadsList)
             {
                 if (!spaceRoad1.GetOrigin().OwnerList.Contains(empire) ||
                     !spaceRoad1.GetDestination().OwnerList.Contains(empire))
                 {
-                    list.Add(spaceRoad1);
+                    deadRoads.Add(spaceRoad1);
                 }
                 else
                 {
@@ -1967,7 +1967,7 @@ namespace Stardrive_RalreVex.Mods
             // Invested production is refunded to the planet, up to its storage limit.
             if (empire != Ship.universeScreen.player)
             {
-                foreach (SpaceRoad spaceRoad2 in list)
+                foreach (SpaceRoad spaceRoad2 in deadRoads)
                 {
                     empire.SpaceRoadsList.Remove(spaceRoad2);
                     foreach (RoadNode roadNode1
@@ -2016,7 +2016,7 @@ namespace Stardrive_RalreVex.Mods
             var removeList = new List<KeyValuePair<Guid, ThreatMatrix.Pin>>();
             foreach (KeyValuePair<Guid, ThreatMatrix.Pin> pin in ThreatMatrix.Pins)
             {
-                bool flag = true;
+                bool removePin = true;
                 bool inSensorRange = false;
                 Monitor.Enter(GlobalStats.SensorNodeLocker);
                 try
@@ -2039,11 +2039,11 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (!inSensorRange)
                 {
-                    flag = false;
+                    removePin = false;
                 }
                 else
                 {
-                    // A pin whose key is not found among master ship GUIDs keeps flag true and is
+                    // A pin whose key is not found among master ship GUIDs keeps removePin true and is
                     // removed.
                     int index = 0;
                     while (index < empire.GetUS().MasterShipList.Count)
@@ -2056,15 +2056,15 @@ namespace Stardrive_RalreVex.Mods
                         {
                             if (empire.GetUS().MasterShipList[index].Active)
                             {
-                                flag = false;
+                                removePin = false;
                                 break;
                             }
-                            flag = true;
+                            removePin = true;
                             break;
                         }
                     }
                 }
-                if (!flag)
+                if (!removePin)
                 {
                     continue;
                 }
@@ -2148,16 +2148,16 @@ namespace Stardrive_RalreVex.Mods
                     Planet buildTroopPlanet = null;
                     float tally = 0f;
 
-                    foreach (Planet planet3 in infantryPlanets)
+                    foreach (Planet planet in infantryPlanets)
                     {
-                        if (random > tally && random < tally + planet3.GetNetProductionPerTurn())
+                        if (random > tally && random < tally + planet.GetNetProductionPerTurn())
                         {
-                            buildTroopPlanet = planet3;
+                            buildTroopPlanet = planet;
                             break;
                         }
                         else
                         {
-                            tally = tally + planet3.GetNetProductionPerTurn();
+                            tally = tally + planet.GetNetProductionPerTurn();
                         }
                     }
                     if (buildTroopPlanet != null)
@@ -2175,16 +2175,16 @@ namespace Stardrive_RalreVex.Mods
                         {
                             // Picks a random buildable troop type. The last type is less likely
                             // because only 0.75 of extra range maps onto it.
-                            int number1 = (int)RandomMath.RandomBetween(0f, troop.Count + 0.75f);
-                            if (number1 > troop.Count - 1)
+                            int troopIndex = (int)RandomMath.RandomBetween(0f, troop.Count + 0.75f);
+                            if (troopIndex > troop.Count - 1)
                             {
-                                number1 = troop.Count - 1;
+                                troopIndex = troop.Count - 1;
                             }
-                            if(number1<0)
+                            if(troopIndex<0)
                             {
-                                number1 = 0;
+                                troopIndex = 0;
                             }
-                            var goal = new Goal(ResourceManager.TroopsDict[troop[number1]], empire, buildTroopPlanet);
+                            var goal = new Goal(ResourceManager.TroopsDict[troop[troopIndex]], empire, buildTroopPlanet);
                             Goals.Add(goal);
                         }
                     }
@@ -2299,9 +2299,9 @@ namespace Stardrive_RalreVex.Mods
                                     // Distance penalty: value is divided by distance/400000, but
                                     // never by less than 1. So a planet 800000 away scores half as
                                     // much.
-                                    float num2 = planetHomeSystem.Distance / 400000f;
-                                    if (num2 < 1.0f)
-                                        num2 = 1.0f;
+                                    float distancePenalty = planetHomeSystem.Distance / 400000f;
+                                    if (distancePenalty < 1.0f)
+                                        distancePenalty = 1.0f;
                                     planetHomeSystem.planet = planetList;
 
 
@@ -2323,13 +2323,13 @@ namespace Stardrive_RalreVex.Mods
                                                 continue;
                                         }
                                         planetHomeSystem.PV = (commodityPresent + planetList.MineralRichness +
-                                                      (planetList.MaxPopulation / 1000)) / num2;
+                                                      (planetList.MaxPopulation / 1000)) / distancePenalty;
                                     }
                                     else
                                     {
                                         planetHomeSystem.PV =
                                             (commodityPresent + planetList.MineralRichness +
-                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / num2;
+                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / distancePenalty;
                                     }
                                     if (planetList.Type == "Barren")
                                     {
@@ -2371,21 +2371,21 @@ namespace Stardrive_RalreVex.Mods
                                 {
                                     var planetLowValue = new Goal.PlanetRanker();
                                     planetLowValue.Distance = Vector2.Distance(PositionsAvg, planetList.Position);
-                                    float num2 = planetLowValue.Distance / 400000f;
-                                    if (num2 < 1.0f)
-                                        num2 = 1.0f;
+                                    float distancePenalty = planetLowValue.Distance / 400000f;
+                                    if (distancePenalty < 1.0f)
+                                        distancePenalty = 1.0f;
                                     planetLowValue.planet = planetList;
 
                                     if (empire.data.Traits.Cybernetic != 0)
                                     {
                                         planetLowValue.PV = (commodityPresent + planetList.MineralRichness +
-                                                      (planetList.MaxPopulation / 1000)) / num2;
+                                                      (planetList.MaxPopulation / 1000)) / distancePenalty;
                                     }
                                     else
                                     {
                                         planetLowValue.PV =
                                             (commodityPresent + planetList.MineralRichness +
-                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / num2;
+                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / distancePenalty;
                                     }
 
                                     if (planetList.Type == "Barren")
@@ -2463,14 +2463,14 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (GoalPlanet != null)
                 {
-                    bool flag = true;
+                    bool noColonyGoal = true;
                     foreach (Goal Goal in Goals)
                     {
                         if (Goal.type != GoalType.Colonize || Goal.GetMarkedPlanet() != GoalPlanet)
                             continue;
-                        flag = false;
+                        noColonyGoal = false;
                     }
-                    if (flag)
+                    if (noColonyGoal)
                     {
                         var goal2 = new Goal(GoalPlanet, empire)
                         {
@@ -2492,13 +2492,13 @@ namespace Stardrive_RalreVex.Mods
         public void ManageAOs()
         {
             float defenseDepth = Empire.universeScreen.Size.X * .2f;
-            var list = new List<AO>();
+            var lostAOs = new List<AO>();
 
             foreach (AO areasOfOperation in AreasOfOperations)
             {
                 areasOfOperation.ThreatLevel = 0;
                 if (areasOfOperation.GetPlanet().Owner != empire)
-                    list.Add(areasOfOperation);
+                    lostAOs.Add(areasOfOperation);
                 foreach (Empire empire1 in EmpireManager.EmpireList)
                 {
                     if (empire1 == empire || empire1.data.Defeated || !empire.GetRelations()[empire1].AtWar)
@@ -2515,11 +2515,11 @@ namespace Stardrive_RalreVex.Mods
                     }
                 }
             }
-            foreach (AO item in list)
+            foreach (AO item in lostAOs)
             {
                 AreasOfOperations.Remove(item);
             }
-            var list1 = new List<Planet>();
+            var candidatePlanets = new List<Planet>();
             foreach (Planet planet in empire.GetPlanets())
             {
                 if (planet.GetMaxProductionPotential() <= 5f ||
@@ -2527,45 +2527,45 @@ namespace Stardrive_RalreVex.Mods
                 {
                     continue;
                 }
-                bool flag = false;
+                bool hasAO = false;
                 foreach (AO existing in AreasOfOperations)
                 {
                     if (existing.GetPlanet() != planet)
                     {
                         continue;
                     }
-                    flag = true;
+                    hasAO = true;
                     break;
                 }
-                if (flag)
+                if (hasAO)
                 {
                     continue;
                 }
-                list1.Add(planet);
+                candidatePlanets.Add(planet);
             }
-            if (list1.Count == 0)
+            if (candidatePlanets.Count == 0)
             {
                 return;
             }
             // The most productive planets are tried first, so they become AO centers before weaker
             // planets nearby.
             IOrderedEnumerable<Planet> planets =
-                from planet in list1
+                from planet in candidatePlanets
                 orderby planet.GetMaxProductionPotential() descending
                 select planet;
             foreach (Planet planet in planets)
             {
-                bool flag1 = true;
+                bool farEnough = true;
                 foreach (AO current in AreasOfOperations)
                 {
                     if (Vector2.Distance(current.GetPlanet().Position, planet.Position) >= defenseDepth)
                     {
                         continue;
                     }
-                    flag1 = false;
+                    farEnough = false;
                     break;
                 }
-                if (!flag1)
+                if (!farEnough)
                 {
                     continue;
                 }
