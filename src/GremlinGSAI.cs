@@ -826,8 +826,7 @@ namespace Stardrive_RalreVex.Mods
                     Name = AgentComponent.GetName(names)
                 };
                 empire.data.AgentList.Add(agent);
-                Empire money = empire;
-                money.Money = money.Money - 250f;
+                empire.Money = empire.Money - 250f;
             }
             int busyAgents = 0;
             foreach (Agent agent in empire.data.AgentList)
@@ -978,8 +977,7 @@ namespace Stardrive_RalreVex.Mods
                     Name = AgentComponent.GetName(names)
                 };
                 empire.data.AgentList.Add(agent);
-                Empire money = empire;
-                money.Money = money.Money - 250f;
+                empire.Money = empire.Money - 250f;
             }
             int busyAgents = 0;
             foreach (Agent Agent in empire.data.AgentList)
@@ -1108,8 +1106,7 @@ namespace Stardrive_RalreVex.Mods
                     Name = AgentComponent.GetName(names)
                 };
                 empire.data.AgentList.Add(agent);
-                Empire money = empire;
-                money.Money = money.Money - 250f;
+                empire.Money = empire.Money - 250f;
             }
             int busyAgents = 0;
             foreach (Agent Agent in empire.data.AgentList)
@@ -1989,8 +1986,7 @@ namespace Stardrive_RalreVex.Mods
                                     {
                                         continue;
                                     }
-                                    Planet productionHere = planet;
-                                    productionHere.ProductionHere = productionHere.ProductionHere +
+                                    planet.ProductionHere = planet.ProductionHere +
                                                                     queueItem.productionTowards;
                                     if (planet.ProductionHere > planet.MAX_STORAGE)
                                     {
@@ -2510,8 +2506,7 @@ namespace Stardrive_RalreVex.Mods
                         {
                             continue;
                         }
-                        var threatLevel = areasOfOperation;
-                        threatLevel.ThreatLevel = threatLevel.ThreatLevel + 1;
+                        areasOfOperation.ThreatLevel = areasOfOperation.ThreatLevel + 1;
                     }
                 }
             }
