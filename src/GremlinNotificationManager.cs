@@ -73,9 +73,9 @@ namespace Stardrive_RalreVex.Mods {
 
         public void GremlinUpdate()
         {
-            string E = "";
-            string P = "";
-            string A = "";
+            string wars = "";
+            string alliances = "";
+            string report = "";
             Empire playerEmpire = EmpireManager.GetEmpireByName(screen.PlayerLoyalty);
 
             foreach (Empire empire in EmpireManager.EmpireList)
@@ -88,7 +88,7 @@ namespace Stardrive_RalreVex.Mods {
                     count += empire.GetPlanets().AsParallel().Count(moles => moles.guid == mole.PlanetGuid);
                 }
 
-                // Only empires the player has spied on are reported. With no moles anywhere, A
+                // Only empires the player has spied on are reported. With no moles anywhere, report
                 // stays empty and no notification is added.
                 if (count == 0)
                     continue;
@@ -101,37 +101,37 @@ namespace Stardrive_RalreVex.Mods {
                         continue;
                     if (Relations.Value.AtWar)
                     {
-                        E = E + (empire.data.Traits.Name + " at war with : " + Relations.Value.Name + " \n ");
+                        wars = wars + (empire.data.Traits.Name + " at war with : " + Relations.Value.Name + " \n ");
                     }
                     // An empire can be both at war with and allied with the same party; each flag
                     // adds its own line, so both lines appear.
                     if (Relations.Value.Treaty_Alliance)
                     {
-                        P = P + (empire.data.Traits.Name + " allied with : " + Relations.Value.Name + " \n ");
+                        alliances = alliances + (empire.data.Traits.Name + " allied with : " + Relations.Value.Name + " \n ");
                     }
                 }
                 // Wars are listed before alliances within each empire block, and a blank line
-                // separates the blocks. E and P are cleared so one empire's lines never carry into
-                // the next block.
-                A = A + E + P + "\n";
-                E = "";
-                P = "";
+                // separates the blocks. wars and alliances are cleared so one empire's lines never
+                // carry into the next block.
+                report = report + wars + alliances + "\n";
+                wars = "";
+                alliances = "";
             }
 
-            if (A == "") return;
+            if (report == "") return;
 
             // An identical report already on screen is not added again, so calling this every
             // update does not stack copies. Any change in wars or alliances produces new text and
             // therefore a new notice.
-            foreach (Notification Notification in NotificationList)
+            foreach (Notification existing in NotificationList)
             {
-                if (Notification.Message == A)
+                if (existing.Message == report)
                     return;
             }
 
             var notification = new Notification
             {
-                Message = A,
+                Message = report,
                 IconPath = "NewUI/icon_planet_terran_01_mid",
                 ClickRect =
                     new Rectangle(NotificationArea.X, NotificationArea.Y, 64, 64),
@@ -152,7 +152,7 @@ namespace Stardrive_RalreVex.Mods {
         /// </summary>
         public bool HandleInput(InputState input) {
 
-            bool flag = false;
+            bool handled = false;
             var cursorPosition = new Vector2(input.CurrentMouseState.X, input.CurrentMouseState.Y);
             bool pendingRemoval = false;
             lock (GlobalStats.NotificationLocker)
@@ -217,7 +217,7 @@ namespace Stardrive_RalreVex.Mods {
                                         break;
                                 }
                             }
-                            flag = true;
+                            handled = true;
                         }
 
 
@@ -230,7 +230,7 @@ namespace Stardrive_RalreVex.Mods {
                             AudioManager.PlayCue("sub_bass_whoosh");
                             NotificationList.QueuePendingRemoval(notification);
                             pendingRemoval = true;
-                            flag = true;
+                            handled = true;
                             // With the pause option on, dismissing with the right button resumes
                             // the game that a newly arrived notice paused.
                             if ((Settings.Default.OptionNotificationMod && Settings.Default.OptionNotificationModPause))
@@ -264,7 +264,7 @@ namespace Stardrive_RalreVex.Mods {
                     }
                 }
             }
-            return flag;
+            return handled;
         }
 
         /// <summary>
@@ -304,8 +304,8 @@ namespace Stardrive_RalreVex.Mods {
 
                 if (ResourceManager.EventsDict.ContainsKey("RandomEventNoPop") && RandomEvents)
                 {
-                    var random = new GremlinExplorationEvent();
-                    random.GremlinEvents(screen, ResourceManager.EventsDict["RandomEventNoPop"]);
+                    var events = new GremlinExplorationEvent();
+                    events.GremlinEvents(screen, ResourceManager.EventsDict["RandomEventNoPop"]);
                 }
             }
 
@@ -417,12 +417,12 @@ namespace Stardrive_RalreVex.Mods {
 
                     // Squaring the elapsed fraction makes the slide start slowly and speed up. A
                     // notice halfway through its duration gets a weight of 0.25.
-                    float single =
-                        ((float) Math.Pow((double) (notification.transitionElapsedTime / notification.transDuration),
+                    float slideWeight =
+                        ((float) Math.Pow(notification.transitionElapsedTime / notification.transDuration,
                                           2));
                     notification.ClickRect.Y =
                         (int) MathHelper.SmoothStep(notification.ClickRect.Y, notification.DestinationRect.Y,
-                                                    single);
+                                                    slideWeight);
                     // With the pause option on, the game pauses only once a notice reaches its
                     // slot, and only at viewState values above 1.
                     if ((Settings.Default.OptionNotificationMod &&
@@ -456,37 +456,37 @@ namespace Stardrive_RalreVex.Mods {
             // Defeated empires, factions and the Corsairs themselves are never raided.
             Empire targetEmpire =
                 EmpireManager.EmpireList
-                    .Where(str => !str.data.Defeated && !str.isFaction && str != corsairs)
-                    .OrderBy(str => str.GetForcePoolStrength())
+                    .Where(empire => !empire.data.Defeated && !empire.isFaction && empire != corsairs)
+                    .OrderBy(empire => empire.GetForcePoolStrength())
                     .FirstOrDefault();
 
             SolarSystem piratetarget =
                 targetEmpire.GetOwnedSystems().AsParallel()
-                    .Where(targetplanet => targetplanet.PlanetList.Count(uninhabital => !uninhabital.habitable) > 0)
+                    .Where(system => system.PlanetList.Count(planet => !planet.habitable) > 0)
                     .OrderBy(system => system.GetActualStrengthPresent(targetEmpire))
                     .FirstOrDefault();
             if (piratetarget == null)
                 return;
 
-            Planet uninhabitalTarget = piratetarget.PlanetList.Where(piratebase => !piratebase.habitable).FirstOrDefault();
-            if (uninhabitalTarget == null)
+            Planet uninhabitableTarget = piratetarget.PlanetList.Where(planet => !planet.habitable).FirstOrDefault();
+            if (uninhabitableTarget == null)
                 return;
 
             BatchRemovalCollection<Ship> Ships = corsairs.GetShips();
 
             //get asteroid base near the target
-            Ship corsairasteroidbase = Ships.Where(ships => ships.GetTether() == uninhabitalTarget).FirstOrDefault();
+            Ship corsairasteroidbase = Ships.Where(ship => ship.GetTether() == uninhabitableTarget).FirstOrDefault();
             // An asteroid base is created and tethered only when no Corsair ship is already
             // tethered to that planet. A gunship is added on every raid.
             if (corsairasteroidbase == null)
             {
-               Ship q = ResourceManager.CreateShipAt("Corsair Asteroid Base",EmpireManager.GetEmpireByName("Corsairs"),
-                                    uninhabitalTarget, true);
-                q.TetherToPlanet(uninhabitalTarget);
+               Ship newBase = ResourceManager.CreateShipAt("Corsair Asteroid Base",EmpireManager.GetEmpireByName("Corsairs"),
+                                    uninhabitableTarget, true);
+                newBase.TetherToPlanet(uninhabitableTarget);
             }
         
             ResourceManager.CreateShipAt("Captured Gunship",EmpireManager.GetEmpireByName("Corsairs"),
-                                    uninhabitalTarget, true);
+                                    uninhabitableTarget, true);
 
             // One raid in five also starts a skirmish war against the target.
             if (HelperFunctions.GetRandomIndex(5) == 1)
