@@ -56,7 +56,7 @@ namespace Stardrive_RalreVex.Mods
             // Stored in the base field rather than a local, so this poll is shared with
             // EmpireUIOverlay.
             currentMouse = Mouse.GetState();
-            Vector2 CursorPosition = new Vector2((float)currentMouse.X, (float)currentMouse.Y);
+            Vector2 CursorPosition = new Vector2(currentMouse.X, currentMouse.Y);
             // Each key is tested separately, so several held keys open several screens in one
             // call; none act while GlobalStats.TakingInput is true.
             if (input.CurrentKeyboardState.IsKeyDown(Keys.R) && !GlobalStats.TakingInput)
@@ -92,12 +92,12 @@ namespace Stardrive_RalreVex.Mods
             if (input.CurrentKeyboardState.IsKeyDown(Keys.P) && !GlobalStats.TakingInput)
             {
                 AudioManager.PlayCue("sd_ui_tactical_pause");
-                InGameWiki screen = new InGameWiki(new Rectangle(0, 0, 750, 600))
+                InGameWiki wiki = new InGameWiki(new Rectangle(0, 0, 750, 600))
                 {
                     TitleText = Localizer.Token(2304),
                     MiddleText = Localizer.Token(2303)
                 };
-                this.screen.ScreenManager.AddScreen(screen);
+                this.screen.ScreenManager.AddScreen(wiki);
             }
             foreach (Button b in this.Buttons)
             {
@@ -112,8 +112,7 @@ namespace Stardrive_RalreVex.Mods
                     string launches = b.launches;
                     if (launches != null)
                     {
-                        string s = launches;
-                        if (s == "Research")
+                        if (launches == "Research")
                         {
                             // Falls back to a fixed token when the player's ResearchTopic has no
                             // TechTree entry.
@@ -128,27 +127,27 @@ namespace Stardrive_RalreVex.Mods
                                 topicName,
                                 Ship.universeScreen.ScreenManager, "R");
                         }
-                        else if (s == "Budget")
+                        else if (launches == "Budget")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2305), Ship.universeScreen.ScreenManager, "T");
                         }
-                        else if (s == "Main Menu")
+                        else if (launches == "Main Menu")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2301), Ship.universeScreen.ScreenManager, "O");
                         }
-                        else if (s == "Shipyard")
+                        else if (launches == "Shipyard")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2297), Ship.universeScreen.ScreenManager, "Y");
                         }
-                        else if (s == "Empire")
+                        else if (launches == "Empire")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2298), Ship.universeScreen.ScreenManager, "U");
                         }
-                        else if (s == "Diplomacy")
+                        else if (launches == "Diplomacy")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2299), Ship.universeScreen.ScreenManager, "I");
                         }
-                        else if (s == "?")
+                        else if (launches == "?")
                         {
                             ToolTip.CreateTooltip(Localizer.Token(2302), Ship.universeScreen.ScreenManager, "P");
                         }
@@ -173,54 +172,51 @@ namespace Stardrive_RalreVex.Mods
                         continue;
                     }
 
-                    string launches2 = b.launches;
-                    string s2 = launches2;
-                    if (launches2 == null)
+                    string clickTarget = b.launches;
+                    if (clickTarget == null)
                     {
                         continue;
                     }
 
-                    // Here screen is the inherited field; the local of that name in the P hotkey
-                    // block is scoped to that block only.
-                    if (s2 == "Research")
+                    if (clickTarget == "Research")
                     {
                         AudioManager.PlayCue("echo_affirm");
                         screen.ScreenManager.AddScreen(new ResearchScreenNew(this));
                     }
-                    else if (s2 == "Budget")
+                    else if (clickTarget == "Budget")
                     {
                         AudioManager.PlayCue("echo_affirm");
                         screen.ScreenManager.AddScreen(new BudgetScreen(screen));
                     }
-                    else if (s2 == "Main Menu")
+                    else if (clickTarget == "Main Menu")
                     {
                         AudioManager.PlayCue("echo_affirm");
                         screen.ScreenManager.AddScreen(new GameplayMMScreen(screen));
                     }
-                    else if (s2 == "Shipyard")
+                    else if (clickTarget == "Shipyard")
                     {
                         AudioManager.PlayCue("echo_affirm");
                         screen.ScreenManager.AddScreen(new ShipDesignScreen(this));
                     }
-                    else if (s2 == "Empire")
+                    else if (clickTarget == "Empire")
                     {
                         screen.ScreenManager.AddScreen(new EmpireScreen(screen.ScreenManager, this));
                         AudioManager.PlayCue("echo_affirm");
                     }
-                    else if (s2 == "Diplomacy")
+                    else if (clickTarget == "Diplomacy")
                     {
                         screen.ScreenManager.AddScreen(new MainDiplomacyScreen(screen));
                         AudioManager.PlayCue("echo_affirm");
                     }
-                    else if (s2 == "?")
+                    else if (clickTarget == "?")
                     {
                         AudioManager.PlayCue("sd_ui_tactical_pause");
-                        InGameWiki screen2 = new InGameWiki(new Rectangle(0, 0, 750, 600))
+                        InGameWiki wiki = new InGameWiki(new Rectangle(0, 0, 750, 600))
                         {
                             TitleText = Localizer.Token(2304),
                             MiddleText = Localizer.Token(2303)
                         };
-                        this.screen.ScreenManager.AddScreen(screen2);
+                        this.screen.ScreenManager.AddScreen(wiki);
                     }
                 }
             }
