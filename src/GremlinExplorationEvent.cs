@@ -43,7 +43,7 @@ namespace Stardrive_RalreVex.Mods
             {
                 // Only artifacts no empire has discovered are candidates. The pick is flagged
                 // Discovered in the shared ArtifactsDict, so later rolls skip it.
-                List<Ship_Game.Artifact> seenArtifacts = new List<Ship_Game.Artifact>();
+                List<Ship_Game.Artifact> unseenArtifacts = new List<Ship_Game.Artifact>();
                 foreach (
                     System.Collections.Generic.KeyValuePair<string, Ship_Game.Artifact> artifact in
                         Ship_Game.ResourceManager.ArtifactsDict)
@@ -52,11 +52,11 @@ namespace Stardrive_RalreVex.Mods
                     {
                         continue;
                     }
-                    seenArtifacts.Add(artifact.Value);
+                    unseenArtifacts.Add(artifact.Value);
                 }
                 // With every artifact already discovered, 500 money replaces the artifact. This
                 // must stay before the money step below, which pays MoneyGranted.
-                if (seenArtifacts.Count <= 0)
+                if (unseenArtifacts.Count <= 0)
                 {
                     triggeredOutcome.MoneyGranted = 500;
                 }
@@ -64,14 +64,14 @@ namespace Stardrive_RalreVex.Mods
                 {
                     // Same truncate-and-clamp pick as GetRandomIndex, with a 0.8 margin: with 3
                     // candidates, rolls from 2.0 to 3.8 all give index 2.
-                    int index = (int) Ship_Game.RandomMath.RandomBetween(0f, seenArtifacts.Count + 0.8f);
-                    if (index > seenArtifacts.Count - 1)
+                    int index = (int) Ship_Game.RandomMath.RandomBetween(0f, unseenArtifacts.Count + 0.8f);
+                    if (index > unseenArtifacts.Count - 1)
                     {
-                        index = seenArtifacts.Count - 1;
+                        index = unseenArtifacts.Count - 1;
                     }
-                    Triggerer.data.OwnedArtifacts.Add(seenArtifacts[index]);
-                    Ship_Game.ResourceManager.ArtifactsDict[seenArtifacts[index].Name].Discovered = true;
-                    triggeredOutcome.SetArtifact(seenArtifacts[index]);
+                    Triggerer.data.OwnedArtifacts.Add(unseenArtifacts[index]);
+                    Ship_Game.ResourceManager.ArtifactsDict[unseenArtifacts[index].Name].Discovered = true;
+                    triggeredOutcome.SetArtifact(unseenArtifacts[index]);
                     if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
                     {
                         Ship_Game.RacialTrait diplomacyMod = Triggerer.data.Traits;
@@ -284,7 +284,7 @@ namespace Stardrive_RalreVex.Mods
                 }
                 if (triggeredOutcome.GrantArtifact)
                 {
-                    List<Ship_Game.Artifact> seenArtifacts = new List<Ship_Game.Artifact>();
+                    List<Ship_Game.Artifact> unseenArtifacts = new List<Ship_Game.Artifact>();
                     foreach (
                         System.Collections.Generic.KeyValuePair<string, Ship_Game.Artifact> artifact in
                             Ship_Game.ResourceManager.ArtifactsDict)
@@ -293,9 +293,9 @@ namespace Stardrive_RalreVex.Mods
                         {
                             continue;
                         }
-                        seenArtifacts.Add(artifact.Value);
+                        unseenArtifacts.Add(artifact.Value);
                     }
-                    if (seenArtifacts.Count <= 0)
+                    if (unseenArtifacts.Count <= 0)
                     {
                         // Every artifact is already discovered, so 500 money is given instead,
                         // paid in the money step further down.
@@ -303,14 +303,14 @@ namespace Stardrive_RalreVex.Mods
                     }
                     else
                     {
-                        int index = (int) Ship_Game.RandomMath.RandomBetween(0f, seenArtifacts.Count + 0.8f);
-                        if (index > seenArtifacts.Count - 1)
+                        int index = (int) Ship_Game.RandomMath.RandomBetween(0f, unseenArtifacts.Count + 0.8f);
+                        if (index > unseenArtifacts.Count - 1)
                         {
-                            index = seenArtifacts.Count - 1;
+                            index = unseenArtifacts.Count - 1;
                         }
-                        Triggerer.data.OwnedArtifacts.Add(seenArtifacts[index]);
-                        Ship_Game.ResourceManager.ArtifactsDict[seenArtifacts[index].Name].Discovered = true;
-                        triggeredOutcome.SetArtifact(seenArtifacts[index]);
+                        Triggerer.data.OwnedArtifacts.Add(unseenArtifacts[index]);
+                        Ship_Game.ResourceManager.ArtifactsDict[unseenArtifacts[index].Name].Discovered = true;
+                        triggeredOutcome.SetArtifact(unseenArtifacts[index]);
                         // Bonuses follow the same Spiritual scaling as in TriggerOutcome2, with
                         // fertility scaled only per planet.
                         if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
@@ -325,9 +325,9 @@ namespace Stardrive_RalreVex.Mods
                             Ship_Game.EmpireData empireFertilityBonus = Triggerer.data;
                             empireFertilityBonus.EmpireFertilityBonus =
                                 empireFertilityBonus.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
-                            foreach (Ship_Game.Planet p1 in Triggerer.GetPlanets())
+                            foreach (Ship_Game.Planet ownedPlanet in Triggerer.GetPlanets())
                             {
-                                Ship_Game.Planet fertility = p1;
+                                Ship_Game.Planet fertility = ownedPlanet;
                                 fertility.Fertility = fertility.Fertility + triggeredOutcome.GetArtifact().FertilityMod +
                                                       triggeredOutcome.GetArtifact().FertilityMod*
                                                       Triggerer.data.Traits.Spiritual;
@@ -405,13 +405,13 @@ namespace Stardrive_RalreVex.Mods
                     List<Ship_Game.Planet> potentialplanets = new List<Ship_Game.Planet>();
                     foreach (Ship_Game.SolarSystem ss in Ship_Game.UniverseScreen.SolarSystemList)
                     {
-                        foreach (Ship_Game.Planet p1 in ss.PlanetList)
+                        foreach (Ship_Game.Planet candidate in ss.PlanetList)
                         {
-                            if (!p1.habitable || p1.Owner != null)
+                            if (!candidate.habitable || candidate.Owner != null)
                             {
                                 continue;
                             }
-                            potentialplanets.Add(p1);
+                            potentialplanets.Add(candidate);
                         }
                     }
                     // The outcome is shared, so a planet picked on an earlier roll is dropped first.
@@ -567,8 +567,6 @@ namespace Stardrive_RalreVex.Mods
             {
                 return;
             }
-            string text = triggeredOutcome.TitleText;
-            string outcomeFlavor_Text = triggeredOutcome.DescriptionText;
             // Placement options are case-insensitive markers found anywhere in DescriptionText, so
             // the description must not be null, and any wording that contains a marker switches
             // that option on.
@@ -617,7 +615,7 @@ namespace Stardrive_RalreVex.Mods
             // to an empire.
             if (triggeredOutcome.GrantArtifact)
             {
-                List<Ship_Game.Artifact> seenArtifacts = new List<Ship_Game.Artifact>();
+                List<Ship_Game.Artifact> unseenArtifacts = new List<Ship_Game.Artifact>();
                 foreach (
                     System.Collections.Generic.KeyValuePair<string, Ship_Game.Artifact> artifact in
                         Ship_Game.ResourceManager.ArtifactsDict)
@@ -626,22 +624,22 @@ namespace Stardrive_RalreVex.Mods
                     {
                         continue;
                     }
-                    seenArtifacts.Add(artifact.Value);
+                    unseenArtifacts.Add(artifact.Value);
                 }
-                if (seenArtifacts.Count <= 0)
+                if (unseenArtifacts.Count <= 0)
                 {
                     triggeredOutcome.MoneyGranted = 500;
                 }
                 else
                 {
-                    int index = (int) Ship_Game.RandomMath.RandomBetween(0f, seenArtifacts.Count + 0.8f);
-                    if (index > seenArtifacts.Count - 1)
+                    int index = (int) Ship_Game.RandomMath.RandomBetween(0f, unseenArtifacts.Count + 0.8f);
+                    if (index > unseenArtifacts.Count - 1)
                     {
-                        index = seenArtifacts.Count - 1;
+                        index = unseenArtifacts.Count - 1;
                     }
-                    spawnEmpire.data.OwnedArtifacts.Add(seenArtifacts[index]);
-                    Ship_Game.ResourceManager.ArtifactsDict[seenArtifacts[index].Name].Discovered = true;
-                    triggeredOutcome.SetArtifact(seenArtifacts[index]);
+                    spawnEmpire.data.OwnedArtifacts.Add(unseenArtifacts[index]);
+                    Ship_Game.ResourceManager.ArtifactsDict[unseenArtifacts[index].Name].Discovered = true;
+                    triggeredOutcome.SetArtifact(unseenArtifacts[index]);
                     if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
                     {
                         Ship_Game.RacialTrait diplomacyMod = spawnEmpire.data.Traits;
