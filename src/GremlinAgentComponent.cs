@@ -93,18 +93,18 @@ namespace Stardrive_RalreVex.Mods
             ScreenManager.SpriteBatch.DrawString(Fonts.Arial12Bold, "250", costpos, Color.White);
             // Ref binds each checkbox to its static flag, so a toggle writes back to the flag the
             // panel reads.
-            Ref<bool> value = new Ref<bool>((() => AutoTrain), delegate (bool x)
+            Ref<bool> autoTrainRef = new Ref<bool>((() => AutoTrain), delegate (bool x)
             {
                 AutoTrain = x;
             });
-            Vector2 pos = new Vector2(icon_rect.X, icon_rect.Y - 20);
-            CBAutoRepeat = new Checkbox(pos, "Repeat Missions", value, Fonts.Arial12);
-            Ref<bool> value2 = new Ref<bool>((() => SpyMute), delegate (bool x)
+            Vector2 autoRepeatPos = new Vector2(icon_rect.X, icon_rect.Y - 20);
+            CBAutoRepeat = new Checkbox(autoRepeatPos, "Repeat Missions", autoTrainRef, Fonts.Arial12);
+            Ref<bool> spyMuteRef = new Ref<bool>((() => SpyMute), delegate (bool x)
             {
                 SpyMute = x;
             });
-            Vector2 pos2 = new Vector2(icon_rect.X, icon_rect.Y + 20);
-            cbSpyMute = new Checkbox(pos2, "Mute Spies", value2, Fonts.Arial12);
+            Vector2 spyMutePos = new Vector2(icon_rect.X, icon_rect.Y + 20);
+            cbSpyMute = new Checkbox(spyMutePos, "Mute Spies", spyMuteRef, Fonts.Arial12);
             CBAutoRepeat.Draw(ScreenManager);
             cbSpyMute.Draw(ScreenManager);
             Rectangle lock_rect = new Rectangle(RecruitButton.r.X, RecruitButton.r.Y + RecruitButton.r.Height + 5, 21, 20);
@@ -138,8 +138,8 @@ namespace Stardrive_RalreVex.Mods
                     Vector2 namepos = new Vector2(nameplate.X + 30, nameplate.Y);
                     ScreenManager.SpriteBatch.DrawString(Fonts.Arial12Bold, a.Name, namepos, Color.White);
                     namepos.Y += (Fonts.Arial12Bold.LineSpacing + 2);
-                    string string2 = Localizer.Token(a.MissionNameIndex);
-                    ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, string2, namepos, Color.Gray);
+                    string label = Localizer.Token(a.MissionNameIndex);
+                    ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, label, namepos, Color.Gray);
                     for (int i = 0; i < a.Level; i++)
                     {
                         Rectangle star = new Rectangle(e.clickRect.X + e.clickRect.Width - 18 - 12 * i, e.clickRect.Y, 12, 11);
@@ -155,23 +155,23 @@ namespace Stardrive_RalreVex.Mods
                         {
                             Vector2 tempPos = namepos;
                             tempPos.X += 75f;
-                            string2 = Localizer.Token(2199) + ": " + EmpireManager.GetEmpireByName((e.item as Agent).TargetEmpire).data.Traits.Plural;
-                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, string2, tempPos, Color.Gray);
+                            label = Localizer.Token(2199) + ": " + EmpireManager.GetEmpireByName((e.item as Agent).TargetEmpire).data.Traits.Plural;
+                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, label, tempPos, Color.Gray);
                         }
                         else if ((e.item as Agent).TargetGUID != Guid.Empty && (e.item as Agent).Mission == AgentMission.Undercover)
                         {
                             Vector2 tempPos = namepos;
                             tempPos.X += 75f;
-                            string2 = Localizer.Token(2199) + ": " + Ship.universeScreen.PlanetsDict[(e.item as Agent).TargetGUID].Name;
-                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, string2, tempPos, Color.Gray);
+                            label = Localizer.Token(2199) + ": " + Ship.universeScreen.PlanetsDict[(e.item as Agent).TargetGUID].Name;
+                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, label, tempPos, Color.Gray);
                         }
                         // Undercover agents show no turns remaining.
                         if ((e.item as Agent).Mission != AgentMission.Undercover)
                         {
                             Vector2 tempPos = namepos;
                             tempPos.X += 193f;
-                            string2 = Localizer.Token(2200) + ": " + (e.item as Agent).TurnsRemaining;
-                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, string2, tempPos, Color.Gray);
+                            label = Localizer.Token(2200) + ": " + (e.item as Agent).TurnsRemaining;
+                            ScreenManager.SpriteBatch.DrawString(Fonts.Arial12, label, tempPos, Color.Gray);
                         }
                     }
                 }
