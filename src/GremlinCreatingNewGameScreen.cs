@@ -150,43 +150,44 @@ namespace Stardrive_RalreVex.Mods
             };
             // universe size defines the size of the game map dimensions that can be created with the star number modifier
 
-            var GPUMulti = Settings.Default.OptionBiggerUniverse;
+            var universeMultiplier = Settings.Default.OptionBiggerUniverse;
 
             // An unmatched size string leaves numSystems and data.Size unchanged, so the scaling
             // below keeps whatever the base constructor set.
             switch (size)
             {
                 case "Tiny":
-                    StarNumModifier = (StarNumModifier) * GPUMulti;
-                    // Example: Tiny with modifier 1.5 and GPUMulti 2 gives (int)(16*3) = 48
+                    StarNumModifier = StarNumModifier * universeMultiplier;
+                    // Example: Tiny with modifier 1.5 and universeMultiplier 2 gives (int)(16*3) = 48
                     // systems.
                     numSystems = (int) (16*StarNumModifier);
                     data.Size = new Vector2(3500000, 3500000);
                     break;
                 case "Small":
-                    StarNumModifier = (StarNumModifier) * GPUMulti;
+                    StarNumModifier = StarNumModifier * universeMultiplier;
                     numSystems = (int) (30*StarNumModifier);
                     data.Size = new Vector2(7300000, 7300000);
                     break;
                 case "Medium":
-                    StarNumModifier = (StarNumModifier) * GPUMulti;
+                    StarNumModifier = StarNumModifier * universeMultiplier;
                     numSystems = (int) (50*StarNumModifier);
                     data.Size = new Vector2(9350000, 9350000);
                     break;
                 case "Large":
-                    StarNumModifier = (StarNumModifier) * GPUMulti;
+                    StarNumModifier = StarNumModifier * universeMultiplier;
                     numSystems = (int) (75*StarNumModifier);
                     data.Size = new Vector2(13350000, 13350000);
                     break;
                 case "Epic":
-                    StarNumModifier = (StarNumModifier) * GPUMulti;
-                    numSystems = (int) (numSystems = (int) (100*(StarNumModifier))); 
+                    StarNumModifier = StarNumModifier * universeMultiplier;
+                    numSystems = (int) (100*StarNumModifier);
                     data.Size = new Vector2(18000000, 18000000);
                     break;
 
             }
-            // Example: Medium with GameScale 2 and GPUMulti 2 gives 9350000*4 = 37400000 per side.
-            data.Size = data.Size * GameScale * GPUMulti;
+            // Example: Medium with GameScale 2 and universeMultiplier 2 gives 9350000*4 = 37400000
+            // per side.
+            data.Size = data.Size * GameScale * universeMultiplier;
             data.EmpireList.Add(empire);
             EmpireManager.EmpireList.Add(empire);
             // The centre is taken after scaling, so it matches the final map size.
