@@ -57,10 +57,10 @@ namespace Stardrive_RalreVex.Mods
 		{
 			ShipDesigns.Entries.Clear();
 			ShipDesigns.Copied.Clear();
-			string path_to_ships = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			FileInfo[] shipVfi = HelperFunctions.GetFilesFromDirectory(path_to_ships + "/StarDrive/WIP");
-			List<ShipData> FromSaveShips = new List<ShipData>();
-			foreach (FileInfo fi in shipVfi)
+			string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			FileInfo[] wipFiles = HelperFunctions.GetFilesFromDirectory(appDataPath + "/StarDrive/WIP");
+			List<ShipData> wipShips = new List<ShipData>();
+			foreach (FileInfo fi in wipFiles)
 			{
 				ShipData ship;
 				try
@@ -77,7 +77,7 @@ namespace Stardrive_RalreVex.Mods
 				// flag is true.
 				if (EmpireManager.GetEmpireByName(screen.EmpireUI.screen.PlayerLoyalty).GetHDict().ContainsKey(ship.Hull) && EmpireManager.GetEmpireByName(screen.EmpireUI.screen.PlayerLoyalty).GetHDict()[ship.Hull])
 				{
-					FromSaveShips.Add(ship);
+					wipShips.Add(ship);
 				}
 			}
 			List<string> Roles = new List<string>();
@@ -95,7 +95,7 @@ namespace Stardrive_RalreVex.Mods
 						ShipDesigns.AddItem(header);
 					}
 				}
-				if (FromSaveShips.Count > 0)
+				if (wipShips.Count > 0)
 				{
 					// The WIP header comes after all role headers.
 					Roles.Add("WIP");
@@ -124,7 +124,7 @@ namespace Stardrive_RalreVex.Mods
 					}
 					if ((e.item as ModuleHeader).Text == "WIP")
 					{
-						foreach (ShipData ship in FromSaveShips)
+						foreach (ShipData ship in wipShips)
 						{
 							e.AddItemWithCancel(ship);
 						}
