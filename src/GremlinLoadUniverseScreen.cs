@@ -115,7 +115,6 @@ namespace Stardrive_RalreVex.Mods
 		private void DecompressFile(object info, DoWorkEventArgs e)
 		{
 			FileInfo compFile = (FileInfo)e.Argument;
-			string localPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 			FileInfo SaveFile = new FileInfo(HelperFunctions.Decompress(compFile));
 			XmlSerializer serializer = new XmlSerializer(typeof(UniverseSaveData));
 			UniverseSaveData uSData;

@@ -63,7 +63,7 @@ namespace Stardrive_RalreVex.Mods
 				PlayerName = uSData.PlayerLoyalty,
 				StarDate = uSData.StarDate.ToString("#.0"),
 				Time = DateTime.Now,
-				RealDate = ((DateTime.Now.ToString("M/d/yyyy").ToString() + " ") + DateTime.Now.ToString("t", CultureInfo.CreateSpecificCulture("en-US").DateTimeFormat))
+				RealDate = ((DateTime.Now.ToString("M/d/yyyy") + " ") + DateTime.Now.ToString("t", CultureInfo.CreateSpecificCulture("en-US").DateTimeFormat))
 			};
 			fileHeader.SaveName = uSData.SaveAs;
 			if (GlobalStats.ActiveMod != null)
