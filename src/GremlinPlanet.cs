@@ -906,20 +906,20 @@ namespace Stardrive_RalreVex.Mods
                                 }
                             }
                             #region Build First Outpost if capital is not already built, outpost is placed first.
-                            // The name is the reverse of what it tracks: true means neither an
-                            // Outpost nor a Capital City stands here, so an Outpost gets queued.
-                            bool capitalBuiltHere = true;
+                            // True while neither an Outpost nor a Capital City stands here, so an
+                            // Outpost gets queued.
+                            bool needsOutpost = true;
                             foreach (Building building in BuildingList)
                             {
                                 if (building.Name == "Outpost" || building.Name == "Capital City")
                                 {
-                                    capitalBuiltHere = false;
+                                    needsOutpost = false;
                                 }if(building.Name == "Terraformer")
                                 {
                                     TerraformerInCQ = true;
                                 }
                             }
-                            if (capitalBuiltHere)
+                            if (needsOutpost)
                             {
                                 bool outpostFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -977,30 +977,29 @@ namespace Stardrive_RalreVex.Mods
                                 // 25% tax still covers its upkeep.
                                 if (cheapest != null && (Owner.EstimateIncomeAtTaxRate(.25f) - cheapest.Maintenance > 0))
                                 {
-                                    bool queueItemIsFound = true;
+                                    bool notQueuedElsewhere = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         // A build-once building is skipped while any of the
-                                        // owner's planets has it queued. Its name is the reverse
-                                        // of what it tracks: false means it was found.
+                                        // owner's planets has it queued.
                                         for (int i = 0; i < Owner.GetPlanets().Count; i++)
                                         {
                                             if (!Owner.GetPlanets()[i].BuildingInQueue(cheapest.Name))
                                             {
                                                 continue;
                                             }
-                                            queueItemIsFound = false;
+                                            notQueuedElsewhere = false;
                                             break;
                                         }
                                     }
-                                    if (queueItemIsFound)
+                                    if (notQueuedElsewhere)
                                     {
                                         AddBuildingToCQ(cheapest);
                                     }
                                 }
                                 else if (cheapest != null && (cheapest.PlusFlatProductionAmount > 0 || cheapest.PlusProdPerColonist > 0))
                                 {
-                                    bool queueItemIsFound2 = true;
+                                    bool notQueuedElsewhere = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int i = 0; i < Owner.GetPlanets().Count; i++)
@@ -1009,11 +1008,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            queueItemIsFound2 = false;
+                                            notQueuedElsewhere = false;
                                             break;
                                         }
                                     }
-                                    if (queueItemIsFound2)
+                                    if (notQueuedElsewhere)
                                         AddBuildingToCQ(cheapest);
                                 }
                                 else if (Owner.GetTDict()["Biospheres"].Unlocked && MineralRichness >= 1 && Fertility >= 1)
@@ -1108,15 +1107,15 @@ namespace Stardrive_RalreVex.Mods
                             }
 
                             #region Build First Outost if capital is not already built, outpost is placed first.
-                            bool capitalBuiltHere = true;
+                            bool needsOutpost = true;
                             foreach (Building building in BuildingList)
                             {
                                 if (building.Name == "Outpost" || building.Name == "Capital City")
                                 {
-                                    capitalBuiltHere = false;
+                                    needsOutpost = false;
                                 }
                             }
-                            if (capitalBuiltHere)
+                            if (needsOutpost)
                             {
                                 bool outpostFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -1312,15 +1311,15 @@ namespace Stardrive_RalreVex.Mods
                             }
 
                             #region Build First Outost if capital is not already built, outpost is placed first.
-                            bool capitalBuiltHere = true;
+                            bool needsOutpost = true;
                             foreach (Building building in BuildingList)
                             {
                                 if (building.Name == "Outpost" || building.Name == "Capital City")
                                 {
-                                    capitalBuiltHere = false;
+                                    needsOutpost = false;
                                 }
                             }
-                            if (capitalBuiltHere)
+                            if (needsOutpost)
                             {
                                 bool outpostFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -1424,17 +1423,17 @@ namespace Stardrive_RalreVex.Mods
                             }
 
                             #region Build First Outost if capital is not already built, outpost is placed first.
-                            bool capitalBuiltHere = true;
+                            bool needsOutpost = true;
                             foreach (Building building in BuildingList)
                             {
                                 if (building.Name == "Outpost" || building.Name == "Capital City")
                                 {
-                                    capitalBuiltHere = false;
+                                    needsOutpost = false;
                                 }
                                 if (building.Name == "Terraformer")
                                     terraformerInCons = true;
                             }
-                            if (capitalBuiltHere)
+                            if (needsOutpost)
                             {
                                 bool outpostFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -1475,7 +1474,7 @@ namespace Stardrive_RalreVex.Mods
                                 }                               
                                 if (cheapest != null && (Owner.EstimateIncomeAtTaxRate(.25f) - cheapest.Maintenance > 0))
                                 {
-                                    bool queueItemIsFound = true;
+                                    bool notQueuedElsewhere = true;
                                     if (cheapest.BuildOnlyOnce)
                                     {
                                         for (int i = 0; i < Owner.GetPlanets().Count; i++)
@@ -1484,11 +1483,11 @@ namespace Stardrive_RalreVex.Mods
                                             {
                                                 continue;
                                             }
-                                            queueItemIsFound = false;
+                                            notQueuedElsewhere = false;
                                             break;
                                         }
                                     }
-                                    if (queueItemIsFound)
+                                    if (notQueuedElsewhere)
                                     {
                                         AddBuildingToCQ(cheapest);
                                     }
@@ -1531,15 +1530,15 @@ namespace Stardrive_RalreVex.Mods
                             }
 
                             #region Build First Outost if capital is not already built, outpost is placed first.
-                            bool capitalBuiltHere = true;
+                            bool needsOutpost = true;
                             foreach (Building building in BuildingList)
                             {
                                 if (building.Name == "Outpost" || building.Name == "Capital City")
                                 {
-                                    capitalBuiltHere = false;
+                                    needsOutpost = false;
                                 }
                             }
-                            if (capitalBuiltHere)
+                            if (needsOutpost)
                             {
                                 bool outpostFound = false;
                                 foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -1679,15 +1678,15 @@ namespace Stardrive_RalreVex.Mods
                 }
 
                 #region Build First Outost if capital is not already built, outpost is placed first.
-                bool capitalBuiltHere = true;
+                bool needsOutpost = true;
                 foreach (Building building in BuildingList)
                 {
                     if (building.Name == "Outpost" || building.Name == "Capital City")
                     {
-                        capitalBuiltHere = false;
+                        needsOutpost = false;
                     }
                 }
-                if (capitalBuiltHere)
+                if (needsOutpost)
                 {
                     bool outpostFound = false;
                     foreach (QueueItem queueItem in this.ConstructionQueue)
@@ -1800,7 +1799,7 @@ namespace Stardrive_RalreVex.Mods
                     // Cybernetic worlds test building upkeep against income at a 40% tax rate.
                     if (cheapest != null && (Owner.EstimateIncomeAtTaxRate(.4f) - cheapest.Maintenance > 0))
                     {
-                        bool queueItemIsFound = true;
+                        bool notQueuedElsewhere = true;
                         if (cheapest.BuildOnlyOnce)
                         {
                             for (int i = 0; i < Owner.GetPlanets().Count; i++)
@@ -1809,11 +1808,11 @@ namespace Stardrive_RalreVex.Mods
                                 {
                                     continue;
                                 }
-                                queueItemIsFound = false;
+                                notQueuedElsewhere = false;
                                 break;
                             }
                         }
-                        if (queueItemIsFound)
+                        if (notQueuedElsewhere)
                         {
                             AddBuildingToCQ(cheapest);
                         }
