@@ -2253,59 +2253,59 @@ namespace Stardrive_RalreVex.Mods
                     if (!combat || !system.ExploredDict[empire])
                         continue;
 
-                    foreach (Planet planetList in system.PlanetList)
+                    foreach (Planet planet in system.PlanetList)
                     {
                         bool colonizePossible = true;
                         foreach (Goal Goal in Goals)
                         {
-                            if (Goal.type != GoalType.Colonize || Goal.GetMarkedPlanet() != planetList)
+                            if (Goal.type != GoalType.Colonize || Goal.GetMarkedPlanet() != planet)
                                 continue;
                             colonizePossible = false;
                         }
                         if (!colonizePossible)
                             continue;
-                        var foundAO = empire.GetGSAI().AreasOfOperations.OrderBy(ao => Vector2.Distance(planetList.Position, ao.Position));
+                        var foundAO = empire.GetGSAI().AreasOfOperations.OrderBy(ao => Vector2.Distance(planet.Position, ao.Position));
                         if (foundAO.Count() > 0)
                         {
                             var getAO = foundAO.First();
                             // Only planets within 2.15 AO radii of the nearest AO are considered.
                             // With no AO, no limit applies.
-                            if (Vector2.Distance(planetList.Position, getAO.Position) > getAO.Radius * 2.15f)
+                            if (Vector2.Distance(planet.Position, getAO.Position) > getAO.Radius * 2.15f)
                                 continue;
                         }
                         int commodityPresent = 0;
-                        foreach (Building building in planetList.BuildingList)
+                        foreach (Building building in planet.BuildingList)
                         {
                             if (!building.IsCommodity)
                                 continue;
                             commodityPresent = commodityPresent + 1;
                         }
-                        if (planetList.ExploredDict[empire])
+                        if (planet.ExploredDict[empire])
                         {
-                            if (planetList.habitable || empire.data.Traits.Cybernetic != 0)
+                            if (planet.habitable || empire.data.Traits.Cybernetic != 0)
                             {
-                                if (planetList.Owner == null)
+                                if (planet.Owner == null)
                                 {
                                     //no colonizing in orbit of a threat.
-                                    if (empire == EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty) && ThreatMatrix.PingRadarStr(planetList.Position, 50000f, empire) > 0f)
+                                    if (empire == EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty) && ThreatMatrix.PingRadarStr(planet.Position, 50000f, empire) > 0f)
                                         continue;
 
                                     var planetHomeSystem = new Goal.PlanetRanker();
-                                    planetHomeSystem.Distance = Vector2.Distance(PositionsAvg, planetList.Position);
+                                    planetHomeSystem.Distance = Vector2.Distance(PositionsAvg, planet.Position);
                                     // Distance penalty: value is divided by distance/400000, but
                                     // never by less than 1. So a planet 800000 away scores half as
                                     // much.
                                     float distancePenalty = planetHomeSystem.Distance / 400000f;
                                     if (distancePenalty < 1.0f)
                                         distancePenalty = 1.0f;
-                                    planetHomeSystem.planet = planetList;
+                                    planetHomeSystem.planet = planet;
 
 
                                     if (empire.data.Traits.Cybernetic != 0)
                                     {
                                         // Cybernetic races colonize mineral-poor worlds only if
                                         // some planet is not a full production exporter.
-                                        if (planetList.MineralRichness < 0.5f)
+                                        if (planet.MineralRichness < 0.5f)
                                         {
                                             bool industryExists = false;
                                             foreach (Planet empirePlanet in empire.GetPlanets())
@@ -2318,26 +2318,26 @@ namespace Stardrive_RalreVex.Mods
                                             if (!industryExists)
                                                 continue;
                                         }
-                                        planetHomeSystem.PV = (commodityPresent + planetList.MineralRichness +
-                                                      (planetList.MaxPopulation / 1000)) / distancePenalty;
+                                        planetHomeSystem.PV = (commodityPresent + planet.MineralRichness +
+                                                      (planet.MaxPopulation / 1000)) / distancePenalty;
                                     }
                                     else
                                     {
                                         planetHomeSystem.PV =
-                                            (commodityPresent + planetList.MineralRichness +
-                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / distancePenalty;
+                                            (commodityPresent + planet.MineralRichness +
+                                             (planet.Fertility + (planet.MaxPopulation / 1000))) / distancePenalty;
                                     }
-                                    if (planetList.Type == "Barren")
+                                    if (planet.Type == "Barren")
                                     {
                                         if (commodityPresent > 0 || empire.GetTDict()["Biospheres"].Unlocked ||
-                                            empire.data.Traits.Cybernetic != 0 && planetList.MineralRichness >= 0.5)
+                                            empire.data.Traits.Cybernetic != 0 && planet.MineralRichness >= 0.5)
                                         {
                                             idealColonys.Add(planetHomeSystem);
                                         }
                                     }
-                                    else if (commodityPresent > 0 || planetList.Fertility >= 0.5f ||
+                                    else if (commodityPresent > 0 || planet.Fertility >= 0.5f ||
                                              empire.GetTDict()["Aeroponics"].Unlocked ||
-                                             empire.data.Traits.Cybernetic != 0 && planetList.MineralRichness >= 0.5)
+                                             empire.data.Traits.Cybernetic != 0 && planet.MineralRichness >= 0.5)
                                     {
                                         idealColonys.Add(planetHomeSystem); //Ideal planet for expansion
                                     }
@@ -2359,38 +2359,38 @@ namespace Stardrive_RalreVex.Mods
                         // Also adds the planet to the priority list. Barren worlds there still
                         // need a commodity, Biospheres, or cybernetic minerals, plus a food
                         // exporter over 90% full.
-                        if (planetList.ExploredDict[empire]) //Almost the same as the one above but for planets we don't have a bonus for but still would consider exploit.
-                            if (planetList.habitable && planetList.Owner != empire)
+                        if (planet.ExploredDict[empire]) //Almost the same as the one above but for planets we don't have a bonus for but still would consider exploit.
+                            if (planet.habitable && planet.Owner != empire)
                             {
                                 if (empire != EmpireManager.GetEmpireByName(Ship.universeScreen.PlayerLoyalty) ||
-                                    !(ThreatMatrix.PingRadarStr(planetList.Position, 50000f, empire) > 0.0f))
+                                    !(ThreatMatrix.PingRadarStr(planet.Position, 50000f, empire) > 0.0f))
                                 {
                                     var planetLowValue = new Goal.PlanetRanker();
-                                    planetLowValue.Distance = Vector2.Distance(PositionsAvg, planetList.Position);
+                                    planetLowValue.Distance = Vector2.Distance(PositionsAvg, planet.Position);
                                     float distancePenalty = planetLowValue.Distance / 400000f;
                                     if (distancePenalty < 1.0f)
                                         distancePenalty = 1.0f;
-                                    planetLowValue.planet = planetList;
+                                    planetLowValue.planet = planet;
 
                                     if (empire.data.Traits.Cybernetic != 0)
                                     {
-                                        planetLowValue.PV = (commodityPresent + planetList.MineralRichness +
-                                                      (planetList.MaxPopulation / 1000)) / distancePenalty;
+                                        planetLowValue.PV = (commodityPresent + planet.MineralRichness +
+                                                      (planet.MaxPopulation / 1000)) / distancePenalty;
                                     }
                                     else
                                     {
                                         planetLowValue.PV =
-                                            (commodityPresent + planetList.MineralRichness +
-                                             (planetList.Fertility + (planetList.MaxPopulation / 1000))) / distancePenalty;
+                                            (commodityPresent + planet.MineralRichness +
+                                             (planet.Fertility + (planet.MaxPopulation / 1000))) / distancePenalty;
                                     }
 
-                                    if (planetList.Type == "Barren")
+                                    if (planet.Type == "Barren")
                                     {
                                         if (commodityPresent > 0 || empire.GetTDict()["Biospheres"].Unlocked ||
-                                            empire.data.Traits.Cybernetic != 0 && planetList.MineralRichness >= 0.5)
+                                            empire.data.Traits.Cybernetic != 0 && planet.MineralRichness >= 0.5)
                                         {
-                                            if (!(planetList.Type != "Barren") ||
-                                                (planetList.Fertility < 0.5 &&
+                                            if (!(planet.Type != "Barren") ||
+                                                (planet.Fertility < 0.5 &&
                                                  !empire.GetTDict()["Aeroponics"].Unlocked &&
                                                  empire.data.Traits.Cybernetic == 0))
                                             {
