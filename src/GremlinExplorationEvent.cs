@@ -74,87 +74,76 @@ namespace Stardrive_RalreVex.Mods
                     triggeredOutcome.SetArtifact(unseenArtifacts[index]);
                     if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
                     {
-                        Ship_Game.RacialTrait diplomacyMod = Triggerer.data.Traits;
                         // Each bonus is scaled by the Spiritual trait: a mod of 0.1 with Spiritual
                         // 0.5 adds 0.15.
-                        diplomacyMod.DiplomacyMod =
-                            diplomacyMod.DiplomacyMod + triggeredOutcome.GetArtifact().DiplomacyMod +
+                        Triggerer.data.Traits.DiplomacyMod =
+                            Triggerer.data.Traits.DiplomacyMod + triggeredOutcome.GetArtifact().DiplomacyMod +
                             triggeredOutcome.GetArtifact().DiplomacyMod*Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().FertilityMod > 0f)
                     {
-                        Ship_Game.EmpireData empireFertilityBonus = Triggerer.data;
                         // The empire-wide fertility bonus gets the raw mod, while each currently
                         // owned planet gets it scaled by Spiritual: mod 0.2 with Spiritual 0.5
                         // adds 0.2 to the bonus and 0.3 to each planet.
-                        empireFertilityBonus.EmpireFertilityBonus =
-                            empireFertilityBonus.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
+                        Triggerer.data.EmpireFertilityBonus =
+                            Triggerer.data.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
                         foreach (Ship_Game.Planet p in Triggerer.GetPlanets())
                         {
-                            Ship_Game.Planet fertility = p;
-                            fertility.Fertility = fertility.Fertility + triggeredOutcome.GetArtifact().FertilityMod +
+                            p.Fertility = p.Fertility + triggeredOutcome.GetArtifact().FertilityMod +
                                                   triggeredOutcome.GetArtifact().FertilityMod*
                                                   Triggerer.data.Traits.Spiritual;
                         }
                     }
                     if (triggeredOutcome.GetArtifact().GroundCombatMod > 0f)
                     {
-                        Ship_Game.RacialTrait groundCombatModifier = Triggerer.data.Traits;
-                        groundCombatModifier.GroundCombatModifier =
-                            groundCombatModifier.GroundCombatModifier + triggeredOutcome.GetArtifact().GroundCombatMod +
+                        Triggerer.data.Traits.GroundCombatModifier =
+                            Triggerer.data.Traits.GroundCombatModifier + triggeredOutcome.GetArtifact().GroundCombatMod +
                             triggeredOutcome.GetArtifact().GroundCombatMod*Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().ModuleHPMod > 0f)
                     {
-                        Ship_Game.RacialTrait modHpModifier = Triggerer.data.Traits;
-                        modHpModifier.ModHpModifier = modHpModifier.ModHpModifier +
+                        Triggerer.data.Traits.ModHpModifier = Triggerer.data.Traits.ModHpModifier +
                                                       triggeredOutcome.GetArtifact().ModuleHPMod +
                                                       triggeredOutcome.GetArtifact().ModuleHPMod*
                                                       Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().PlusFlatMoney > 0f)
                     {
-                        Ship_Game.EmpireData flatMoneyBonus = Triggerer.data;
-                        flatMoneyBonus.FlatMoneyBonus = flatMoneyBonus.FlatMoneyBonus +
+                        Triggerer.data.FlatMoneyBonus = Triggerer.data.FlatMoneyBonus +
                                                         triggeredOutcome.GetArtifact().PlusFlatMoney +
                                                         triggeredOutcome.GetArtifact().PlusFlatMoney*
                                                         Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().ProductionMod > 0f)
                     {
-                        Ship_Game.RacialTrait productionMod = Triggerer.data.Traits;
-                        productionMod.ProductionMod = productionMod.ProductionMod +
+                        Triggerer.data.Traits.ProductionMod = Triggerer.data.Traits.ProductionMod +
                                                       triggeredOutcome.GetArtifact().ProductionMod +
                                                       triggeredOutcome.GetArtifact().ProductionMod*
                                                       Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().ReproductionMod > 0f)
                     {
-                        Ship_Game.RacialTrait reproductionMod = Triggerer.data.Traits;
-                        reproductionMod.ReproductionMod = reproductionMod.ReproductionMod +
+                        Triggerer.data.Traits.ReproductionMod = Triggerer.data.Traits.ReproductionMod +
                                                           triggeredOutcome.GetArtifact().ReproductionMod +
                                                           triggeredOutcome.GetArtifact().ReproductionMod*
                                                           Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().ResearchMod > 0f)
                     {
-                        Ship_Game.RacialTrait researchMod = Triggerer.data.Traits;
-                        researchMod.ResearchMod = researchMod.ResearchMod + triggeredOutcome.GetArtifact().ResearchMod +
+                        Triggerer.data.Traits.ResearchMod = Triggerer.data.Traits.ResearchMod + triggeredOutcome.GetArtifact().ResearchMod +
                                                   triggeredOutcome.GetArtifact().ResearchMod*
                                                   Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().SensorMod > 0f)
                     {
-                        Ship_Game.EmpireData sensorModifier = Triggerer.data;
-                        sensorModifier.SensorModifier = sensorModifier.SensorModifier +
+                        Triggerer.data.SensorModifier = Triggerer.data.SensorModifier +
                                                         triggeredOutcome.GetArtifact().SensorMod +
                                                         triggeredOutcome.GetArtifact().SensorMod*
                                                         Triggerer.data.Traits.Spiritual;
                     }
                     if (triggeredOutcome.GetArtifact().ShieldPenBonus > 0f)
                     {
-                        Ship_Game.EmpireData shieldPenBonusChance = Triggerer.data;
-                        shieldPenBonusChance.ShieldPenBonusChance = shieldPenBonusChance.ShieldPenBonusChance +
+                        Triggerer.data.ShieldPenBonusChance = Triggerer.data.ShieldPenBonusChance +
                                                                     triggeredOutcome.GetArtifact().ShieldPenBonus +
                                                                     triggeredOutcome.GetArtifact().ShieldPenBonus*
                                                                     Triggerer.data.Traits.Spiritual;
@@ -174,14 +163,11 @@ namespace Stardrive_RalreVex.Mods
                     triggeredOutcome.WeHadIt = true;
                 }
             }
-            Ship_Game.Empire money = Triggerer;
             // Money, science and industry are always added; a zero value leaves the total
             // unchanged.
-            money.Money = money.Money + triggeredOutcome.MoneyGranted;
-            Ship_Game.RacialTrait researchMod1 = Triggerer.data.Traits;
-            researchMod1.ResearchMod = researchMod1.ResearchMod + triggeredOutcome.ScienceBonus;
-            Ship_Game.RacialTrait productionMod1 = Triggerer.data.Traits;
-            productionMod1.ProductionMod = productionMod1.ProductionMod + triggeredOutcome.IndustryBonus;
+            Triggerer.Money = Triggerer.Money + triggeredOutcome.MoneyGranted;
+            Triggerer.data.Traits.ResearchMod = Triggerer.data.Traits.ResearchMod + triggeredOutcome.ScienceBonus;
+            Triggerer.data.Traits.ProductionMod = Triggerer.data.Traits.ProductionMod + triggeredOutcome.IndustryBonus;
             Ship_Game.PlanetGridSquare tile = null;
             if (triggeredOutcome.SelectRandomPlanet)
             {
@@ -315,84 +301,73 @@ namespace Stardrive_RalreVex.Mods
                         // fertility scaled only per planet.
                         if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
                         {
-                            Ship_Game.RacialTrait diplomacyMod = Triggerer.data.Traits;
-                            diplomacyMod.DiplomacyMod =
-                                diplomacyMod.DiplomacyMod + triggeredOutcome.GetArtifact().DiplomacyMod +
+                            Triggerer.data.Traits.DiplomacyMod =
+                                Triggerer.data.Traits.DiplomacyMod + triggeredOutcome.GetArtifact().DiplomacyMod +
                                 triggeredOutcome.GetArtifact().DiplomacyMod*Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().FertilityMod > 0f)
                         {
-                            Ship_Game.EmpireData empireFertilityBonus = Triggerer.data;
-                            empireFertilityBonus.EmpireFertilityBonus =
-                                empireFertilityBonus.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
+                            Triggerer.data.EmpireFertilityBonus =
+                                Triggerer.data.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
                             foreach (Ship_Game.Planet ownedPlanet in Triggerer.GetPlanets())
                             {
-                                Ship_Game.Planet fertility = ownedPlanet;
-                                fertility.Fertility = fertility.Fertility + triggeredOutcome.GetArtifact().FertilityMod +
+                                ownedPlanet.Fertility = ownedPlanet.Fertility + triggeredOutcome.GetArtifact().FertilityMod +
                                                       triggeredOutcome.GetArtifact().FertilityMod*
                                                       Triggerer.data.Traits.Spiritual;
                             }
                         }
                         if (triggeredOutcome.GetArtifact().GroundCombatMod > 0f)
                         {
-                            Ship_Game.RacialTrait groundCombatModifier = Triggerer.data.Traits;
-                            groundCombatModifier.GroundCombatModifier =
-                                groundCombatModifier.GroundCombatModifier +
+                            Triggerer.data.Traits.GroundCombatModifier =
+                                Triggerer.data.Traits.GroundCombatModifier +
                                 triggeredOutcome.GetArtifact().GroundCombatMod +
                                 triggeredOutcome.GetArtifact().GroundCombatMod*Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().ModuleHPMod > 0f)
                         {
-                            Ship_Game.RacialTrait modHpModifier = Triggerer.data.Traits;
-                            modHpModifier.ModHpModifier = modHpModifier.ModHpModifier +
+                            Triggerer.data.Traits.ModHpModifier = Triggerer.data.Traits.ModHpModifier +
                                                           triggeredOutcome.GetArtifact().ModuleHPMod +
                                                           triggeredOutcome.GetArtifact().ModuleHPMod*
                                                           Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().PlusFlatMoney > 0f)
                         {
-                            Ship_Game.EmpireData flatMoneyBonus = Triggerer.data;
-                            flatMoneyBonus.FlatMoneyBonus = flatMoneyBonus.FlatMoneyBonus +
+                            Triggerer.data.FlatMoneyBonus = Triggerer.data.FlatMoneyBonus +
                                                             triggeredOutcome.GetArtifact().PlusFlatMoney +
                                                             triggeredOutcome.GetArtifact().PlusFlatMoney*
                                                             Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().ProductionMod > 0f)
                         {
-                            Ship_Game.RacialTrait productionMod = Triggerer.data.Traits;
-                            productionMod.ProductionMod = productionMod.ProductionMod +
+                            Triggerer.data.Traits.ProductionMod = Triggerer.data.Traits.ProductionMod +
                                                           triggeredOutcome.GetArtifact().ProductionMod +
                                                           triggeredOutcome.GetArtifact().ProductionMod*
                                                           Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().ReproductionMod > 0f)
                         {
-                            Ship_Game.RacialTrait reproductionMod = Triggerer.data.Traits;
-                            reproductionMod.ReproductionMod = reproductionMod.ReproductionMod +
+                            Triggerer.data.Traits.ReproductionMod = Triggerer.data.Traits.ReproductionMod +
                                                               triggeredOutcome.GetArtifact().ReproductionMod +
                                                               triggeredOutcome.GetArtifact().ReproductionMod*
                                                               Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().ResearchMod > 0f)
                         {
-                            Ship_Game.RacialTrait researchMod = Triggerer.data.Traits;
-                            researchMod.ResearchMod = researchMod.ResearchMod +
+                            Triggerer.data.Traits.ResearchMod = Triggerer.data.Traits.ResearchMod +
                                                       triggeredOutcome.GetArtifact().ResearchMod +
                                                       triggeredOutcome.GetArtifact().ResearchMod*
                                                       Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().SensorMod > 0f)
                         {
-                            Ship_Game.EmpireData sensorModifier = Triggerer.data;
-                            sensorModifier.SensorModifier = sensorModifier.SensorModifier +
+                            Triggerer.data.SensorModifier = Triggerer.data.SensorModifier +
                                                             triggeredOutcome.GetArtifact().SensorMod +
                                                             triggeredOutcome.GetArtifact().SensorMod*
                                                             Triggerer.data.Traits.Spiritual;
                         }
                         if (triggeredOutcome.GetArtifact().ShieldPenBonus > 0f)
                         {
-                            Ship_Game.EmpireData shieldPenBonusChance = Triggerer.data;
-                            shieldPenBonusChance.ShieldPenBonusChance = shieldPenBonusChance.ShieldPenBonusChance +
+                            Triggerer.data.ShieldPenBonusChance = Triggerer.data.ShieldPenBonusChance +
                                                                         triggeredOutcome.GetArtifact().ShieldPenBonus +
                                                                         triggeredOutcome.GetArtifact().ShieldPenBonus*
                                                                         Triggerer.data.Traits.Spiritual;
@@ -499,12 +474,9 @@ namespace Stardrive_RalreVex.Mods
                     eventLocation.building = Ship_Game.ResourceManager.GetBuilding(triggeredOutcome.ReplaceWith);
                     p.BuildingList.Add(eventLocation.building);
                 }
-                Ship_Game.Empire money = Triggerer;
-                money.Money = money.Money + triggeredOutcome.MoneyGranted;
-                Ship_Game.RacialTrait researchMod1 = Triggerer.data.Traits;
-                researchMod1.ResearchMod = researchMod1.ResearchMod + triggeredOutcome.ScienceBonus;
-                Ship_Game.RacialTrait productionMod1 = Triggerer.data.Traits;
-                productionMod1.ProductionMod = productionMod1.ProductionMod + triggeredOutcome.IndustryBonus;
+                Triggerer.Money = Triggerer.Money + triggeredOutcome.MoneyGranted;
+                Triggerer.data.Traits.ResearchMod = Triggerer.data.Traits.ResearchMod + triggeredOutcome.ScienceBonus;
+                Triggerer.data.Traits.ProductionMod = Triggerer.data.Traits.ProductionMod + triggeredOutcome.IndustryBonus;
                 if (triggeredOutcome.TroopsGranted != null)
                 {
                     foreach (var item in triggeredOutcome.TroopsGranted)
@@ -642,82 +614,71 @@ namespace Stardrive_RalreVex.Mods
                     triggeredOutcome.SetArtifact(unseenArtifacts[index]);
                     if (triggeredOutcome.GetArtifact().DiplomacyMod > 0f)
                     {
-                        Ship_Game.RacialTrait diplomacyMod = spawnEmpire.data.Traits;
-                        diplomacyMod.DiplomacyMod =
-                            diplomacyMod.DiplomacyMod + (triggeredOutcome.GetArtifact().DiplomacyMod +
+                        spawnEmpire.data.Traits.DiplomacyMod =
+                            spawnEmpire.data.Traits.DiplomacyMod + (triggeredOutcome.GetArtifact().DiplomacyMod +
                             triggeredOutcome.GetArtifact().DiplomacyMod*spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().FertilityMod > 0f)
                     {
-                        Ship_Game.EmpireData empireFertilityBonus = spawnEmpire.data;
-                        empireFertilityBonus.EmpireFertilityBonus =
-                            empireFertilityBonus.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
+                        spawnEmpire.data.EmpireFertilityBonus =
+                            spawnEmpire.data.EmpireFertilityBonus + triggeredOutcome.GetArtifact().FertilityMod;
                         foreach (Ship_Game.Planet p in spawnEmpire.GetPlanets())
                         {
-                            Ship_Game.Planet fertility = p;
-                            fertility.Fertility = fertility.Fertility + (triggeredOutcome.GetArtifact().FertilityMod +
+                            p.Fertility = p.Fertility + (triggeredOutcome.GetArtifact().FertilityMod +
                                                   triggeredOutcome.GetArtifact().FertilityMod*
                                                   spawnEmpire.data.Traits.Spiritual);
                         }
                     }
                     if (triggeredOutcome.GetArtifact().GroundCombatMod > 0f)
                     {
-                        Ship_Game.RacialTrait groundCombatModifier = spawnEmpire.data.Traits;
-                        groundCombatModifier.GroundCombatModifier =
-                            groundCombatModifier.GroundCombatModifier + (triggeredOutcome.GetArtifact().GroundCombatMod +
+                        spawnEmpire.data.Traits.GroundCombatModifier =
+                            spawnEmpire.data.Traits.GroundCombatModifier + (triggeredOutcome.GetArtifact().GroundCombatMod +
                             triggeredOutcome.GetArtifact().GroundCombatMod*spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().ModuleHPMod > 0f)
                     {
-                        Ship_Game.RacialTrait modHpModifier = spawnEmpire.data.Traits;
-                        modHpModifier.ModHpModifier = modHpModifier.ModHpModifier +
+                        spawnEmpire.data.Traits.ModHpModifier = spawnEmpire.data.Traits.ModHpModifier +
                                                       (triggeredOutcome.GetArtifact().ModuleHPMod +
                                                       triggeredOutcome.GetArtifact().ModuleHPMod*
                                                       spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().PlusFlatMoney > 0f)
                     {
-                        Ship_Game.EmpireData flatMoneyBonus = spawnEmpire.data;
-                        flatMoneyBonus.FlatMoneyBonus = flatMoneyBonus.FlatMoneyBonus +
+                        spawnEmpire.data.FlatMoneyBonus = spawnEmpire.data.FlatMoneyBonus +
                                                         (triggeredOutcome.GetArtifact().PlusFlatMoney +
                                                         triggeredOutcome.GetArtifact().PlusFlatMoney*
                                                         spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().ProductionMod > 0f)
                     {
-                        Ship_Game.RacialTrait productionMod = spawnEmpire.data.Traits;
-                        productionMod.ProductionMod = productionMod.ProductionMod +
+                        spawnEmpire.data.Traits.ProductionMod = spawnEmpire.data.Traits.ProductionMod +
                                                       (triggeredOutcome.GetArtifact().ProductionMod +
                                                       triggeredOutcome.GetArtifact().ProductionMod*
                                                       spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().ReproductionMod > 0f)
                     {
-                        Ship_Game.RacialTrait reproductionMod = spawnEmpire.data.Traits;
-                        reproductionMod.ReproductionMod = reproductionMod.ReproductionMod +
+                        spawnEmpire.data.Traits.ReproductionMod = spawnEmpire.data.Traits.ReproductionMod +
                                                           (triggeredOutcome.GetArtifact().ReproductionMod +
                                                           triggeredOutcome.GetArtifact().ReproductionMod*
                                                           spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().ResearchMod > 0f)
                     {
-                        Ship_Game.RacialTrait researchMod = spawnEmpire.data.Traits;
-                        researchMod.ResearchMod = researchMod.ResearchMod + (triggeredOutcome.GetArtifact().ResearchMod +
+                        spawnEmpire.data.Traits.ResearchMod = spawnEmpire.data.Traits.ResearchMod + (triggeredOutcome.GetArtifact().ResearchMod +
                                                   triggeredOutcome.GetArtifact().ResearchMod*
                                                   spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().SensorMod > 0f)
                     {
-                        Ship_Game.EmpireData sensorModifier = spawnEmpire.data;
-                        sensorModifier.SensorModifier = sensorModifier.SensorModifier +
+                        spawnEmpire.data.SensorModifier = spawnEmpire.data.SensorModifier +
                                                         (triggeredOutcome.GetArtifact().SensorMod +
                                                         triggeredOutcome.GetArtifact().SensorMod*
                                                         spawnEmpire.data.Traits.Spiritual);
                     }
                     if (triggeredOutcome.GetArtifact().ShieldPenBonus > 0f)
                     {
-                        Ship_Game.EmpireData shieldPenBonusChance = spawnEmpire.data;
-                        shieldPenBonusChance.ShieldPenBonusChance = shieldPenBonusChance.ShieldPenBonusChance +
+                        spawnEmpire.data.ShieldPenBonusChance = spawnEmpire.data.ShieldPenBonusChance +
                                                                     (triggeredOutcome.GetArtifact().ShieldPenBonus +
                                                                     triggeredOutcome.GetArtifact().ShieldPenBonus*
                                                                     spawnEmpire.data.Traits.Spiritual);
@@ -727,12 +688,9 @@ namespace Stardrive_RalreVex.Mods
             // Money, science and industry go to recipient, unlike artifacts and tech, which go to
             // spawnEmpire. This runs after the artifact block, so the 500 money fallback set there
             // is paid here.
-            Ship_Game.Empire money = recipient;
-            money.Money = money.Money + triggeredOutcome.MoneyGranted;
-            Ship_Game.RacialTrait researchMod1 = recipient.data.Traits;
-            researchMod1.ResearchMod = researchMod1.ResearchMod + triggeredOutcome.ScienceBonus;
-            Ship_Game.RacialTrait productionMod1 = recipient.data.Traits;
-            productionMod1.ProductionMod = productionMod1.ProductionMod + triggeredOutcome.IndustryBonus;
+            recipient.Money = recipient.Money + triggeredOutcome.MoneyGranted;
+            recipient.data.Traits.ResearchMod = recipient.data.Traits.ResearchMod + triggeredOutcome.ScienceBonus;
+            recipient.data.Traits.ProductionMod = recipient.data.Traits.ProductionMod + triggeredOutcome.IndustryBonus;
             // Secret and unlocked tech also go to spawnEmpire, not to the recipient.
             if (triggeredOutcome.SecretTechDiscovered != null)
             {
